@@ -1,0 +1,17 @@
+using EvlaLia.Incremental;
+
+namespace EvlaLia.Data.Simulations.Charts
+{
+    /// <summary>
+    /// A chart drawing tool stored in the "DrawingTools" table. Every property reads null when
+    /// unset.
+    /// </summary>
+    [IncrementalTable("DrawingTools")]
+    public class DrawingToolDTO : SimulationDatabaseObject
+    {
+        public string Ticker { get => Get<string>(null); set => Set(value); }
+        public string Type { get => Get<string>(null); set => Set(value); }
+        public string Data { get => Get<string>(null); set => Set(value); }
+        public string TypeSignature { get => Get<string>(null); set => Set(value); }
+    }
+}
