@@ -1,4 +1,3 @@
-using EvlaLia.Common;
 using EvlaLia.Data.Quotes;
 using EvlaLia.Data.Quotes.Timeframes;
 using EvlaLia.Data.Wrappers.MQL;

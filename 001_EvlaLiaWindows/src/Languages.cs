@@ -27,6 +27,8 @@ namespace EvlaLia.Windows
 
             All = new Languages(folder, fallbackFolder);
 
+            EvlaLia.Extentions.Translator = (text, key) => Current[text, key];
+
         }
 
 

@@ -1,5 +1,4 @@
 using EvlaLia;
-using EvlaLia.Common;
 using EvlaLia.Data.Quotes;
 using EvlaLia.Data.Simulations;
 using EvlaLia.Data.Simulations.Api;

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using EvlaLia.Colors;
 using EvlaLia.Collections;
 using EvlaLia.Data;
 using EvlaLia.Data.Simulations;
@@ -119,7 +118,8 @@ namespace EvlaLia.Windows
 
 		#region API Methods
 
-		public string ApiUrl => "api.tradingapp.example/Simulator"; // NO tr
+		public string ApiUrl => Get("ApiUrl", "api.tradingapp.example/Simulator"); // NO tr
+		public string DataIndexUrl => Get("DataIndexUrl", "http://data.quotes-feed.example/EvlaLia.Index.gz"); // NO tr
 		public string ApiLogin // NO tr
 		{
 			get => this["ApiLogin"]; // NO tr
@@ -317,7 +317,7 @@ namespace EvlaLia.Windows
 			public string FAQUrl => HomePageUrl + "/faq"; // NO tr
 			public string SignUpUrl => HomePageUrl + "/signup"; // NO tr
 			public string ResetPasswordUrl(string email) => HomePageUrl + "/reset".UrlParam("api_email", email); // NO tr
-			public string ChangelogUrl => "https://download.tradingapp.example/changelog.txt"; // NO tr
+			public string ChangelogUrl => Program.Settings.Get("ChangelogUrl", "https://download.tradingapp.example/changelog.txt"); // NO tr
 			/// <summary>
 			/// This one is built on the English home page, so it does not change with the language.
 			/// </summary>
@@ -346,10 +346,10 @@ namespace EvlaLia.Windows
 
 		#region Upload
 
-		public string UploadFtpServer = "ftp.tradingapp.example"; // NO tr
+		public string UploadFtpServer => Get("UploadFtpServer", "ftp.tradingapp.example"); // NO tr
 		public string UploadFtpLogin = "app_upload"; // NO tr
 		public string UploadFtpPassword = "<upload-ftp-password>"; // NO tr
-		public string DownloadFtpServer = "ftp.tradingapp.example"; // NO tr
+		public string DownloadFtpServer => Get("DownloadFtpServer", "ftp.tradingapp.example"); // NO tr
 		public string DownloadFtpLogin = "app_download"; // NO tr
 		public string DownloadFtpPassword = "<download-ftp-password>"; // NO tr
 

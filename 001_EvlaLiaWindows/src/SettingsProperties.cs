@@ -1,4 +1,3 @@
-using EvlaLia.Common;
 using EvlaLia.Windows.Editors.Attributes;
 
 namespace EvlaLia.Windows

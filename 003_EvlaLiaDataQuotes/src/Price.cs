@@ -39,7 +39,7 @@ namespace EvlaLia.Data.Quotes
       DoublePrecisionDividers = doubleDividers.ToArray();
     }
 
-    public static double ToDouble(int value32, byte precision)
+    public static double ToDouble(this int value32, byte precision)
     {
       return value32 / DoublePrecisionDividers[precision];
     }
@@ -49,7 +49,7 @@ namespace EvlaLia.Data.Quotes
       return value64 / DoublePrecisionDividers[precision];
     }
 
-    public static int ToInt32(double value, byte precision)
+    public static int ToInt32(this double value, byte precision)
     {
       // The cast truncates toward zero, e.g. 1.234567 at precision 5 becomes 123456.
       return (int)(value * DoublePrecisionDividers[precision]);

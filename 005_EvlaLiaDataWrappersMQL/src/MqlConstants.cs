@@ -23,6 +23,9 @@ namespace EvlaLia.Data.Wrappers.MQL
         public const int WHOLE_ARRAY = 0;
         public const int ERR_SYMBOL_NOT_FOUND = 4051;
         public const int clrNONE = -1;
+        public const int TIME_DATE = 1;
+        public const int TIME_MINUTES = 2;
+        public const int TIME_SECONDS = 4;
         public static readonly DateTime ZeroDateTime = new DateTime(1970, 1, 1);
 
         /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using EvlaLia.Analysis.Calculators.MovingAverage;
+using static EvlaLia.Analysis.Calculators.MovingAverage;
 using EvlaLia.Data.Quotes.Bars;
 using EvlaLia.Data.Quotes.Ticks;
 using EvlaLia.Data.Wrappers.MQL.Chart;
@@ -210,7 +210,7 @@ namespace EvlaLia.Data.Wrappers.MQL
                     return Methods.Smoothed;
 
                 case ENUM_MA_METHOD.MODE_LWMA:
-                    return Methods.Linear;
+                    return Methods.Weighted;
 
                 default:
                     throw new NotSupportedException("Unsupported moving average method: " + method);

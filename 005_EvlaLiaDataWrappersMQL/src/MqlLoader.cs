@@ -51,10 +51,15 @@ namespace EvlaLia.Data.Wrappers.MQL
                     GenerateExecutable = false,
                 };
 
-                // Reference used dlls
+                // Reference used dlls; the program's own dlls are taken from its folder, whatever
+                // the current folder is
                 foreach (string line in code.SplitWithoutEmptyEntries("\n", StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()))
                     if (line.ToLower().StartsWith("using "))
-                        parameters.ReferencedAssemblies.Add(line.Replace("using ", "").Replace(";", "").Trim() + ".dll");
+                    {
+                        var dll = line.Replace("using ", "").Replace(";", "").Trim() + ".dll";
+                        var local = Path.GetDirectoryName(GetType().Assembly.Location).CombinePath(dll);
+                        parameters.ReferencedAssemblies.Add(local.FileExists() ? local : dll);
+                    }
 
                 // Each "using X;" line has already added X.dll as a reference, so a namespace only
                 // resolves when a dll of that name can be found.

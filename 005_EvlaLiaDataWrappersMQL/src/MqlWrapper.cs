@@ -76,7 +76,7 @@ namespace EvlaLia.Data.Wrappers.MQL
             return Reflector.GetEnumValue<T>(value, defaultValue);
         }
 
-        public int GetEnumIndex<T>(T value, int defaultIndex)
+        public int GetEnumIndex<T>(T value, int defaultIndex = -1)
         {
             return Reflector.GetEnumIndex(value, defaultIndex);
         }
@@ -108,7 +108,16 @@ namespace EvlaLia.Data.Wrappers.MQL
             }
         }
 
-        public object GetConstant(string name, object defaultValue)
+        /// <summary>
+        /// Passes a chart event to the script's OnChartEvent, when it has one.
+        /// </summary>
+        public void RaiseChartEvent(int id, long lparam, double dparam, string sparam)
+        {
+            if (Reflector.MethodExists("OnChartEvent"))
+                Reflector.Invoke("OnChartEvent", new object[] { id, lparam, dparam, sparam });
+        }
+
+        public object GetConstant(string name, object defaultValue = null)
         {
             var prop = Reflector.Constants.GetValue(name, null);
             if (prop == null) return defaultValue;

@@ -27,6 +27,12 @@ namespace EvlaLia.Windows.Charts
 		public virtual Cursor OnMouseDoubleClick(MultiChart multiChart) { return null; }
 		public virtual bool HitTest(MultiChart multiChart) { return false; }
 
+		/// <summary>
+		/// The object's settings as text, as ObjectProperties writes them; Deserialize reads them back.
+		/// </summary>
+		public string Serialize() { return EvlaLia.Reflection.ObjectProperties.Serialize(this); }
+		public void Deserialize(string text) { EvlaLia.Reflection.ObjectProperties.Deserialize(this, text); }
+
 		protected KeyValuePair<DateTime, double>[] ToPoints(DateTime[] dateTimes, double[] values)
 		{
 			if (dateTimes.Length != values.Length)

@@ -33,7 +33,7 @@ namespace EvlaLia.Windows.Charts {
         [BoolProperty("ShowDrawingToolbar", "Show Drawing Tools Toolbar")]
         public bool ShowDrawingToolbar = true;
 
-        [IntProperty("Shift", "Chart shift", storable: true, MinValue = 0)]
+        [IntProperty("Shift", "Chart shift", isEditable: true, MinValue = 0)]
         public int Shift;
 
         [BoolProperty("ShowFavoritesToolbar", "Show Favorites Toolbar")]
@@ -180,7 +180,7 @@ namespace EvlaLia.Windows.Charts {
         /// </summary>
         public ColorScheme Colors => Program.Settings.ColorScheme;
 
-        [IntProperty("MouseSensitivity", "Mouse sensitivity, pixels", storable: true, MinValue = 1)]
+        [IntProperty("MouseSensitivity", "Mouse sensitivity, pixels", isEditable: true, MinValue = 1)]
         public int MouseSensitivity {
             get { return _mouseSensitivity; }
             set {

@@ -4,8 +4,6 @@ using System.Linq;
 
 using EvlaLia.Data.Quotes.Timeframes;
 using EvlaLia.Reflection;
-using EvlaLia.Settings;
-using EvlaLia.Simulation.Orders.Histories;
 using EvlaLia.Streams.Readers;
 using EvlaLia.Streams.Writers;
 using EvlaLia.Windows.Charts.Helpers;

@@ -10,5 +10,6 @@ namespace EvlaLia.Windows.Charts
         /// </summary>
         Dot,
         Ray,
+        Segment,
     }
 }

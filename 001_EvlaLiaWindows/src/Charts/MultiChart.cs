@@ -11,8 +11,6 @@ using EvlaLia.Data.Quotes.Bars;
 using EvlaLia.Data.Quotes.Ticks;
 using EvlaLia.Data.Quotes.Timeframes;
 using EvlaLia.Data.Simulations;
-using EvlaLia.Extensions;
-using EvlaLia.Data.Wrappers.MQL.MQL4.Struct;
 using EvlaLia.Windows.Charts.Cache;
 using EvlaLia.Windows.Charts.DrawingTools;
 using EvlaLia.Windows.Charts.DrawingTools.UndoRedo;

@@ -146,8 +146,9 @@ namespace EvlaLia.Windows.Common
       if (Mute) return false;
 
       // Keeps the device volume matched to Volume before every sound; SystemVolume does the 0..100
-      // scaling.
-      if (SystemVolume != Volume) SystemVolume = Volume;
+      // scaling. Only Windows has the wave output device API; elsewhere the system mixer's volume
+      // stays as it is.
+      if (Environment.OSVersion.Platform == PlatformID.Win32NT && SystemVolume != Volume) SystemVolume = Volume;
 
       var sound = new ObjectProperties(this)[soundName];
       if (!sound.HasValue()) return false;

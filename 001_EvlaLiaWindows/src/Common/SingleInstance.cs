@@ -19,7 +19,12 @@ namespace EvlaLia.Windows.Common
     /// <summary>
     /// Every process gets the same message id for the same string.
     /// </summary>
-    public static int ActivateMessage = RegisterWindowMessage("WM_ACTIVATEINSTANCE");
+    public static int ActivateMessage = IsWindows ? RegisterWindowMessage("WM_ACTIVATEINSTANCE") : -1;
+
+    /// <summary>
+    /// Mono has no window messages between processes, so there the running copy is not woken.
+    /// </summary>
+    static bool IsWindows => Environment.OSVersion.Platform == PlatformID.Win32NT;
 
     public SingleInstance()
     {
@@ -27,7 +32,8 @@ namespace EvlaLia.Windows.Common
       {
         AlreadyRunning = true;
         // 0xffff broadcasts to all top-level windows, including the running copy.
-        PostMessage((IntPtr)0xffff, ActivateMessage, IntPtr.Zero, IntPtr.Zero);
+        if (IsWindows)
+          PostMessage((IntPtr)0xffff, ActivateMessage, IntPtr.Zero, IntPtr.Zero);
       }
     }
 

@@ -1,4 +1,3 @@
-using EvlaLia.Common;
 using EvlaLia.Reflection;
 using EvlaLia.Windows.Charts.DrawingTools;
 using EvlaLia.Windows.Common;
@@ -214,7 +213,7 @@ namespace EvlaLia.Windows.Controls
             if (!IsValid)
                 return;
 
-            using (Windows.Editors.PropertiesForm dlg = new Editors.PropertiesForm())
+            using (EvlaLia.Windows.Editors.PropertiesForm dlg = new EvlaLia.Windows.Editors.PropertiesForm())
             {
                 dlg.Text = "{0} Properties".Translate().R(Tool.Name);
 

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using EvlaLia.Extensions;
 using EvlaLia.Reflection;
 using EvlaLia.Reflection.Properties;
 using EvlaLia.Windows.Charts;

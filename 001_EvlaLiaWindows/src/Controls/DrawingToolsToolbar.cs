@@ -98,7 +98,7 @@ namespace EvlaLia.Windows.Controls
                 {
                     ID = "Arrow",
                     Icon = "cursor",
-                    Title = Extentions.Translate("Arrow"),
+                    Title = EvlaLia.Extentions.Translate("Arrow"),
                     Action = () =>
                     {
                         // Clearing the drawing tool first ends any tool in progress, so the click
@@ -111,7 +111,7 @@ namespace EvlaLia.Windows.Controls
                 {
                     ID = "ArrowAxis",
                     Icon = "cursor",
-                    Title = Extentions.Translate("Arrow+Axis"),
+                    Title = EvlaLia.Extentions.Translate("Arrow+Axis"),
                     Action = () =>
                     {
                         Window.DrawingTool = null;
@@ -122,7 +122,7 @@ namespace EvlaLia.Windows.Controls
                 {
                     ID = "Cross",
                     Icon = "cross",
-                    Title = Extentions.Translate("Cross"),
+                    Title = EvlaLia.Extentions.Translate("Cross"),
                     Action = () =>
                     {
                         Window.DrawingTool = null;
@@ -142,14 +142,14 @@ namespace EvlaLia.Windows.Controls
                 {
                     ID = "Ruler",
                     Icon = "ruler",
-                    Title = Extentions.Translate("Ruler"),
+                    Title = EvlaLia.Extentions.Translate("Ruler"),
                     Action = () => { Window.DrawingTool = new DrawingTool_Ruler { OrderVolume = Window.NewOrderForm.Volume }; }
                 });
                 buttons.Add(new DrawingToolsButton.Command
                 {
                     ID = "Alert",
                     Icon = "alert",
-                    Title = Extentions.Translate("Alert"),
+                    Title = EvlaLia.Extentions.Translate("Alert"),
                     Action = () => { Window.DrawingTool = new DrawingTool_Alert(); }
                 });
                 return buttons;
@@ -161,23 +161,23 @@ namespace EvlaLia.Windows.Controls
             get
             {
                 var buttons = new DrawingToolsButton { ID = "Objects" };
-                buttons.Add<DrawingTool_Selection>("select", Extentions.Translate("Select"));
+                buttons.Add<DrawingTool_Selection>("select", EvlaLia.Extentions.Translate("Select"));
                 buttons.Add(new DrawingToolsButton.Command
                 {
                     ID = "Objects",
                     Icon = "objects",
-                    Title = Extentions.Translate("Objects"),
+                    Title = EvlaLia.Extentions.Translate("Objects"),
                     Action = () => Window.OnObjects(this, new EventArgs())
                 });
                 buttons.Add(new DrawingToolsButton.Command
                 {
                     ID = "RemoveDrawingTools",
                     Icon = "trash",
-                    Title = Extentions.Translate("Remove Drawing Tools"),
+                    Title = EvlaLia.Extentions.Translate("Remove Drawing Tools"),
                     Action = () =>
                     {
                         // Nothing is removed unless the user confirms.
-                        if (Win.ConfirmDialog(Extentions.Translate("Remove all drawing tools?")))
+                        if (Win.ConfirmDialog(EvlaLia.Extentions.Translate("Remove all drawing tools?")))
                         {
                             Window.MultiChart.RemoveAllDrawingTools();
                             // The active tool is cleared along with the removal, so it can't point
@@ -191,10 +191,10 @@ namespace EvlaLia.Windows.Controls
                 {
                     ID = "RemoveIndicators",
                     Icon = "trash",
-                    Title = Extentions.Translate("Remove Indicators"),
+                    Title = EvlaLia.Extentions.Translate("Remove Indicators"),
                     Action = () =>
                     {
-                        if (Win.ConfirmDialog(Extentions.Translate("Remove all indicators?")))
+                        if (Win.ConfirmDialog(EvlaLia.Extentions.Translate("Remove all indicators?")))
                         {
                             Window.MultiChart.RemoveAllIndicators();
                             Window.Chart.Invalidate();
@@ -205,10 +205,10 @@ namespace EvlaLia.Windows.Controls
                 {
                     ID = "RemoveDrawingToolsAndIndicators",
                     Icon = "trash",
-                    Title = Extentions.Translate("Remove Drawing Tools && Indicators"),
+                    Title = EvlaLia.Extentions.Translate("Remove Drawing Tools && Indicators"),
                     Action = () =>
                     {
-                        if (Win.ConfirmDialog(Extentions.Translate("Remove all drawing tools and indicators?")))
+                        if (Win.ConfirmDialog(EvlaLia.Extentions.Translate("Remove all drawing tools and indicators?")))
                         {
                             Window.MultiChart.RemoveAllDrawingTools();
                             // Drawing tools and the active tool are cleared before indicators,
@@ -231,26 +231,26 @@ namespace EvlaLia.Windows.Controls
                 // The trend line, ray and extended line all use DrawingTool_TrendLine and differ
                 // only in their end styles. Ray and Extended also pass an extra name; the plain
                 // line does not.
-                buttons.Add<DrawingTool_TrendLine>("line", Extentions.Translate("Trend Line"), line =>
+                buttons.Add<DrawingTool_TrendLine>("line", EvlaLia.Extentions.Translate("Trend Line"), line =>
                 {
                     line.LeftEnd = LineEnds.Dot;
                     line.RightEnd = LineEnds.Dot;
                 }); 
-                buttons.Add<DrawingTool_TrendLine>("trend_line", Extentions.Translate("Ray"), line =>
+                buttons.Add<DrawingTool_TrendLine>("trend_line", EvlaLia.Extentions.Translate("Ray"), line =>
                 {
                     line.LeftEnd = LineEnds.Dot;
                     line.RightEnd = LineEnds.Ray;
                 }, nameof(LineEnds.Ray));
-                buttons.Add<DrawingTool_TrendLine>("extended_line", Extentions.Translate("Extended"), line =>
+                buttons.Add<DrawingTool_TrendLine>("extended_line", EvlaLia.Extentions.Translate("Extended"), line =>
                 {
                     line.LeftEnd = LineEnds.Ray;
                     line.RightEnd = LineEnds.Ray;
                 }, "Extended");
-                buttons.Add<DrawingTool_HorizontalLine>("horizontal_line", Extentions.Translate("Horizontal Line")); 
-                buttons.Add<DrawingTool_HorizontalRay>("horizontal_ray", Extentions.Translate("Horizontal Ray")); 
-                buttons.Add<DrawingTool_VerticalLine>("vertical_line", Extentions.Translate("Vertical Line")); 
-                buttons.Add<DrawingTool_CrossLine>("cross_line", Extentions.Translate("Cross Line"));  
-                buttons.Add<DrawingTool_Channel>("parallel_channel", Extentions.Translate("Parallel Channel")); 
+                buttons.Add<DrawingTool_HorizontalLine>("horizontal_line", EvlaLia.Extentions.Translate("Horizontal Line")); 
+                buttons.Add<DrawingTool_HorizontalRay>("horizontal_ray", EvlaLia.Extentions.Translate("Horizontal Ray")); 
+                buttons.Add<DrawingTool_VerticalLine>("vertical_line", EvlaLia.Extentions.Translate("Vertical Line")); 
+                buttons.Add<DrawingTool_CrossLine>("cross_line", EvlaLia.Extentions.Translate("Cross Line"));  
+                buttons.Add<DrawingTool_Channel>("parallel_channel", EvlaLia.Extentions.Translate("Parallel Channel")); 
                 return buttons;
             }
         }
@@ -260,10 +260,10 @@ namespace EvlaLia.Windows.Controls
             get
             {
                 var buttons = new DrawingToolsButton { ID = "GannFibo" };
-                buttons.Add<DrawingTool_Pitchfork>("pitchfork", Extentions.Translate("Pitchfork")); 
-                buttons.Add<DrawingTool_FibonacciChannel>("fib_channel", Extentions.Translate("Fibonacci Channel")); 
-                buttons.Add<DrawingTool_FibonacciRetracement>("fib_retracement", Extentions.Translate("Fibonacci Retracement")); 
-                buttons.Add<DrawingTool_FibonacciExtensions>("fib_extension", Extentions.Translate("Fibonacci Extension")); 
+                buttons.Add<DrawingTool_Pitchfork>("pitchfork", EvlaLia.Extentions.Translate("Pitchfork")); 
+                buttons.Add<DrawingTool_FibonacciChannel>("fib_channel", EvlaLia.Extentions.Translate("Fibonacci Channel")); 
+                buttons.Add<DrawingTool_FibonacciRetracement>("fib_retracement", EvlaLia.Extentions.Translate("Fibonacci Retracement")); 
+                buttons.Add<DrawingTool_FibonacciExtensions>("fib_extension", EvlaLia.Extentions.Translate("Fibonacci Extension")); 
                 return buttons;
             }
         }
@@ -273,9 +273,9 @@ namespace EvlaLia.Windows.Controls
             get
             {
                 var buttons = new DrawingToolsButton { ID = "Shapes" };
-                buttons.Add<DrawingTool_Rectangle>("rectangle", Extentions.Translate("Rectangle")); 
-                buttons.Add<DrawingTool_Triangle>("triangle", Extentions.Translate("Triangle")); 
-                buttons.Add<DrawingTool_Circle>("circle", Extentions.Translate("Circle")); 
+                buttons.Add<DrawingTool_Rectangle>("rectangle", EvlaLia.Extentions.Translate("Rectangle")); 
+                buttons.Add<DrawingTool_Triangle>("triangle", EvlaLia.Extentions.Translate("Triangle")); 
+                buttons.Add<DrawingTool_Circle>("circle", EvlaLia.Extentions.Translate("Circle")); 
                 return buttons;
             }
         }
@@ -285,7 +285,7 @@ namespace EvlaLia.Windows.Controls
             get
             {
                 var buttons = new DrawingToolsButton { ID = "Texts" };
-                buttons.Add<DrawingTool_Text>("text", Extentions.Translate("Text")); 
+                buttons.Add<DrawingTool_Text>("text", EvlaLia.Extentions.Translate("Text")); 
                 return buttons;
             }
         }
@@ -295,7 +295,7 @@ namespace EvlaLia.Windows.Controls
             get
             {
                 var buttons = new DrawingToolsButton { ID = "Icons" };
-                buttons.Add<DrawingTool_Icon>("fonticon", Extentions.Translate("Icon")); 
+                buttons.Add<DrawingTool_Icon>("fonticon", EvlaLia.Extentions.Translate("Icon")); 
                 return buttons;
             }
         }
@@ -309,7 +309,7 @@ namespace EvlaLia.Windows.Controls
                 {
                     ID = "MagnetStrong",
                     Icon = "magnet_strong",
-                    Title = Extentions.Translate("Strong Magnet"),
+                    Title = EvlaLia.Extentions.Translate("Strong Magnet"),
                     Action = () =>
                     {
                         Program.Settings.Magnet = Program.Settings.StrongMagnet;
@@ -322,7 +322,7 @@ namespace EvlaLia.Windows.Controls
                 {
                     ID = "MagnetWeak",
                     Icon = "magnet_weak",
-                    Title = Extentions.Translate("Weak Magnet"),
+                    Title = EvlaLia.Extentions.Translate("Weak Magnet"),
                     Action = () =>
                     {
                         Program.Settings.Magnet = Program.Settings.WeakMagnet;
@@ -333,7 +333,7 @@ namespace EvlaLia.Windows.Controls
                 {
                     ID = "MagnetOff",
                     Icon = "magnet_off",
-                    Title = Extentions.Translate("Magnet Off"),
+                    Title = EvlaLia.Extentions.Translate("Magnet Off"),
                     Action = () =>
                     {
                         // A magnet of 0 turns snapping off. The strong and weak values come from
@@ -355,7 +355,7 @@ namespace EvlaLia.Windows.Controls
                 {
                     ID = "Undo",
                     Icon = "undo",
-                    Title = Extentions.Translate("Undo"),
+                    Title = EvlaLia.Extentions.Translate("Undo"),
                     Action = () =>
                     {
                         // With no drawing-tool collection there is nothing to undo, but the chart
@@ -375,7 +375,7 @@ namespace EvlaLia.Windows.Controls
                 {
                     ID = "Redo",
                     Icon = "redo",
-                    Title = Extentions.Translate("Redo"),
+                    Title = EvlaLia.Extentions.Translate("Redo"),
                     CanBeActive = false,
                     Action = () =>
                     {
@@ -411,7 +411,7 @@ namespace EvlaLia.Windows.Controls
                 {
                     ID = "Reopen",
                     Icon = "reopen",
-                    Title = Extentions.Translate("Reopen") + " " + name,
+                    Title = EvlaLia.Extentions.Translate("Reopen") + " " + name,
                     CanBeActive = false,
                     CanHaveShortcuts = false,
                     Action = () => Program.DataManager.ActiveQuotesDataSet.Quotes[name.SplitWithoutEmptyEntries(".").FirstOrDefault()].ShowBarChart(true, false, false).State = Program.Settings.GetRecentlyClosedChart(name),
@@ -428,7 +428,7 @@ namespace EvlaLia.Windows.Controls
                 {
                     ID = "ScreenshotToClipboard",
                     Icon = "screenshot_copy",
-                    Title = Extentions.Translate("Copy Screenshot"),
+                    Title = EvlaLia.Extentions.Translate("Copy Screenshot"),
                     Action = () =>
                     {
                         // The bitmap is disposed as soon as this block ends, after it has been
@@ -441,11 +441,11 @@ namespace EvlaLia.Windows.Controls
                 {
                     ID = "ScreenshotToFile",
                     Icon = "screenshot_file",
-                    Title = Extentions.Translate("Save Screenshot"),
+                    Title = EvlaLia.Extentions.Translate("Save Screenshot"),
                     Action = () =>
                     {
                         var fileName = Win.SaveFileDialog(
-                            Extentions.Translate("Save a Screenshot"),
+                            EvlaLia.Extentions.Translate("Save a Screenshot"),
                             Format.ToDateTimeString(DateTime.Now, "-") + ".png",
                             ".png",
                             "Image Files (*.png)|*.png|All Files (*.*)|*.*");
@@ -462,7 +462,7 @@ namespace EvlaLia.Windows.Controls
                 {
                     ID = "ScreenshotToFolder",
                     Icon = "screenshot_folder",
-                    Title = Extentions.Translate("Save Screenshot to a Folder"),
+                    Title = EvlaLia.Extentions.Translate("Save Screenshot to a Folder"),
                     Action = () =>
                     {
                         // The folder is asked for only when none is set or the stored one no
@@ -470,7 +470,7 @@ namespace EvlaLia.Windows.Controls
                         if (!Program.Settings.ScreenshotsFolder.HasValue() || !Program.Settings.ScreenshotsFolder.DirectoryExists())
                         {
                             using var folderBrowserDialog = new FolderBrowserDialog();
-                            folderBrowserDialog.Description = Extentions.Translate("Select a folder for screenshots");
+                            folderBrowserDialog.Description = EvlaLia.Extentions.Translate("Select a folder for screenshots");
                             folderBrowserDialog.ShowNewFolderButton = true;
                             if (folderBrowserDialog.ShowDialog() != DialogResult.OK)
                             {
@@ -502,7 +502,7 @@ namespace EvlaLia.Windows.Controls
                 buttons.Add(new DrawingToolsButton.Command
                 {
                     ID = "Bid",
-                    Title = Extentions.Translate("Bid"),
+                    Title = EvlaLia.Extentions.Translate("Bid"),
                     Checked = () => Window.MultiChart.Settings.ShowBid,
                     Action = () =>
                     {
@@ -516,7 +516,7 @@ namespace EvlaLia.Windows.Controls
                 buttons.Add(new DrawingToolsButton.Command
                 {
                     ID = "Ask",
-                    Title = Extentions.Translate("Ask"),
+                    Title = EvlaLia.Extentions.Translate("Ask"),
                     Checked = () => Window.MultiChart.Settings.ShowAsk,
                     Action = () =>
                     {
@@ -528,7 +528,7 @@ namespace EvlaLia.Windows.Controls
                 buttons.Add(new DrawingToolsButton.Command
                 {
                     ID = "Grid",
-                    Title = Extentions.Translate("Grid"),
+                    Title = EvlaLia.Extentions.Translate("Grid"),
                     Checked = () => Window.MultiChart.Settings.ShowGrid,
                     Action = () =>
                     {
@@ -540,7 +540,7 @@ namespace EvlaLia.Windows.Controls
                 buttons.Add(new DrawingToolsButton.Command
                 {
                     ID = "PeriodSeparators",
-                    Title = Extentions.Translate("Period Separators"),
+                    Title = EvlaLia.Extentions.Translate("Period Separators"),
                     Checked = () => Window.MultiChart.Settings.ShowPeriodSeparators,
                     Action = () =>
                     {
@@ -552,7 +552,7 @@ namespace EvlaLia.Windows.Controls
                 buttons.Add(new DrawingToolsButton.Command
                 {
                     ID = "MarketHours",
-                    Title = Extentions.Translate("Market Hours"),
+                    Title = EvlaLia.Extentions.Translate("Market Hours"),
                     Checked = () => Window.MultiChart.Settings.ShowMarketHours,
                     Action = () =>
                     {
@@ -564,13 +564,13 @@ namespace EvlaLia.Windows.Controls
                 buttons.Add(new DrawingToolsButton.Command
                 {
                     ID = "OrderTriangles",
-                    DynamicTitle = () => Extentions.Translate("Show Order Triangles") + ": " + Program.Settings.ShowOrderTriangles.DefaultValue("*"),
+                    DynamicTitle = () => EvlaLia.Extentions.Translate("Show Order Triangles") + ": " + Program.Settings.ShowOrderTriangles.DefaultValue("*"),
                     Icon = "blank",
                     Action = () =>
                     {
                         using var dialog = new TimeframesDialog();
                         dialog.Quotes = Program.DataManager.ActiveQuotesDataSet.Quotes;
-                        dialog.Title = Extentions.Translate("Show Order Triangles");
+                        dialog.Title = EvlaLia.Extentions.Translate("Show Order Triangles");
                         dialog.Timeframes = Program.Settings.ShowOrderTriangles;
                         // The setting is replaced only when the dialog returns OK.
                         if (dialog.ShowDialog() != DialogResult.OK)
@@ -587,13 +587,13 @@ namespace EvlaLia.Windows.Controls
                 buttons.Add(new DrawingToolsButton.Command
                 {
                     ID = "OrderLines",
-                    DynamicTitle = () => Extentions.Translate("Show Order Lines") + ": " + Program.Settings.ShowOrderLines.DefaultValue("*"),
+                    DynamicTitle = () => EvlaLia.Extentions.Translate("Show Order Lines") + ": " + Program.Settings.ShowOrderLines.DefaultValue("*"),
                     Icon = "blank",
                     Action = () =>
                     {
                         using var dialog = new TimeframesDialog();
                         dialog.Quotes = Program.DataManager.ActiveQuotesDataSet.Quotes;
-                        dialog.Title = Extentions.Translate("Show Order Lines");
+                        dialog.Title = EvlaLia.Extentions.Translate("Show Order Lines");
                         dialog.Timeframes = Program.Settings.ShowOrderLines;
                         if (dialog.ShowDialog() != DialogResult.OK)
                         {
@@ -608,7 +608,7 @@ namespace EvlaLia.Windows.Controls
                 buttons.Add(new DrawingToolsButton.Command
                 {
                     ID = "Legend",
-                    Title = Extentions.Translate("Legend"),
+                    Title = EvlaLia.Extentions.Translate("Legend"),
                     Checked = () => Window.MultiChart.Settings.ShowLegend,
                     Action = () =>
                     {
@@ -620,7 +620,7 @@ namespace EvlaLia.Windows.Controls
                 buttons.Add(new DrawingToolsButton.Command
                 {
                     ID = "Bar Legend",
-                    Title = Extentions.Translate("Bar Legend"),
+                    Title = EvlaLia.Extentions.Translate("Bar Legend"),
                     Checked = () => Window.MultiChart.Settings.ShowBarLegend,
                     Action = () =>
                     {

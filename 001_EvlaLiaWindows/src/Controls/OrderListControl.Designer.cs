@@ -1,4 +1,3 @@
-using EvlaLia.Windows.VisualComponents;
 using System.Drawing;
 using System.Windows.Forms;
 

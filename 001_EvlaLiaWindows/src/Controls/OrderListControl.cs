@@ -1,5 +1,5 @@
 using EvlaLia.Data.Simulations.Accounts;
-using EvlaLia.Windows.VisualComponents;
+using EvlaLia.Data.Simulations.Reports;
 using EvlaLia.Windows.Reports;
 using System;
 using System.Collections.Generic;
@@ -7,12 +7,13 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.Linq;
-using GDI = EvlaLia.Windows.Charts.GDI.Main;
 
 namespace EvlaLia.Windows.Controls
 {
     public partial class OrderListControl : UserControl
     {
+        static readonly Charts.GDI GDI = Charts.GDI.Main;
+
         public Func<ReportColumn, bool> IsColumnVisible;
 
         private ReportColumn[] _columns = new ReportColumn[0];

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using EvlaLia.Data.Quotes;
 using EvlaLia.Data.Quotes.Ticks;
 using EvlaLia.Data.Simulations.Accounts;
-using EvlaLia.Windows.Properties;
 
 namespace EvlaLia.Windows.Controls
 {

@@ -252,7 +252,7 @@ namespace EvlaLia.Windows.Editors
             learnMorePicture.TabIndex = 5;
             learnMorePicture.TabStop = false;
 
-            listView.BorderStyle = BorderStyle.None;
+            listView.BorderStyle = System.Windows.Forms.BorderStyle.None;
             listView.Columns.AddRange(new ColumnHeader[] { nameColumnHeader, valueColumnHeader });
             listView.Font = new Font("Segoe UI", 9.75F, FontStyle.Regular, GraphicsUnit.Point, 204);
             listView.FullRowSelect = true;

@@ -404,7 +404,7 @@ public partial class MainForm
 
                                        // Delete is hidden for the active set, while a download
                                        // runs, and when the folder holds 1 MB or less.
-                                       if (Program.DataManager.ActiveQuotesDataSet != set && !downloadManager.IsDownloading && Extentions.DirectorySize(set.Folder) > 1.Megabytes())
+                                       if (Program.DataManager.ActiveQuotesDataSet != set && !downloadManager.IsDownloading && EvlaLia.Extentions.DirectorySize(set.Folder) > 1.Megabytes())
                                        {
                                            var deleteItem = item.DropDown.Items.Add("Delete".Translate(), Program.Icons["Delete"]);
                                            deleteItem.Tag = set;

@@ -13,19 +13,15 @@ using EvlaLia.Misc;
 using EvlaLia.Reflection;
 using EvlaLia.Windows.Common;
 using EvlaLia.Windows.Forms.Onboarding;
-using EvlaLia.Windows.Forms.Setup;
-using EvlaLia.Windows.Forms.Simulations;
 using EvlaLia.Windows.Editors;
 using EvlaLia.Windows.Charts.DrawingTools;
 using EvlaLia.Windows.Charts.Indicators;
 using EvlaLia.Windows.Data;
 using EvlaLia.Windows.Data.Sets;
-using EvlaLia.Windows.Data.Setup;
 using EvlaLia.Windows.Windows;
-using EvlaLia.Windows.Windows.Charts;
 using MetroFramework.Forms;
 using WeifenLuo.WinFormsUI.Docking;
-using Format = EvlaLia.Windows.Common.Format;
+using Format = EvlaLia.Format;
 
 namespace EvlaLia.Windows.Forms
 {

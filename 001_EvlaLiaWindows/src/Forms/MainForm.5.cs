@@ -2,25 +2,16 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using EvlaLia.Common;
 using EvlaLia.Data.Quotes.Cache;
 using EvlaLia.Data.Simulations;
 using EvlaLia.Data.Simulations.Modes;
-using EvlaLia.Data.Simulations.Modes.Transfers;
 using EvlaLia.Data.Wrappers.MQL;
-using EvlaLia.Extentions;
+using static EvlaLia.Extentions;
 using EvlaLia.Windows.Common;
 using EvlaLia.Windows.Controls;
-using EvlaLia.Windows.Forms.Settings;
-using Global = EvlaLia.Data.Storage.Global;
 using MetroFramework.Controls;
 using MetroFramework.Forms;
 using WeifenLuo.WinFormsUI.Docking;
-using EvlaLia.Data.Simulations.Modes.Storages;
-using EvlaLia.Data.Quotes.Storages;
-using EvlaLia.Data.Storage;
-using EvlaLia.Windows.Forms.Attributes;
-using EvlaLia.Windows.Controls.GarentShell;
 
 namespace EvlaLia.Windows.Forms
 { 

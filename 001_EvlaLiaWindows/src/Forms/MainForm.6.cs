@@ -9,13 +9,11 @@ namespace EvlaLia.Windows.Forms
     using System.Threading;
     using System.Windows.Forms;
 
-    using EvlaLia.Common;
     using EvlaLia.Data.Quotes;
     using EvlaLia.Windows.Common;
     using EvlaLia.Windows.Controls;
     using EvlaLia.Windows.Data;
 
-    using Metatrader;
 
     using MetroFramework.Forms;
 

@@ -2,7 +2,6 @@ namespace EvlaLia.Windows.Forms;
 
 using EvlaLia.Data;
 using EvlaLia.Data.Quotes;
-using EvlaLia.Data.Quotes.Collections;
 using EvlaLia.Data.Simulations;
 using EvlaLia.Windows.Common;
 using EvlaLia.Windows.Editors.Attributes;

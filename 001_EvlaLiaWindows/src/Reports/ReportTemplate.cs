@@ -7,6 +7,7 @@ using Scriban.Runtime;
 
 using EvlaLia.Data.Simulations;
 using EvlaLia.Data.Simulations.Accounts;
+using EvlaLia.Data.Simulations.Reports;
 using EvlaLia.Windows.Reports.Progress;
 
 namespace EvlaLia.Windows.Reports

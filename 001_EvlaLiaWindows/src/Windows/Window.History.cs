@@ -1,5 +1,6 @@
 using EvlaLia.Data.Simulations;
 using EvlaLia.Data.Simulations.Accounts;
+using EvlaLia.Data.Simulations.Reports;
 using EvlaLia.Data.Quotes;
 using EvlaLia.Windows.Controls;
 using EvlaLia.Windows.Forms.Dialogs;

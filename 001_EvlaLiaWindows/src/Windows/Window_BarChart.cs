@@ -18,7 +18,6 @@ using EvlaLia.Streams.Readers;
 using EvlaLia.Streams.Writers;
 using EvlaLia.Windows.Charts;
 using EvlaLia.Windows.Charts.DrawingTools;
-using EvlaLia.Windows.Charts.DrawingTools.Collections;
 using EvlaLia.Windows.Charts.Experts;
 using EvlaLia.Windows.Charts.Helpers;
 using EvlaLia.Windows.Charts.Indicators;

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using EvlaLia.Data.Simulations.Lessons;
 using EvlaLia.Data.Quotes;
 using EvlaLia.Data.Simulations.Accounts;
-using EvlaLia.Windows.Charts.GDI;
 using EvlaLia.Windows.Common;
 using EvlaLia.Windows.Forms;
 using Lesson = EvlaLia.Data.Simulations.Lessons.Lesson;

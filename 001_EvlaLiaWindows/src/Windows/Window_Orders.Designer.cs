@@ -1,3 +1,4 @@
+using EvlaLia.Data.Simulations.Reports;
 using EvlaLia.Windows.Reports;
 using Format = EvlaLia.Format;
 using static EvlaLia.Extentions;
@@ -39,7 +40,7 @@ namespace EvlaLia.Windows.Windows
             this.listControl.Location = new System.Drawing.Point(0, 0);
             this.listControl.Margin = new System.Windows.Forms.Padding(3, 4, 3, 4);
             this.listControl.Name = "listControl";
-            this.listControl.Orders = new Data.Simulations.Accounts.Order[] {};
+            this.listControl.Orders = new EvlaLia.Data.Simulations.Accounts.Order[] {};
             this.listControl.Size = new System.Drawing.Size(1100, 269);
             this.listControl.TabIndex = 0;
             // 

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using EvlaLia.Data.Quotes;
 using EvlaLia.Data.Simulations;
 using EvlaLia.Data.Simulations.Accounts;
+using EvlaLia.Data.Simulations.Reports;
 using EvlaLia.Windows.Common;
 using EvlaLia.Windows.Controls;
 using EvlaLia.Windows.Forms.Dialogs;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using EvlaLia.Windows.Charts;
-using EvlaLia.Windows.Charts.GDI;
 using EvlaLia.Data.Quotes;
 using EvlaLia.Data.Quotes.Timeframes;
 using EvlaLia.Data.Simulations;

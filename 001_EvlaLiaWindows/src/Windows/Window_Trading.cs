@@ -7,7 +7,6 @@ using EvlaLia.Data.Simulations;
 using EvlaLia.Data.Simulations.Accounts;
 using EvlaLia.Windows.Common;
 using EvlaLia.Windows.Controls;
-using EvlaLia.Windows.Delegates;
 
 namespace EvlaLia.Windows.Windows
 {

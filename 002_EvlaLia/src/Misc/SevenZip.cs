@@ -82,7 +82,12 @@ namespace EvlaLia.Misc
 					keyValue[1] = keyValue[1].Trim();
 					switch (keyValue[0])
 					{
-						case "Path": info.Path = keyValue[1]; break;
+						case "Path":
+							// A new Path also starts a block, since the empty lines that end blocks
+							// are dropped by the split where lines end in "\n" alone.
+							if(info.Path.HasValue()) yield return info;
+							info = new CompressedFileInfo { Path = keyValue[1] };
+							break;
 						// Unparsable numbers become 0, and unparsable dates become
 						// DateTime.MinValue.
 						case "Size": info.Size = Format.ToInt64(keyValue[1], 0L); break;

@@ -104,12 +104,16 @@ namespace EvlaLia.Misc {
             public static extern IntPtr ZSTD_getErrorName(UIntPtr code);
 
             /// <summary>
-            /// Runs before the first native call through this class. It points the Windows loader
-            /// at the x64 or x86 folder beside this assembly, matching process bitness, so
-            /// libzstd.dll loads from there. A failure surfaces as TypeInitializationException and
-            /// leaves every binding unusable for the process lifetime.
+            /// Runs before the first native call through this class. On Windows it points the
+            /// loader at the x64 or x86 folder beside this assembly, matching process bitness, so
+            /// libzstd.dll loads from there; elsewhere the dllmap in EvlaLia.dll.config names the
+            /// system library. A failure surfaces as TypeInitializationException and leaves every
+            /// binding unusable for the process lifetime.
             /// </summary>
             static ExternMethods() {
+                if (Environment.OSVersion.Platform != PlatformID.Win32NT) {
+                    return;
+                }
                 var assemblyDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)
                     ?? throw new InvalidOperationException("Failed to get assembly directory");
                 var is64 = Environment.Is64BitProcess ? "x64" : "x86";

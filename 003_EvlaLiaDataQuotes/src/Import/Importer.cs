@@ -161,8 +161,8 @@ namespace EvlaLia.Data.Quotes.Import
 				foreach (var timeframe in Timeframes)
 				{
 					if (ReferenceEquals(timeframe, EvlaLia.Data.Quotes.Timeframes.Timeframe.M1)) continue;
-					// Every timeframe takes its enumerator before SplitWithoutEmptyEntries starts
-					// the single pass over M1 that feeds the background builders.
+					// Every timeframe takes its enumerator before Split starts the single pass over
+					// M1 that feeds the background builders.
 					var enumerator = spliter.GetEnumerator();
 
 					Background.Run(() =>
@@ -177,7 +177,7 @@ namespace EvlaLia.Data.Quotes.Import
 							throw exception;
 					});
 				}
-				spliter.SplitWithoutEmptyEntries();
+				spliter.Split();
 			}
 		}
 

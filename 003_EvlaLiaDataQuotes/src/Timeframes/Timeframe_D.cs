@@ -31,10 +31,10 @@ namespace EvlaLia.Data.Quotes.Timeframes
             // D1 is built from H1 bars; wider day spans are built from D1 bars.
             if (Width == 1)
                 return BarBuilder.Generate(this,
-                    progress(new BarFile.BarEnumerator(ticker.Bars[Timeframe.H1, ticker.TimeZoneConverter])));
+                    (IEnumerable<Bar>)progress(new BarFile.BarEnumerator(ticker.Bars[Timeframe.H1, ticker.TimeZoneConverter])));
 
             return BarBuilder.Generate(this,
-                progress(new BarFile.BarEnumerator(ticker.Bars[Timeframe.D1, ticker.TimeZoneConverter])));
+                (IEnumerable<Bar>)progress(new BarFile.BarEnumerator(ticker.Bars[Timeframe.D1, ticker.TimeZoneConverter])));
         }
     }
 }

@@ -29,10 +29,10 @@ namespace EvlaLia.Data.Quotes.Timeframes
             // H1 is built from M1 bars; wider hour spans are built from H1 bars.
             if (Width == 1)
                 return BarBuilder.Generate(this,
-                    progress(new BarFile.BarEnumerator(ticker.Bars[Timeframe.M1, ticker.TimeZoneConverter])));
+                    (IEnumerable<Bar>)progress(new BarFile.BarEnumerator(ticker.Bars[Timeframe.M1, ticker.TimeZoneConverter])));
 
             return BarBuilder.Generate(this,
-                progress(new BarFile.BarEnumerator(ticker.Bars[Timeframe.H1, ticker.TimeZoneConverter])));
+                (IEnumerable<Bar>)progress(new BarFile.BarEnumerator(ticker.Bars[Timeframe.H1, ticker.TimeZoneConverter])));
         }
     }
 }

@@ -49,7 +49,7 @@ namespace EvlaLia.Data.Quotes.Timeframes
 
         public override IEnumerable<Bar> Generate(Ticker ticker, Func<ProgressEnumerator, ProgressEnumerator> progress)
         {
-            return Generate(progress(new BarFile.BarEnumerator(ticker.Bars[SourceTimeframe, ticker.TimeZoneConverter])));
+            return Generate((IEnumerable<Bar>)progress(new BarFile.BarEnumerator(ticker.Bars[SourceTimeframe, ticker.TimeZoneConverter])));
         }
 
         IEnumerable<Bar> Generate(IEnumerable<Bar> bars)

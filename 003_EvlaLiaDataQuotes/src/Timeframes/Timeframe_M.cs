@@ -36,14 +36,14 @@ namespace EvlaLia.Data.Quotes.Timeframes
         // passed to Convert instead. If the file is absent, bars are built from ticks.
         var barFile = ticker.Bars[M1, new TimeZoneConverter()];
         if (barFile.Exists)
-          return BarBuilder.Convert(this, progress(new BarFile.BarEnumerator(barFile)), ticker.TimeZoneConverter.Shift);
+          return BarBuilder.Convert(this, (IEnumerable<Bar>)progress(new BarFile.BarEnumerator(barFile)), ticker.TimeZoneConverter.Shift);
         else
-          return BarBuilder.Generate(this, progress(new TickStorage.TickEnumerator(ticker.Ticks)));
+          return BarBuilder.Generate(this, (IEnumerable<Tick>)progress(new TickStorage.TickEnumerator(ticker.Ticks)));
       }
       else
       {
         // Wider minute bars are built from the ticker's M1 bars.
-        return BarBuilder.Generate(this, progress(new BarFile.BarEnumerator(ticker.Bars[M1, ticker.TimeZoneConverter])));
+        return BarBuilder.Generate(this, (IEnumerable<Bar>)progress(new BarFile.BarEnumerator(ticker.Bars[M1, ticker.TimeZoneConverter])));
       }
     }
   }

@@ -30,9 +30,9 @@ namespace EvlaLia.Data.Quotes.Timeframes
     {
       // Single months are built from daily bars; wider months are built from MN bars.
       if (Width == 1)
-        return BarBuilder.Generate(this, progress(new BarFile.BarEnumerator(ticker.Bars[D1, ticker.TimeZoneConverter])));
+        return BarBuilder.Generate(this, (IEnumerable<Bar>)progress(new BarFile.BarEnumerator(ticker.Bars[D1, ticker.TimeZoneConverter])));
       else
-        return BarBuilder.Generate(this, progress(new BarFile.BarEnumerator(ticker.Bars[MN, ticker.TimeZoneConverter])));
+        return BarBuilder.Generate(this, (IEnumerable<Bar>)progress(new BarFile.BarEnumerator(ticker.Bars[MN, ticker.TimeZoneConverter])));
     }
   }
 }

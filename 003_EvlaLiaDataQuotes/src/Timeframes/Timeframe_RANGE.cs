@@ -40,7 +40,7 @@ namespace EvlaLia.Data.Quotes.Timeframes
 
     public override IEnumerable<Bar> Generate(Ticker ticker, Func<ProgressEnumerator, ProgressEnumerator> progress)
     {
-      return Generate(progress(new TickStorage.TickEnumerator(ticker.Ticks)));
+      return Generate((IEnumerable<Tick>)progress(new TickStorage.TickEnumerator(ticker.Ticks)));
     }
 
     private IEnumerable<Bar> Generate(IEnumerable<Tick> ticks)

@@ -61,9 +61,9 @@ namespace EvlaLia.Data.Quotes.Timeframes
     {
       // Single weeks are built from daily bars; wider weeks are built from W1 bars.
       if (Width == 1)
-        return BarBuilder.Generate(this, progress(new BarFile.BarEnumerator(ticker.Bars[D1, ticker.TimeZoneConverter])));
+        return BarBuilder.Generate(this, (IEnumerable<Bar>)progress(new BarFile.BarEnumerator(ticker.Bars[D1, ticker.TimeZoneConverter])));
       else
-        return BarBuilder.Generate(this, progress(new BarFile.BarEnumerator(ticker.Bars[W1, ticker.TimeZoneConverter])));
+        return BarBuilder.Generate(this, (IEnumerable<Bar>)progress(new BarFile.BarEnumerator(ticker.Bars[W1, ticker.TimeZoneConverter])));
     }
   }
 }

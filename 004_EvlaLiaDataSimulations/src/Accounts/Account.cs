@@ -1,7 +1,6 @@
 using EvlaLia.Data.Quotes;
 using EvlaLia.Data.Simulations.Accounts;
 using EvlaLia.Incremental;
-using EvlaLia.Incremental.IncrementalORM.Object;
 using EvlaLia.Misc;
 using System;
 using System.Collections;
@@ -843,7 +842,7 @@ namespace EvlaLia.Data.Simulations.Accounts
                 {
                     _customLotSizesCache = new Dictionary<string, double>();
 
-                    var lines = CustomLotSizes.SplitWithoutEmptyEntries("\n", StringSplitOptions.RemoveEmptyEntries).Select(x => x.SplitWithoutEmptyEntries(" ", StringSplitOptions.RemoveEmptyEntries));
+                    var lines = CustomLotSizes.DefaultValue("").SplitWithoutEmptyEntries("\n", StringSplitOptions.RemoveEmptyEntries).Select(x => x.SplitWithoutEmptyEntries(" ", StringSplitOptions.RemoveEmptyEntries));
                     
                     foreach (var line in lines)
                     {
@@ -895,7 +894,7 @@ namespace EvlaLia.Data.Simulations.Accounts
                 {
                     _swapsCache = new Dictionary<string, Swap>();
 
-                    var lines = Swaps.SplitWithoutEmptyEntries("\n", StringSplitOptions.RemoveEmptyEntries).Select(x => x.SplitWithoutEmptyEntries(" ", StringSplitOptions.RemoveEmptyEntries));
+                    var lines = Swaps.DefaultValue("").SplitWithoutEmptyEntries("\n", StringSplitOptions.RemoveEmptyEntries).Select(x => x.SplitWithoutEmptyEntries(" ", StringSplitOptions.RemoveEmptyEntries));
 
                     foreach (var line in lines)
                     {

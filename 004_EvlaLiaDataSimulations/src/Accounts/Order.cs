@@ -2,7 +2,6 @@ using System;
 using EvlaLia.Data.Quotes;
 using EvlaLia.Data.Quotes.Ticks;
 using EvlaLia.Incremental;
-using EvlaLia.Incremental.IncrementalORM.Object;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 

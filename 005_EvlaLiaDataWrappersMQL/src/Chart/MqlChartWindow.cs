@@ -29,6 +29,14 @@ namespace EvlaLia.Data.Wrappers.MQL.Chart
             Properties[keyName] = value;
         }
 
+        /// <summary>
+        /// Reads back what SetProperty stored under the member's name, or defaultValue.
+        /// </summary>
+        public object GetProperty<TKey>(TKey key, object defaultValue)
+        {
+            return Properties.GetValue(Enum.GetName(typeof(TKey), key).DefaultValue(""), null) ?? defaultValue;
+        }
+
         public virtual long GetPropertyInteger(ENUM_CHART_PROPERTY_INTEGER property_id)
             => 0;
 

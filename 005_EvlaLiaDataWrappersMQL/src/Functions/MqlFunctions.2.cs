@@ -7,7 +7,6 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 {
     public partial class MqlFunctions : MqlFunctionsDeclarations
     {
-        protected readonly MqlWrapper Wrapper;
         public override bool ChartSetInteger(params object[] p)
         {
             FunctionParameters parameters = Parameters(p);

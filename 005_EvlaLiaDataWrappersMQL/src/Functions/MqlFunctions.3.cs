@@ -1,8 +1,6 @@
-using EvlaLia.Common.Conversions;
 using EvlaLia.Data.Wrappers.MQL.Chart;
 using EvlaLia.Data.Wrappers.MQL.Functions.Parameters;
 using EvlaLia.Data.Wrappers.MQL.Types;
-using EvlaLia.Data.Wrappers.Types;
 using System;
 using System.Linq;
 using System.Text;
@@ -350,9 +348,9 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
          foreach (var item in p)
             builder.Append(item);
 
-         // The concatenated text is added to the indicator chart's expert log, with no separator
+         // The concatenated text is added to the script chart's expert log, with no separator
          // between arguments.
-         Indicator.Chart.ExpertAdvisorLog.Add(builder.ToString());
+         Wrapper.Chart.ExpertAdvisorLog.Add(builder.ToString());
 
          return 0;
       }

@@ -1,5 +1,3 @@
-using EvlaLia.Common.Extentions;
-using EvlaLia.Common.MQL.Constants;
 using EvlaLia.Data.Wrappers.MQL.Chart;
 using EvlaLia.Data.Wrappers.MQL.Functions.Parameters;
 using EvlaLia.Data.Wrappers.MQL.Types;

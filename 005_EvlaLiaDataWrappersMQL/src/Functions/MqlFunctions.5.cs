@@ -2,7 +2,6 @@ using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Linq;
-using EvlaLia.Common;
 using EvlaLia.Data.Simulations;
 using EvlaLia.Data.Wrappers.MQL.Chart;
 using EvlaLia.Data.Wrappers.MQL.Functions.Parameters;

@@ -2,9 +2,9 @@ using System;
 using System.CodeDom;
 using System.Dynamic;
 using EvlaLia.Data.Quotes;
-using EvlaLia.Data.Wrappers.MQL.Exceptions;
 using EvlaLia.Data.Wrappers.MQL.Functions.Parameters;
 using EvlaLia.Data.Wrappers.MQL.Types;
+using static EvlaLia.Data.Wrappers.MQL.MqlConstants;
 
 namespace EvlaLia.Data.Wrappers.MQL.Functions
 {
@@ -251,19 +251,19 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             // Maps to MQL's Sunday-based numbering, 0 for Sunday through 6 for Saturday.
             switch (date.DayOfWeek)
             {
-                case DayOfWeek.Sunday:
+                case System.DayOfWeek.Sunday:
                     return 0;
-                case DayOfWeek.Monday:
+                case System.DayOfWeek.Monday:
                     return 1;
-                case DayOfWeek.Tuesday:
+                case System.DayOfWeek.Tuesday:
                     return 2;
-                case DayOfWeek.Wednesday:
+                case System.DayOfWeek.Wednesday:
                     return 3;
-                case DayOfWeek.Thursday:
+                case System.DayOfWeek.Thursday:
                     return 4;
-                case DayOfWeek.Friday:
+                case System.DayOfWeek.Friday:
                     return 5;
-                case DayOfWeek.Saturday:
+                case System.DayOfWeek.Saturday:
                     return 6;
                 default:
                     throw new NotSupportedException("Invalid day of week");

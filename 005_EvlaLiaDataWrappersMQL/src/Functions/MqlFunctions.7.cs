@@ -1,5 +1,4 @@
 using EvlaLia.Data.Simulations;
-using EvlaLia.Data.Wrappers.MQL.Enums;
 using EvlaLia.Data.Wrappers.MQL.Functions.Parameters;
 
 using System;

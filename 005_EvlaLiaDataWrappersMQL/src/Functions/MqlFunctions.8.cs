@@ -3,12 +3,9 @@ using System.Collections;
 using System.Linq;
 
 using EvlaLia.Data.Quotes;
-using EvlaLia.Common;
 
 using EvlaLia.Data.Wrappers.MQL.Types;
 using EvlaLia.Data.Wrappers.MQL.Chart;
-using EvlaLia.Data.Wrappers.MQL.Bars;
-using EvlaLia.Data.Wrappers.MQL.Drawing;
 using EvlaLia.Data.Wrappers.MQL.Functions.Parameters;
 using EvlaLia.Data.Wrappers.MQL.Functions.Files;
 using EvlaLia.Data.Simulations;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EvlaLia.Common.Extentions;
-using EvlaLia.Common.MQL.Constants;
 using EvlaLia.Data.Wrappers.MQL.Functions.Parameters;
 using EvlaLia.Data.Wrappers.MQL.Chart;
 

@@ -830,7 +830,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
       // Generic type names carry an arity suffix, so this compares against "MqlArray`1". When the
       // first argument is not an MqlArray, the result is the number of arguments passed instead of
       // an element count; for example ArraySize(x, y, z) with a plain x returns 3.
-      if (array.GetType().Name != $"{nameof(MqlArray<int>)}`{1}")
+      if (array.GetType().Name != MqlReflector.MqlArrayTypeName)
         return p.Length;
       var arr = new MqlArrayWrapper(array);
       return arr.Count;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvlaLia.Analysis.Calculators;
-using EvlaLia.Common;
 using EvlaLia.Data.Wrappers.MQL.Chart;
 using EvlaLia.Data.Wrappers.MQL.Functions.Parameters;
 using IO = System.IO;
@@ -170,7 +169,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 				var wPlusArray = new double[wBars.Length];
 				var wMinusArray = new double[wBars.Length];
 				var wDx = new DirectionalIndex(iPeriod);
-				var wSmoothed = new MovingAverage(iPeriod, MovingAverage.Methods.SMMA);
+				var wSmoothed = new MovingAverage(iPeriod, MovingAverage.Methods.Smoothed);
 				int iBarsCount = wChart.Bars.Length;
 
 				// Seeding the oldest slot makes the cache count non-zero, so later calls skip the
@@ -239,7 +238,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 			if(wCache.Count == 0 && iPeriod != 0) {
 				var wChart = this.Wrapper.GetChart(sSymbol, eTimeFrame);
 				var wBars = wChart.Bars;
-				var wMa = new MovingAverage(iPeriod, MovingAverage.Methods.SMA);
+				var wMa = new MovingAverage(iPeriod, MovingAverage.Methods.Simple);
 				int iBarsCount = wChart.Bars.Length;
 
 				wCache[iBarsCount - 1] = 0;
@@ -278,8 +277,8 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
 			if(wCache.Count == 0 && iPeriod != 0) {
 				var wChart = this.Wrapper.GetChart(sSymbol, eTimeFrame);
-				var wMa = new MovingAverage(iPeriod, MovingAverage.Methods.SMA);
-				var wSd = new StandardDeviation(iPeriod, MovingAverage.Methods.SMA);
+				var wMa = new MovingAverage(iPeriod, MovingAverage.Methods.Simple);
+				var wSd = new StandardDeviation(iPeriod, MovingAverage.Methods.Simple);
 				int iBarsCount = wChart.Bars.Length;
 				// Here i starts at 0 and wBarPos runs from the oldest bar to the newest.
 				for(int i = 0; i < iBarsCount; i++) {
@@ -366,7 +365,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 			if(wCache.Count == 0 && iPeriod != 0) {
 				var wChart = this.Wrapper.GetChart(sSymbol, eTimeFrame);
 				var wData = wChart.Bars;
-				var wMa = new MovingAverage(iPeriod, MovingAverage.Methods.EMA);
+				var wMa = new MovingAverage(iPeriod, MovingAverage.Methods.Exponential);
 				int iBarsCount = wChart.Bars.Length;
 
 				wCache[iBarsCount - 1] = 0;
@@ -400,7 +399,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 			if(wCache.Count == 0 && iPeriod != 0) {
 				var wChart = this.Wrapper.GetChart(sSymbol, eTimeFrame);
 				var wData = wChart.Bars;
-				var wMa = new MovingAverage(iPeriod, MovingAverage.Methods.EMA);
+				var wMa = new MovingAverage(iPeriod, MovingAverage.Methods.Exponential);
 				int iBarsCount = wChart.Bars.Length;
 
 				wCache[iBarsCount - 1] = 0;
@@ -434,7 +433,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
 			if(wCache.Count == 0 && iPeriod != 0) {
 				var wChart = this.Wrapper.GetChart(sSymbol, eTimeFrame);
-				var wMa = new MovingAverage(iPeriod, MovingAverage.Methods.SMA);
+				var wMa = new MovingAverage(iPeriod, MovingAverage.Methods.Simple);
 				var wMd = new MeanDeviation(iPeriod);
 				int iBarsCount = wChart.Bars.Length;
 				for(int i = 0; i < iBarsCount; i++) {
@@ -494,7 +493,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 			if(wCache.Count == 0) {
 				var wChart = this.Wrapper.GetChart(sSymbol, eTimeFrame);
 				int iBars = wChart.Bars.Length;
-				var sPath = Extentions.CombinePath(new IO.FileInfo(Wrapper.FilePath).DirectoryName, sName);
+				var sPath = Extentions.CombinePath(new System.IO.FileInfo(Wrapper.FilePath).DirectoryName, sName);
 				// The name is tried as given first, then with ".cs" appended; if neither exists,
 				// 0.0 comes back and nothing is cached.
 				if(!sPath.FileExists()) sPath += ".cs";
@@ -510,7 +509,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 				// 0.0.
 				iBars = Math.Min(iBars, wBuffer.Array.Count);
 
-				for(int i = 0; i < iBars; i++) wCache[i] = wBuffer.Array[i];
+				for(int i = 0; i < iBars; i++) wCache[i] = (double)wBuffer.Array[i];
 			}
 			return wCache.GetValue(iShift, 0.0);
 		}

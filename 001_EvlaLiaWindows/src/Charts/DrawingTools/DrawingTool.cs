@@ -15,7 +15,8 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 			Selected,
 			Saved,
 			Cancelled,
-			Moving
+			Moving,
+			None
 		}
 
 		public int ID;
@@ -67,7 +68,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 			// The lock ensures only one context is created per MultiChart.
 			lock (Contexts)
 			{
-				var context = Extentions.GetValue(Contexts, multiChart, null);
+				var context = EvlaLia.Extentions.GetValue(Contexts, multiChart, null);
 				// The first call for a MultiChart creates its context and links it back to this
 				// tool and chart.
 				if (context == null)

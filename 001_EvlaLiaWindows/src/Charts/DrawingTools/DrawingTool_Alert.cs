@@ -233,7 +233,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 
         #region DrawingTool Members
 
-        public override string Name => Extentions.Translate("Alert");
+        public override string Name => EvlaLia.Extentions.Translate("Alert");
 
         #endregion
     }

@@ -305,7 +305,7 @@ public class DrawingTool_Channel : DrawingTool<DrawingTool_Channel.CurrentContex
                     if (context.TrendLine != null)
                         switch (context.TrendLine.DetailedHitTest(multiChart.MousePoint))
                         {
-                            case Primitive_TrendLine.HitTestResults.Nothing:
+                            case Primitive_TrendLine.HitTestResults.None:
                                 context.Mode = Modes.Saved;
                                 return null;
 

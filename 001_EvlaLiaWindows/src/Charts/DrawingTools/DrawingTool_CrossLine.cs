@@ -305,7 +305,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 
         #region DrawingTool Members
 
-        public override string Name => Extentions.Translate("Cross Line");
+        public override string Name => EvlaLia.Extentions.Translate("Cross Line");
 
         #endregion
     }

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using EvlaLia.Data.Quotes;
-using EvlaLia.Properties;
 using EvlaLia.Windows.Charts.Primitives;
 using EvlaLia.Windows.Charts.Types;
 using EvlaLia.Windows.Editors.Attributes;
@@ -384,7 +383,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                         var result = context.TrendLine.DetailedHitTest(multiChart.MousePoint);
                         switch (result)
                         {
-                            case Primitive_TrendLine.HitTestResults.Idle:
+                            case Primitive_TrendLine.HitTestResults.None:
                                 context.Mode = Modes.Saved;
                                 return null;
 

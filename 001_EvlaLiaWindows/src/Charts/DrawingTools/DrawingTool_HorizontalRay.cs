@@ -264,7 +264,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 
         #region DrawingTool Members
 
-        public override string Name => Extentions.Translate("Horizontal Ray");
+        public override string Name => EvlaLia.Extentions.Translate("Horizontal Ray");
 
         #endregion
     }

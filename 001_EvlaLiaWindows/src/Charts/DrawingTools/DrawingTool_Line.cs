@@ -249,7 +249,7 @@ public class DrawingTool_Line : DrawingTool<DrawingTool_Line.CurrentContext>
                     if (context.Line != null)
                         switch (context.Line.DetailedHitTest(multiChart.MousePoint))
                         {
-                            case Primitive_TrendLine.HitTestResults.Nothing:
+                            case Primitive_TrendLine.HitTestResults.None:
                                 context.Mode = Modes.Saved;
                                 return null;
 

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using EvlaLia.Windows.Charts.Primitives;
 using EvlaLia.Windows.Charts.Types;
 using EvlaLia.Windows.Editors.Attributes;
-using EvlaLia.Windows.Editors.Editors;
 
 namespace EvlaLia.Windows.Charts.DrawingTools
 {

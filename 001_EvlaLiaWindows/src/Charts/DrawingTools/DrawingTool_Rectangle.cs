@@ -204,9 +204,8 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 						Primitive_Rectangle.HitTestResults subresult = context.Rectangle.DetailedHitTest(multiChart.MousePoint);
 						switch (subresult)
 						{
-							// A hit on the whole rectangle deselects it. Corner hits resize and a
-							// Middle hit drags.
-							case Primitive_Rectangle.HitTestResults.All:
+							// A miss deselects it. Corner hits resize and a Middle hit drags.
+							case Primitive_Rectangle.HitTestResults.None:
 								context.Mode = Modes.Saved;
 								return null;
 							case Primitive_Rectangle.HitTestResults.Point1:
@@ -249,7 +248,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 			destTool.Filled = Filled;
 		}
 
-		public override string Name => Extentions.Translate("Rectangle", null);
+		public override string Name => EvlaLia.Extentions.Translate("Rectangle", null);
 
 		public class CurrentContext : Context
 		{

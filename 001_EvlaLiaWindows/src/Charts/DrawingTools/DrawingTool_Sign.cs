@@ -29,12 +29,12 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 		{
 			get
 			{
-				if (!Extentions.FileExists(FilePath))
+				if (!EvlaLia.Extentions.FileExists(FilePath))
 					return null;
 				if (_bitmap == null)
 					try
 					{
-						using (MemoryStream memoryStream = new MemoryStream(Extentions.ReadAllBytes(FilePath, null)))
+						using (MemoryStream memoryStream = new MemoryStream(EvlaLia.Extentions.ReadAllBytes(FilePath, null)))
 						{
 							_bitmap = Image.FromStream(memoryStream);
 						}
@@ -181,7 +181,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 			destTool.FilePath = FilePath;
 		}
 
-		public override string Name => Extentions.Translate("Sign", null);
+		public override string Name => EvlaLia.Extentions.Translate("Sign", null);
 
 		public class CurrentContext : Context
 		{

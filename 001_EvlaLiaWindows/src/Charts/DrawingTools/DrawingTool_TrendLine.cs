@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using EvlaLia.Drawing;
 using EvlaLia.Windows.Charts.Primitives;
 using EvlaLia.Windows.Charts.Types;
 using EvlaLia.Windows.Editors.Attributes;

@@ -1,4 +1,3 @@
-using EvlaLia.Attributes;
 using EvlaLia.Data.Quotes.Bars;
 using EvlaLia.Data.Quotes.Volume;
 using EvlaLia.Data.Wrappers.MQL;

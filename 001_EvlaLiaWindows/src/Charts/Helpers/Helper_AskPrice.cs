@@ -10,9 +10,9 @@ namespace EvlaLia.Windows.Charts.Helpers
     {
         public override IEnumerable<Primitive> Primitives(MultiChart multiChart, GDI gdi)
         {
-            Data.Quotes.Ticker ticker = multiChart.Ticker;
+            EvlaLia.Data.Quotes.Ticker ticker = multiChart.Ticker;
             if (ticker == null) { yield break; }
-            Data.Quotes.Ticks.Tick last = ticker.GetTick(multiChart.DateTime);
+            EvlaLia.Data.Quotes.Ticks.Tick last = ticker.GetTick(multiChart.DateTime);
             // Without a tick at the chart's time, no ask line is drawn.
             if (last == null) { yield break; }
 

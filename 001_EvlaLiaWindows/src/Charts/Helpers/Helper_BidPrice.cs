@@ -11,7 +11,7 @@ namespace EvlaLia.Windows.Charts.Helpers
         public override IEnumerable<Primitive> Primitives(MultiChart multiChart, GDI gdi)
         {
             if (multiChart.Ticker == null) { yield break; }
-            Data.Quotes.Ticks.Tick last = multiChart.Ticker.GetTick(multiChart.DateTime);
+            EvlaLia.Data.Quotes.Ticks.Tick last = multiChart.Ticker.GetTick(multiChart.DateTime);
             // Without a tick at the chart's time, no bid line is drawn.
             if (last == null) { yield break; }
 

@@ -32,7 +32,7 @@ namespace EvlaLia.Windows.Charts.Helpers
                 DateTime? barDateTime = multiChart.XToDateTime(multiChart.MousePoint.X);
                 if (barDateTime.HasValue)
                 {
-                    Data.Quotes.Bars.Bar bar = multiChart.GetBarAt(barDateTime.Value);
+                    EvlaLia.Data.Quotes.Bars.Bar bar = multiChart.GetBarAt(barDateTime.Value);
                     double price = multiChart.FirstChart.YToValue(multiChart.MousePoint.Y);
                     // OHLC is appended only when the cursor's price lies between the bar's low and
                     // high, that is, when pointing at the bar itself.

@@ -18,7 +18,7 @@ namespace EvlaLia.Windows.Charts.Helpers
             {
                 // Future times are included so the markers also cover the empty shifted area right
                 // of the last bar.
-                foreach (DateTime dateTime in Extentions.Concat<DateTime>(multiChart.DateTimes, multiChart.GetFutureDateTimes(multiChart.Settings.Shift)))
+                foreach (DateTime dateTime in EvlaLia.Extentions.Concat<DateTime>(multiChart.DateTimes, multiChart.GetFutureDateTimes(multiChart.Settings.Shift)))
                 {
                     if (dateTime.Minute == 0)
                     {

@@ -119,7 +119,7 @@ namespace EvlaLia.Windows.Charts.Helpers
 
             if (multiChart.DrawingTools != null)
             {
-                if (multiChart.DrawingTools.Where(x => x != null).Any(x => x.GetContext(multiChart).Mode != Charts.DrawingTools.DrawingTool.Modes.Saved && Data.Quotes.Timeframes.TimeframeSet.Contains(x.Timeframes, multiChart.Timeframe)))
+                if (multiChart.DrawingTools.Where(x => x != null).Any(x => x.GetContext(multiChart).Mode != Charts.DrawingTools.DrawingTool.Modes.Saved && EvlaLia.Data.Quotes.Timeframes.TimeframeSet.Contains(x.Timeframes, multiChart.Timeframe)))
                 {
                     return false;
                 }

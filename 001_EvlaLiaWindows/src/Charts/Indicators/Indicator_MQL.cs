@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using EvlaLia.Common;
 using EvlaLia.Data.Quotes.Bars;
 using EvlaLia.Data.Quotes.Volume;
 using EvlaLia.Data.Wrappers.MQL;
@@ -17,7 +16,6 @@ using EvlaLia.Windows.Charts.Primitives;
 using EvlaLia.Windows.Converter.MQL.Objects;
 using EvlaLia.Windows.Converter.MQL.Wrappers;
 using EvlaLia.Windows.Editors.Attributes;
-using EvlaLia.Windows.Settings;
 
 namespace EvlaLia.Windows.Charts.Indicators
 {

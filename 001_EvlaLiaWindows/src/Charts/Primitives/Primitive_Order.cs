@@ -74,7 +74,7 @@ namespace EvlaLia.Windows.Charts.Primitives
 
             if (order.Opened.HasValue)
             {
-                var primitiveSign = new Primitive_Sign(Chart, order.Opened.Value, order.OpenPrice, order.IsLong ? Signs.BuyOpen : Signs.SellOpen);
+                var primitiveSign = new Primitive_Sign(Chart, order.Opened.Value, order.OpenPrice, order.IsLong ? Signs.LongOrderOpen : Signs.ShortOrderOpen);
 
                 // Becomes true if the mouse is over either sign or the connecting line. All three
                 // then share this flag, so hovering any part marks the whole trade and shows the
@@ -92,7 +92,7 @@ namespace EvlaLia.Windows.Charts.Primitives
 
                 if (order.Closed.HasValue)
                 {
-                    var primitiveSign2 = new Primitive_Sign(Chart, order.Closed.Value, order.ClosePrice, order.IsLong ? Signs.BuyClose : Signs.SellClose);
+                    var primitiveSign2 = new Primitive_Sign(Chart, order.Closed.Value, order.ClosePrice, order.IsLong ? Signs.LongOrderClose : Signs.ShortOrderClose);
 
                     if (Program.Settings.ShowOrderTriangles.Contains(chart.Timeframe))
                     {
@@ -141,11 +141,11 @@ namespace EvlaLia.Windows.Charts.Primitives
                 switch (order.Type)
                 {
                     case Order.Types.Limit:
-                        Primitives.Add(new Primitive_Sign(Chart, order.Created, order.TargetPrice, order.IsLong ? Signs.BuyLimit : Signs.SellLimit));
+                        Primitives.Add(new Primitive_Sign(Chart, order.Created, order.TargetPrice, order.IsLong ? Signs.BuyLimitOrder : Signs.SellLimitOrder));
                         break;
 
                     case Order.Types.Stop:
-                        Primitives.Add(new Primitive_Sign(Chart, order.Created, order.TargetPrice, order.IsLong ? Signs.BuyStop : Signs.SellStop));
+                        Primitives.Add(new Primitive_Sign(Chart, order.Created, order.TargetPrice, order.IsLong ? Signs.BuyStopOrder : Signs.SellStopOrder));
                         break;
                 }
             }

@@ -18,7 +18,7 @@ namespace EvlaLia.Windows.Charts.Types
         [EnumProperty("Price", "Price")]
         public ChartObject.Sources Price;
 
-        public override string Name => Format.R(Extentions.Translate("{0} Line"), Extentions.Translate(Price.ToString(), Price.GetType().Name + "." + Price));
+        public override string Name => Format.R(EvlaLia.Extentions.Translate("{0} Line"), EvlaLia.Extentions.Translate(Price.ToString(), Price.GetType().Name + "." + Price));
 
         /// <summary>
         /// The previous bar sits one slot (BarWidth + BarSpacing) to the right, and the segment

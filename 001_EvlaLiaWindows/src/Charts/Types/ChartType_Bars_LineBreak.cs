@@ -19,7 +19,7 @@ namespace EvlaLia.Windows.Charts.Types
         [IntProperty("LineCount", "Line Count", true, MinValue = 1)]
         public int LineCount = 3;
 
-        public override string Name => Format.R(Extentions.Translate("{0} Line Break"), Format.ToInvariantString(LineCount));
+        public override string Name => Format.R(EvlaLia.Extentions.Translate("{0} Line Break"), Format.ToInvariantString(LineCount));
 
         private readonly Dictionary<Timeframe, Timeframe> TimeframeCache = new Dictionary<Timeframe, Timeframe>();
 
@@ -28,7 +28,7 @@ namespace EvlaLia.Windows.Charts.Types
         /// reused. Entries are keyed only by the base timeframe, so each keeps the LineCount it was
         /// created with.
         /// </summary>
-        public override Timeframe Timeframe => Extentions.GetValue(TimeframeCache, base.Timeframe, (Timeframe)null) ?? (TimeframeCache[base.Timeframe] = Timeframe.Add(new Timeframe_LINEBREAK(Timeframe.NextID, LineCount, base.Timeframe)));
+        public override Timeframe Timeframe => EvlaLia.Extentions.GetValue(TimeframeCache, base.Timeframe, (Timeframe)null) ?? (TimeframeCache[base.Timeframe] = Timeframe.Add(new Timeframe_LINEBREAK(Timeframe.NextID, LineCount, base.Timeframe)));
 
         /// <summary>
         /// Collects up to SourceBarCount bars for the dates up to RightBarDateTime from the bar

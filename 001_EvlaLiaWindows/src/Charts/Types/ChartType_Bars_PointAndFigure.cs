@@ -26,7 +26,7 @@ namespace EvlaLia.Windows.Charts.Types
         [EnumProperty("Method", "Method")]
         public Timeframe_POINTFIGURE.PointAndFigureMethod Source;
 
-        public override string Name => Format.R(Extentions.Translate("Point and Figure {0}"), Format.ToInvariantString(BoxSize));
+        public override string Name => Format.R(EvlaLia.Extentions.Translate("Point and Figure {0}"), Format.ToInvariantString(BoxSize));
 
         private readonly Dictionary<Timeframe, Timeframe> TimeframeCache = new Dictionary<Timeframe, Timeframe>();
 
@@ -35,7 +35,7 @@ namespace EvlaLia.Windows.Charts.Types
         /// then reused. Entries are keyed only by the base timeframe, so each keeps the BoxSize,
         /// ReversalAmount and Source it was created with.
         /// </summary>
-        public override Timeframe Timeframe => Extentions.GetValue(TimeframeCache, base.Timeframe, (Timeframe)null) ?? (TimeframeCache[base.Timeframe] = Timeframe.Add(new Timeframe_POINTFIGURE(Timeframe.NextID, BoxSize, base.Timeframe, ReversalAmount, Source)));
+        public override Timeframe Timeframe => EvlaLia.Extentions.GetValue(TimeframeCache, base.Timeframe, (Timeframe)null) ?? (TimeframeCache[base.Timeframe] = Timeframe.Add(new Timeframe_POINTFIGURE(Timeframe.NextID, BoxSize, base.Timeframe, ReversalAmount, Source)));
 
         /// <summary>
         /// Collects up to SourceBarCount bars for the dates up to RightBarDateTime. Dates that

@@ -24,7 +24,7 @@ namespace EvlaLia.Windows.Charts.Types
 
                 var indicator = Chart.Indicators[0];
 
-                return indicator != null ? Extentions.DefaultValue(indicator.Name, indicator.TypeName) : "Indicator";
+                return indicator != null ? EvlaLia.Extentions.DefaultValue(indicator.Name, indicator.TypeName) : "Indicator";
             }
         }
 
@@ -111,7 +111,7 @@ namespace EvlaLia.Windows.Charts.Types
                 foreach (var indicator in Chart.Indicators)
                 {
                     debugText += indicator.Name;
-                    if (indicator.CurrentValues.Length > 0) debugText += " " + string.Join(" ", indicator.CurrentValues.Select(x => Extentions.MaxSubstring(x.ToString(), 0, 6)));
+                    if (indicator.CurrentValues.Length > 0) debugText += " " + string.Join(" ", indicator.CurrentValues.Select(x => EvlaLia.Extentions.MaxSubstring(x.ToString(), 0, 6)));
                     debugText += indicator.State;
                     debugText += "\n";
                 }

@@ -1,4 +1,3 @@
-using EvlaLia.Common;
 using EvlaLia.Reflection;
 using EvlaLia.Windows.Common;
 using System.Collections.Generic;
@@ -293,12 +292,12 @@ namespace EvlaLia.Windows.Editors.Attributes
         {
             // The dialog's validator holds input to MinValue..MaxValue, so the ToInt32 call below
             // only sees accepted text. With 1 and 100 the hint ends "(from 1 to 100)".
-            using (Windows.Forms.Dialogs.StringDialog d = new Windows.Forms.Dialogs.StringDialog()
+            using (EvlaLia.Windows.Forms.Dialogs.StringDialog d = new EvlaLia.Windows.Forms.Dialogs.StringDialog()
             {
                 Title = Description.Translate(),
                 Hint = Description.Translate() + " (from {0} to {1})".Translate().R(MinValue.ToInvariantString(), MaxValue.ToInvariantString()),
                 Value = Format.ToInvariantString((int)oldValue),
-                Validator = new Windows.Editors.Validators.IntValidator(MinValue, MaxValue)
+                Validator = new EvlaLia.Windows.Editors.Validators.IntValidator(MinValue, MaxValue)
             })
             {
                 if (d.ShowDialog() != DialogResult.OK)

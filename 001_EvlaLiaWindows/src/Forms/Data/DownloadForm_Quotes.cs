@@ -37,7 +37,7 @@ namespace EvlaLia.Windows.Forms.Data
     /// <summary>
     /// Lazy, so it reads the check boxes and the date range when enumerated.
     /// </summary>
-    public override IEnumerable<Windows.Data.Download> Downloads
+    public override IEnumerable<global::EvlaLia.Windows.Data.Download> Downloads
     {
       get
       {
@@ -274,15 +274,15 @@ namespace EvlaLia.Windows.Forms.Data
         var newFolder = dialog.SelectedPath.CombinePath(Program.DataManager.Folder.FileName());
         if (!Program.DataManager.Folder.CanMoveDirectory(newFolder))
         {
-          Windows.Common.Win.ErrorDialog("Not enough free space at {0}".Translate().R(newFolder));
+          global::EvlaLia.Windows.Common.Win.ErrorDialog("Not enough free space at {0}".Translate().R(newFolder));
           return;
         }
         if (Program.DataManager.Folder.DirectorySize() > Megabytes(100))
         {
-          if (!Windows.Common.Win.ConfirmDialog("Moving data may take some time. Proceed?".Translate(), "Move all data?".Translate()))
+          if (!global::EvlaLia.Windows.Common.Win.ConfirmDialog("Moving data may take some time. Proceed?".Translate(), "Move all data?".Translate()))
             return;
         }
-        Windows.Common.Win.InfoDialog("The application will be restarted to move the data".Translate(), "Restarting...".Translate());
+        global::EvlaLia.Windows.Common.Win.InfoDialog("The application will be restarted to move the data".Translate(), "Restarting...".Translate());
         // The move itself happens after the restart.
         Program.Settings.NewDataFolder = newFolder;
         Program.Restart();

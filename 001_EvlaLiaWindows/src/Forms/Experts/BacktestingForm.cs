@@ -166,7 +166,7 @@ namespace EvlaLia.Windows.Forms.Experts
 
             BalanceChart.Add(new Chart
             {
-                Type = new Charts.Types.ChartType_Balance(),
+                Type = new EvlaLia.Windows.Charts.Types.ChartType_Balance(),
 
                 Rect = new Rectangle
                 {

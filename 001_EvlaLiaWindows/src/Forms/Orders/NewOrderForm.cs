@@ -65,7 +65,7 @@ namespace EvlaLia.Windows.Forms.Orders
 
             TickChart.Add(new Chart
             {
-                Type = new Charts.Types.ChartType_Ticks(),
+                Type = new EvlaLia.Windows.Charts.Types.ChartType_Ticks(),
                 Rect = new Rectangle(
                     ClientRectangle.Left,
                     ClientRectangle.Top,
@@ -215,6 +215,18 @@ namespace EvlaLia.Windows.Forms.Orders
 
             if (TickChart != null)
                 TickChart.Invalidate();
+        }
+
+        /// <summary>
+        /// Brings the form, shown again from its chart, back to the front with the keyboard focus.
+        /// </summary>
+        public void FocusMe()
+        {
+            if (WindowState == FormWindowState.Minimized)
+                WindowState = FormWindowState.Normal;
+
+            Activate();
+            Focus();
         }
 
         private void updateUITimer_Tick(object sender, EventArgs e)

@@ -7,9 +7,7 @@ namespace EvlaLia.Windows.Forms.Orders
 	using EvlaLia;
 	using EvlaLia.Windows.Charts;
 	using EvlaLia.Data.Quotes;
-	using EvlaLia.Data.Quotes.Symbols;
 	using EvlaLia.Data.Simulations.Accounts;
-	using EvlaLia.Data.Simulations.Mql.Accounts;
 	using EvlaLia.Windows.Charts.Helpers;
 	using EvlaLia.Windows.Charts.Primitives;
 	using EvlaLia.Windows.Charts.Types;

@@ -34,7 +34,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions.Parameters
             }
         }
 
-        public T Next<T>(T defaultValue)
+        public T Next<T>(T defaultValue = default(T))
         {
             return this[nextIndex++].Get<T>(defaultValue);
         }

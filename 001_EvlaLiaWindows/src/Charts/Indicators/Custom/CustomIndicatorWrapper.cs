@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Collections;
+using System.Reflection;
 using EvlaLia.Data.Quotes;
 using EvlaLia.Data.Quotes.Bars;
 using EvlaLia.Data.Quotes.Ticks;

@@ -258,8 +258,8 @@ namespace EvlaLia.Windows.Charts.Surfaces.GDI
       {
         x = Math.Min(point.X, x);
         y = Math.Max(point.X, y);
-        top = Math.Min(point.X, top);
-        bottom = Math.Max(point.X, bottom);
+        top = Math.Min(point.Y, top);
+        bottom = Math.Max(point.Y, bottom);
       }
       if (y < Graphics.ClipBounds.Left) return;
       if (x > Graphics.ClipBounds.Right) return;

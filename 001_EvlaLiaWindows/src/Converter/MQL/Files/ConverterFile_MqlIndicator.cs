@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 
 using EvlaLia.Data.Quotes;
-using EvlaLia.Settings;
 using EvlaLia.Windows.Charts;
 using EvlaLia.Windows.Charts.Indicators;
 using EvlaLia.Windows.Common;

@@ -129,9 +129,12 @@ public abstract class MqlObject
     }
     /// <summary>
     /// Yields the shapes for this object on the given chart, using gdi to measure text where a type
-    /// needs sizes.
+    /// needs sizes. Types that draw nothing of their own keep this empty default.
     /// </summary>
-    public abstract IEnumerable<Primitive> Primitives (Chart chart, GDI gdi);
+    public virtual IEnumerable<Primitive> Primitives (Chart chart, GDI gdi)
+    {
+        yield break;
+    }
     /// <summary>
     /// Only types that override this answer price-at-time queries. The base throws, so callers must
     /// ask only those types.

@@ -10,10 +10,10 @@ namespace EvlaLia.Windows.Converter.MQL.Wrappers
     /// </summary>
     public class MqlSymbolWrapper : MqlSymbol
     {
-        private readonly Data.Simulations.Accounts.Account Account;
-        private readonly Data.Quotes.Ticker Ticker;
+        private readonly EvlaLia.Data.Simulations.Accounts.Account Account;
+        private readonly EvlaLia.Data.Quotes.Ticker Ticker;
 
-        public MqlSymbolWrapper(Data.Simulations.Accounts.Account account, Data.Quotes.Ticker ticker)
+        public MqlSymbolWrapper(EvlaLia.Data.Simulations.Accounts.Account account, EvlaLia.Data.Quotes.Ticker ticker)
         {
             Account = account;
             Ticker = ticker;
