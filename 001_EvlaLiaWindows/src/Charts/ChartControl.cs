@@ -185,7 +185,7 @@ namespace EvlaLia.Windows.Charts
                 controlsGraphics.SmoothingMode = SmoothingMode.HighSpeed;
                 controlsGraphics.CompositingMode = CompositingMode.SourceOver;
                 controlsGraphics.PixelOffsetMode = PixelOffsetMode.HighSpeed;
-                controlsGraphics.InterpolationMode = EvlaLia.NearestNeighbor;
+                controlsGraphics.InterpolationMode = InterpolationMode.NearestNeighbor;
                 // Scale is relative to 96 DPI, so 144 DPI gives 1.5.
                 MultiChart.Scale = Math.Max(controlsGraphics.DpiX, controlsGraphics.DpiY) / 96f;
                 if (MultiChart.Ticker.GetImportingProgress(MultiChart.FirstChart.Type.Timeframe) is object)

@@ -40,6 +40,15 @@ namespace EvlaLia.Windows.Common
     }
 
     /// <summary>
+    /// The commands of a drawing-tools button that may have shortcuts, under their own IDs.
+    /// </summary>
+    public void Add(Controls.DrawingToolsButton button)
+    {
+      foreach (var command in button.Commands.Where(x => x.CanHaveShortcuts))
+        Add(new Command { ID = command.ID, Name = "Drawing".Translate() + "/" + button.ID.Translate() + "/" + command.Title, Action = command.Action });
+    }
+
+    /// <summary>
     /// Every menu item with a string Tag becomes a command that clicks it. Keys set on the item
     /// in the designer are its default shortcut.
     /// </summary>

@@ -129,7 +129,7 @@ namespace EvlaLia.Windows.Controls
             // clicked tool's values.
             lastSettings.Clone(tool);
             // Timeframes are cleared when they do not include the chart's current timeframe.
-            if (!Data.Quotes.Timeframes.TimeframeSet.Contains(tool.Timeframes, MultiChart.Timeframe))
+            if (!EvlaLia.Data.Quotes.Timeframes.TimeframeSet.Contains(tool.Timeframes, MultiChart.Timeframe))
                 tool.Timeframes = null;
 
             tool.GetContext(MultiChart).Mode = DrawingTool.Modes.Drawing;

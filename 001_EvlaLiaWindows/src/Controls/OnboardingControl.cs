@@ -48,7 +48,7 @@ namespace EvlaLia.Windows.Controls
 
         private void OnLearnMoreClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            Windows.Common.Win.OpenBrowser(HelpUrl.Translate("Onboarding." + ID + ".Url"));
+            Common.Win.OpenBrowser(HelpUrl.Translate("Onboarding." + ID + ".Url"));
         }
 
         private void OnClose(object sender, EventArgs e)

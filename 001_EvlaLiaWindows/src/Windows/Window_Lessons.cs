@@ -7,6 +7,7 @@ using EvlaLia.Data.Simulations.Lessons;
 using EvlaLia.Data.Quotes;
 using EvlaLia.Data.Simulations.Accounts;
 using EvlaLia.Windows.Common;
+using static EvlaLia.Windows.Charts.GDI;
 using EvlaLia.Windows.Forms;
 using Lesson = EvlaLia.Data.Simulations.Lessons.Lesson;
 

@@ -20,6 +20,11 @@ namespace EvlaLia.Misc
 		public static Action<Action> RunAsync;
 
 		/// <summary>
+		/// At most this many Updated events a second come from changes of Current; 0 sets no limit.
+		/// </summary>
+		public static int UpdateFrequency;
+
+		/// <summary>
 		/// Raised when Text or Total changes, and when Current changes Percents.
 		/// </summary>
 		public event EventHandler Updated;
@@ -62,7 +67,7 @@ namespace EvlaLia.Misc
 			{
 				var percents = Percents;
 				_current = value;
-				if (Percents != percents)
+				if (Percents != percents && (UpdateFrequency <= 0 || DateTime.Now - Updating >= TimeSpan.FromSeconds(1.0 / UpdateFrequency)))
 					OnUpdated();
 			}
 		}
@@ -80,8 +85,11 @@ namespace EvlaLia.Misc
 				action();
 		}
 
+		private DateTime Updating;
+
 		private void OnUpdated()
 		{
+			Updating = DateTime.Now;
 			Updated?.Invoke(this, EventArgs.Empty);
 		}
 

@@ -447,9 +447,9 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                     // points stay on quotable prices.
                     if (chart.Type is ChartType_Bars)
                     {
-                        Tool.Price1 = Data.Quotes.Price.Round(Tool.Price1, chart.Precision);
-                        Tool.Price2 = Data.Quotes.Price.Round(Tool.Price2, chart.Precision);
-                        Tool.Price3 = Data.Quotes.Price.Round(Tool.Price3, chart.Precision);
+                        Tool.Price1 = EvlaLia.Data.Quotes.Price.Round(Tool.Price1, chart.Precision);
+                        Tool.Price2 = EvlaLia.Data.Quotes.Price.Round(Tool.Price2, chart.Precision);
+                        Tool.Price3 = EvlaLia.Data.Quotes.Price.Round(Tool.Price3, chart.Precision);
                     }
                     #endregion
 

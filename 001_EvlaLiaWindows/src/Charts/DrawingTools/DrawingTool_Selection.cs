@@ -100,7 +100,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                         var rectangle = Extentions.Rectangle(p1, p2).Normalize();
 
                         // Tools not shown on the current timeframe keep their mode.
-                        foreach (var tool in multiChart.DrawingTools.Where(x => x.Timeframes.Contains(multiChart.Timeframe)))
+                        foreach (var tool in multiChart.DrawingTools.Where(x => TimeframeSet.Contains(x.Timeframes, multiChart.Timeframe)))
                         {
                             var intersect = tool.RectangleHitTest(multiChart, rectangle);
                             // This is recomputed on every move, so shrinking the box deselects

@@ -314,7 +314,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                     Text.Price = StartingPrice - deltaY;
                     // On bar charts the price is rounded to the chart precision.
                     if (chart.Type is ChartType_Bars)
-                        Text.Price = Data.Quotes.Price.Round(Text.Price, chart.Precision);
+                        Text.Price = EvlaLia.Data.Quotes.Price.Round(Text.Price, chart.Precision);
 
                     // horizontal move
                     var deltaX = point.X - StartingPoint.X;

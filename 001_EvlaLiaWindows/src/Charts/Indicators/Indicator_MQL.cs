@@ -16,6 +16,7 @@ using EvlaLia.Windows.Charts.Primitives;
 using EvlaLia.Windows.Converter.MQL.Objects;
 using EvlaLia.Windows.Converter.MQL.Wrappers;
 using EvlaLia.Windows.Editors.Attributes;
+using static EvlaLia.Windows.Settings;
 
 namespace EvlaLia.Windows.Charts.Indicators
 {

@@ -81,7 +81,7 @@ namespace EvlaLia.Windows.Charts.Primitives
                 // tooltip.
                 var hasShade = false;
 
-                if (Program.Settings.ShowOrderTriangles.Contains(chart.Timeframe))
+                if (TimeframeSet.Contains(Program.Settings.ShowOrderTriangles, chart.Timeframe))
                 {
                     // The hit test runs only for a sign that is shown, so a hidden sign never
                     // triggers the tooltip.
@@ -94,14 +94,14 @@ namespace EvlaLia.Windows.Charts.Primitives
                 {
                     var primitiveSign2 = new Primitive_Sign(Chart, order.Closed.Value, order.ClosePrice, order.IsLong ? Signs.LongOrderClose : Signs.ShortOrderClose);
 
-                    if (Program.Settings.ShowOrderTriangles.Contains(chart.Timeframe))
+                    if (TimeframeSet.Contains(Program.Settings.ShowOrderTriangles, chart.Timeframe))
                     {
                         hasShade |= primitiveSign2.HitTest(MultiChart.MousePoint);
 
                         Primitives.Add(primitiveSign2);
                     }
 
-                    if (Program.Settings.ShowOrderLines.Contains(chart.Timeframe))
+                    if (TimeframeSet.Contains(Program.Settings.ShowOrderLines, chart.Timeframe))
                     {
                         var c = order.Profit >= 0 ? Color.ForestGreen : Color.OrangeRed;
                         var primitiveLine = new Primitive_Line(Chart, gdi.Pen(c, DashStyle.Dot, 1), order.Opened.Value, order.OpenPrice, order.Closed.Value, order.ClosePrice) { AntiAlias = true, Clipped = true };

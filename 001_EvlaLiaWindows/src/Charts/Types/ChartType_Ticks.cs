@@ -78,7 +78,7 @@ namespace EvlaLia.Windows.Charts.Types
             }
 
             var range = (Chart.MaxValue - Chart.MinValue) / Chart.VerticalZoom;
-            range = Math.Max(Data.Quotes.Price.ToDouble(30, Chart.MultiChart.Ticker.Precision), range);
+            range = Math.Max(EvlaLia.Data.Quotes.Price.ToDouble(30, Chart.MultiChart.Ticker.Precision), range);
 
             Chart.MaxValue += range / 5;
             Chart.MinValue -= range / 5;

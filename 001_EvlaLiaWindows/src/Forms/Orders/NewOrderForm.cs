@@ -56,7 +56,7 @@ namespace EvlaLia.Windows.Forms.Orders
                     Rect = ClientRectangle,
                     Simulation = ChartWindow.Simulation,
                     Ticker = ChartWindow.Ticker,
-                    Timeframe = Timeframes.Timeframe.Get("T1")
+                    Timeframe = EvlaLia.Data.Quotes.Timeframes.Timeframe.Get("T1")
                 })
             {
                 Dock = DockStyle.Fill

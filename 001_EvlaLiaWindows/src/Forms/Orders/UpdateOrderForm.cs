@@ -55,7 +55,7 @@ namespace EvlaLia.Windows.Forms.Orders
 
 			// The tick chart shares the owner window's simulation and ticker, using the T1
 			// timeframe.
-			this.TickChart = new ChartControl(new MultiChart() { Rect = this.ClientRectangle, Simulation = this.ChartWindow.Simulation, Ticker = this.ChartWindow.Ticker, Timeframe = Timeframes.Timeframe.Get("T1") }) { Dock = DockStyle.Fill };
+			this.TickChart = new ChartControl(new MultiChart() { Rect = this.ClientRectangle, Simulation = this.ChartWindow.Simulation, Ticker = this.ChartWindow.Ticker, Timeframe = EvlaLia.Data.Quotes.Timeframes.Timeframe.Get("T1") }) { Dock = DockStyle.Fill };
 			this.TickChart.Add(new Chart() { Type = new ChartType_Ticks(), Rect = new Rectangle(this.ClientRectangle.Left, this.ClientRectangle.Top, this.ClientRectangle.Width, this.ClientRectangle.Height) });
 			this.TickChart.MultiChart.Settings.HorizontalZoom = 5;
 			// Removes the designer content of the page so the tick chart is its only child.

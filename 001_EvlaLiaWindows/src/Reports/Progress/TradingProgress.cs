@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using EvlaLia.Data.Simulations.Accounts;
 
 namespace EvlaLia.Windows.Reports.Progress

@@ -33,7 +33,7 @@ namespace EvlaLia.Windows.Converter.MQL.Wrappers
         /// <summary>
         /// Profit per pip for one full lot of this ticker, valued at the simulation's current time.
         /// </summary>
-        public override double TickValue => Account.GetProfitPerPip(Ticker, isFromBaseCurrency: true, baseCurrencyQuantity: Account.GetLotSize(Ticker.Name), dateTime: Account.Simulation.DateTime);
+        public override double TickValue => Account.GetProfitPerPip(Ticker, isLong: true, size: Account.GetLotSize(Ticker.Name), dateTime: Account.Simulation.DateTime);
         public override double TickSize => Ticker.PipSize;
         public override double TradeContractSize => Account.GetLotSize(Ticker.Name);
         public override double MinVolume => Account.MinLotSize;
@@ -44,7 +44,7 @@ namespace EvlaLia.Windows.Converter.MQL.Wrappers
         public override double MaxVolume => double.MaxValue;
         public override double VolumeStep => Account.MinLotSize;
         public override double SwapLong => Account.GetSwap(Ticker.Name)?.Long ?? 0;
-        public override double SwapShort => Account.GetSwap(Ticker.Name)?.Long ?? 0;
+        public override double SwapShort => Account.GetSwap(Ticker.Name)?.Short ?? 0;
 
         public override double MarginInitial => Account.GetRequiredMargin(Ticker, Account.GetLotSize(Ticker.Name), true);
         public override double MarginMaitenance => 0;
