@@ -52,7 +52,7 @@ namespace EvlaLia.Windows.Controls
                     MainForm.Current.ProgressBar.Visible = true;
                     // Invalidate and Update repaint at once instead of waiting for the message
                     // loop.
-                    MainForm.Current.ProgressBar.Invalidate(MainForm.Current.ProgressBar.Region, true);
+                    MainForm.Current.ProgressBar.Invalidate(true);
                     MainForm.Current.ProgressBar.Update();
                     Console.WriteLine(Progress.Percents);
                 }

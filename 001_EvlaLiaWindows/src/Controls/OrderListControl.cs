@@ -74,7 +74,7 @@ namespace EvlaLia.Windows.Controls
             }
 
             ResumeLayout();
-            listView.Invalidate(listView.Region, true);
+            listView.Invalidate(true);
         }
 
         public Order[] Orders

@@ -468,7 +468,7 @@ namespace EvlaLia.Windows.Forms
 					mainMenu.Visible = false;
 					DisplayHeader = false;
 					Padding = new Padding(0);
-					Invalidate(Region, true);
+					Invalidate(true);
 					toolStripContainer.ResumeLayout();
 					MainForm_SizeChanged(this, new EventArgs());
 					ResumeLayout();
@@ -481,7 +481,7 @@ namespace EvlaLia.Windows.Forms
 					mainMenu.Visible = true;
 					DisplayHeader = true;
 					Padding = new Padding(10);
-					Invalidate(Region, true);
+					Invalidate(true);
 					toolStripContainer.ResumeLayout();
 					MainForm_SizeChanged(this, new EventArgs());
 					ResumeLayout();

@@ -302,7 +302,7 @@ namespace EvlaLia.Windows.Windows
             {
                 // Invalidating the whole region with children repaints every cell, including
                 // highlight colours that depend on current prices.
-                listControl.Invalidate(listControl.Region, true);
+                listControl.Invalidate(true);
                 // Reset after repainting so each scheduled update produces exactly one
                 // invalidation.
                 NextUpdate = DateTime.MaxValue;

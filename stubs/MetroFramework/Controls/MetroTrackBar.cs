@@ -15,6 +15,8 @@ namespace MetroFramework.Controls
         /// </summary>
         public MetroTrackBar()
         {
+            // Hosted on tool strips with a transparent background.
+            SetStyle(ControlStyles.SupportsTransparentBackColor, true);
             TickStyle = TickStyle.None;
             BackColor = MetroColors.Back(theme);
         }
