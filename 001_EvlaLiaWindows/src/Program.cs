@@ -25,6 +25,8 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("EvlaLia.Tests")]
+
 namespace EvlaLia.Windows
 {
 	static class Program

@@ -3,6 +3,7 @@ using EvlaLia.Data.Quotes;
 using EvlaLia.Data.Quotes.Timeframes;
 using EvlaLia.Data.Simulations;
 using EvlaLia.Data.Simulations.Accounts;
+using EvlaLia.Reflection;
 using EvlaLia.Threads;
 using EvlaLia.Windows.Common;
 using System;
@@ -78,6 +79,9 @@ namespace EvlaLia.Windows
 				simulation.Data.Create<Account>();
 				transaction.Commit(simulation.DateTime);
 			}
+
+			// The new account takes the account terms of the settings, found under the same keys.
+			ObjectProperties.Copy(new SettingsProperties(Settings), new SimulationProperties(simulation));
 
 			Attach(simulation, name);
 			Save(false);

@@ -39,7 +39,10 @@ namespace EvlaLia.Windows
 
 		#region Program Folder
 
-		public static string ProgramFolder => System.Windows.Forms.Application.StartupPath; // NO tr
+		/// <summary>
+		/// The exe's folder; the base folder of the host's domain when a host (a test run) loads the program.
+		/// </summary>
+		public static string ProgramFolder => AppDomain.CurrentDomain.BaseDirectory; // NO tr
 		public static string StaticFolder => ProgramFolder.CombinePath("Static"); // NO tr
 
 		#endregion Program Folder
@@ -1083,7 +1086,7 @@ USDZAR 6.18 -30.97
 		public bool WasWelcomeDialogShown
 		{
 			// NO tr
-			get => Get("WasWelcomeDialogShown", true); // NO tr
+			get => Get("WasWelcomeDialogShown", false); // NO tr
 			set => Set("WasWelcomeDialogShown", value); // NO tr
 		}
 

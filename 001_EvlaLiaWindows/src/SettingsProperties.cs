@@ -144,7 +144,7 @@ namespace EvlaLia.Windows
 			set { Settings.Currency = value; }
 		}
 
-		[StringProperty("Currency", "Account currency formatting")]
+		[StringProperty("CurrencyFormatting", "Account currency formatting")]
 		public string CurrencyFormatting
 		{
 			get { return Settings.CurrencyFormatting; }

@@ -333,6 +333,8 @@ namespace EvlaLia.Tests
         {
             var indicators = new Dictionary<Progress, Indicator>();
             Progress.ShowProgressIndicator = p => { lock (indicators) return indicators[p] = new Indicator(); };
+            var frequency = Progress.UpdateFrequency;
+            Progress.UpdateFrequency = 0;
             try
             {
                 var updates = 0;
@@ -352,6 +354,7 @@ namespace EvlaLia.Tests
             finally
             {
                 Progress.ShowProgressIndicator = null;
+                Progress.UpdateFrequency = frequency;
             }
         }
 

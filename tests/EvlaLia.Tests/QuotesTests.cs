@@ -163,9 +163,7 @@ namespace EvlaLia.Tests
         [Fact]
         public void Currency_PairParts()
         {
-            Currency.Descriptions["EUR"] = "Euro";
-            Currency.Descriptions["USD"] = "US Dollar";
-            Currency.Descriptions["JPY"] = "Japanese Yen";
+            Currency.Descriptions = new Dictionary<string, string> { ["EUR"] = "Euro", ["USD"] = "US Dollar", ["JPY"] = "Japanese Yen" };
             using (var quotes = new TestQuotes())
             {
                 var ticker = quotes.Ticker;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Text;
 using System.IO;
+using System.Linq;
 
 namespace EvlaLia.Windows.Common
 {
@@ -27,7 +28,11 @@ namespace EvlaLia.Windows.Common
       foreach (var file in files)
       {
         PrivateFontCollection.AddFontFile(file.Replace(".txt", ".ttf"));
-        var collection = new FontCollection(PrivateFontCollection.Families[PrivateFontCollection.Families.Length - 1]);
+        var family = PrivateFontCollection.Families[PrivateFontCollection.Families.Length - 1];
+        // libgdiplus draws fonts of a PrivateFontCollection as empty boxes; off Windows the family
+        // installed on the system under the same name is used when there is one.
+        if (Environment.OSVersion.Platform != PlatformID.Win32NT && new InstalledFontCollection().Families.Any(x => x.Name == family.Name)) family = new FontFamily(family.Name);
+        var collection = new FontCollection(family);
         Collections.Add(collection);
         var lines = file.ReadAllLines();
         foreach (var line in lines)

@@ -158,12 +158,12 @@ namespace EvlaLia.Windows.Editors
 
             editButton.Top = cancelButton.Top;
 
+            listView.Width = ClientSize.Width - x * 2;
+            listView.Height = okButton.Top - listView.Top - x;
+
             // The two columns split the list width equally, each less 2 pixels.
             listView.Columns[0].Width = listView.ClientSize.Width / 2 - 2;
             listView.Columns[1].Width = listView.ClientSize.Width / 2 - 2;
-
-            listView.Width = ClientSize.Width - x * 2;
-            listView.Height = okButton.Top - listView.Top - x;
         }
 
         private void OnLearnMore(object sender, LinkLabelLinkClickedEventArgs e)
@@ -301,6 +301,8 @@ namespace EvlaLia.Windows.Editors
             ResizeEnd += PropertiesForm_Resize;
             ClientSizeChanged += PropertiesForm_Resize;
             Resize += PropertiesForm_Resize;
+            // Mono scales the controls to the screen's DPI after the resize events of loading.
+            Shown += PropertiesForm_Resize;
             ((System.ComponentModel.ISupportInitialize)learnMorePicture).EndInit();
             ResumeLayout(false);
             PerformLayout();

@@ -345,8 +345,17 @@ public partial class MainForm
             newItems = new List<ToolStripMenuItem>();
 
             // Items are built into newItems, away from the live menu, and are attached only in the
-            // completion callback.
-            Background.Run(() =>
+            // completion callback. Mono never shows a drop-down made on another thread, so there
+            // they are built on this thread.
+            Action<Action, Action<Exception>> run = Type.GetType("Mono.Runtime") == null
+                ? Background.Run
+                : (Action<Action, Action<Exception>>)((action, done) =>
+                                                      {
+                                                          Exception error = null;
+                                                          try { action(); } catch (Exception exception) { error = exception; }
+                                                          done(error);
+                                                      });
+            run(() =>
                            {
                                foreach (var set in Program.DataManager)
                                {

@@ -303,12 +303,13 @@ namespace EvlaLia.Windows.Forms
                 if (folder.ShowDialog() != DialogResult.OK)
                     return;
 
-                // Choosing the current folder changes nothing.
-                if (folder.SelectedPath == Program.DataManager.Folder) return;
-
                 // The data folder keeps its own name inside the chosen parent, e.g. picking a
                 // parent P for a folder named Data gives P\Data.
                 string path = EvlaLia.Extentions.CombinePath(folder.SelectedPath, EvlaLia.Extentions.FileName(Program.DataManager.Folder));
+
+                // Choosing the current folder, or its parent (which gives the current folder
+                // back), changes nothing.
+                if (folder.SelectedPath == Program.DataManager.Folder || path == Program.DataManager.Folder) return;
 
                 if (!EvlaLia.Extentions.CanMoveDirectory(Program.DataManager.Folder, path))
                 {
@@ -331,12 +332,12 @@ namespace EvlaLia.Windows.Forms
 
         private void On_Settings_OpenSettingsFolder(object sender, EventArgs e)
         {
-            Process.Start(Program.Settings.Folder);
+            Win.OpenBrowser(Program.Settings.Folder);
         }
 
         private void On_Settings_OpenProgramFolder(object sender, EventArgs e)
         {
-            Process.Start(Settings.StaticFolder);
+            Win.OpenBrowser(Settings.StaticFolder);
         }
 
         private void On_Settings_RefreshCache(object sender, EventArgs e)
@@ -488,7 +489,7 @@ namespace EvlaLia.Windows.Forms
 
         private void On_Support_Skype(object sender, EventArgs e)
         {
-            Process.Start(Program.Settings.Help.SkypeUrl);
+            Win.OpenBrowser(Program.Settings.Help.SkypeUrl);
         }
 
         private void On_Support_Testimonials(object sender, EventArgs e)

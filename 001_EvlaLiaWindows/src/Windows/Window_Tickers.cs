@@ -210,6 +210,14 @@ namespace EvlaLia.Windows.Windows
             SelectedTicker.Spread = Format.ToInt32(dialog.Value, int.MinValue);
         }
 
+        protected override void ScaleControl(SizeF factor, BoundsSpecified specified)
+        {
+            base.ScaleControl(factor, specified);
+            // The list does not scale its column widths with the form.
+            foreach (ColumnHeader column in listView.Columns)
+                column.Width = (int)(column.Width * factor.Width);
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && components != null)

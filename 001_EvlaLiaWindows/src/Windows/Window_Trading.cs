@@ -403,8 +403,8 @@ namespace EvlaLia.Windows.Windows
 				return;
 			}
 
-			// close the newest order
-			var order = Simulation.Account.Orders.OpenAndPending.OrderByDescending(x => x.Created).FirstOrDefault();
+			// close the newest order; of orders made in the same tick, the one made last
+			var order = Simulation.Account.Orders.OpenAndPending.OrderByDescending(x => x.Created).ThenByDescending(x => x.ID).FirstOrDefault();
 			if (order == null) return;
 
 			try

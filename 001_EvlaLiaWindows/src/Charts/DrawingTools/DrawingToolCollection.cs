@@ -104,6 +104,8 @@ namespace EvlaLia.Windows.Charts.DrawingTools
         {
             if (this.Simulation == null || tool == null)
                 return;
+            // Loaded before the record is created, or the first load would list the new tool twice.
+            _ = this.Items;
             using (Simulation.Transaction transaction = this.Simulation.BeginTransaction())
             {
                 DrawingToolDTO drawingToolDTO = this.Simulation.Data.Create<DrawingToolDTO>((Type)null);

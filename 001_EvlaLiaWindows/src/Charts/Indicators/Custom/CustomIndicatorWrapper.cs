@@ -80,10 +80,10 @@ namespace EvlaLia.Windows.Charts.Indicators.Custom
 					var output = new Output(Indicator, property)
 					{
 						Name = ((String)attr["Name"]),
-						Type = attr["Type"].ToString().ToEnum(Output.Types.Line),
+						Type = ((Object)attr["Type"]).ToString().ToEnum(Output.Types.Line),
 						Color = (((String)attr["Color"]).ToColor(Color.Red)),
 						Thickness = ((Int32)attr["Thickness"]),
-						Style = attr["Style"].ToString().ToEnum(LineStyles.Solid)
+						Style = ((Object)attr["Style"]).ToString().ToEnum(LineStyles.Solid)
 					};
 					outputs.Add(output);
 				}

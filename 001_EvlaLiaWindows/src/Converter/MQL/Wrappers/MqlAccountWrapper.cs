@@ -10,8 +10,8 @@ namespace EvlaLia.Windows.Converter.MQL.Wrappers
 {
     /// <summary>
     /// The simulation's account as the MQL account: its money figures, its tickers as symbols and
-    /// its orders. Orders a script sends are made by the account, as automated orders, in a
-    /// simulation transaction.
+    /// its orders. Orders a script sends are made by the account, as automated orders, in the
+    /// simulation transaction of the tick the expert runs in (see Backtester).
     /// </summary>
     public class MqlAccountWrapper : MqlAccount
     {
@@ -77,34 +77,30 @@ namespace EvlaLia.Windows.Converter.MQL.Wrappers
         {
             try
             {
-                using (var transaction = Account.Simulation.BeginTransaction())
+                var size = (long)Math.Round(volume * Account.GetLotSize(symbol));
+                Order order;
+                switch (cmd)
                 {
-                    var size = (long)Math.Round(volume * Account.GetLotSize(symbol));
-                    Order order;
-                    switch (cmd)
-                    {
-                        case ENUM_ORDER_TYPE.OP_BUY:
-                        case ENUM_ORDER_TYPE.OP_SELL:
-                            order = Account.CreateMarketOrder(symbol, size, cmd == ENUM_ORDER_TYPE.OP_BUY, stoploss, takeprofit, true, magic, price, slippage);
-                            break;
-                        case ENUM_ORDER_TYPE.OP_BUYLIMIT:
-                        case ENUM_ORDER_TYPE.OP_SELLLIMIT:
-                        case ENUM_ORDER_TYPE.OP_BUYSTOP:
-                        case ENUM_ORDER_TYPE.OP_SELLSTOP:
-                            var isLimit = cmd == ENUM_ORDER_TYPE.OP_BUYLIMIT || cmd == ENUM_ORDER_TYPE.OP_SELLLIMIT;
-                            order = Account.CreateLimitOrder(symbol, size, isLimit, cmd.IsLong(), price, stoploss, takeprofit, true, magic);
-                            if (expiration > 0) order.Expiration = expiration.FromMqlDateTime();
-                            break;
-                        default:
-                            return -1;
-                    }
-
-                    order.Comment = comment;
-                    order.IsExpertGenerated = true;
-                    order.OpenArrowColor = arrow_color;
-                    transaction.Commit();
-                    return order.ID;
+                    case ENUM_ORDER_TYPE.OP_BUY:
+                    case ENUM_ORDER_TYPE.OP_SELL:
+                        order = Account.CreateMarketOrder(symbol, size, cmd == ENUM_ORDER_TYPE.OP_BUY, stoploss, takeprofit, true, magic, price, slippage);
+                        break;
+                    case ENUM_ORDER_TYPE.OP_BUYLIMIT:
+                    case ENUM_ORDER_TYPE.OP_SELLLIMIT:
+                    case ENUM_ORDER_TYPE.OP_BUYSTOP:
+                    case ENUM_ORDER_TYPE.OP_SELLSTOP:
+                        var isLimit = cmd == ENUM_ORDER_TYPE.OP_BUYLIMIT || cmd == ENUM_ORDER_TYPE.OP_SELLLIMIT;
+                        order = Account.CreateLimitOrder(symbol, size, isLimit, cmd.IsLong(), price, stoploss, takeprofit, true, magic);
+                        if (expiration > 0) order.Expiration = expiration.FromMqlDateTime();
+                        break;
+                    default:
+                        return -1;
                 }
+
+                order.Comment = comment;
+                order.IsExpertGenerated = true;
+                order.OpenArrowColor = arrow_color;
+                return order.ID;
             }
             catch (OrderException)
             {

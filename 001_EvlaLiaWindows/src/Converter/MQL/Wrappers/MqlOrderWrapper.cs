@@ -9,8 +9,8 @@ namespace EvlaLia.Windows.Converter.MQL.Wrappers
     /// <summary>
     /// A simulation order as an MQL order: the ticket is the order's ID, volumes are in lots of
     /// the account, times are MQL times and 0 where the order has none. Every read goes to the
-    /// live order; the actions run in a simulation transaction and give false when the account
-    /// refuses them.
+    /// live order; the actions run in the simulation transaction of the expert's tick (see
+    /// Backtester) and give false when the account refuses them.
     /// </summary>
     public class MqlOrderWrapper : MqlOrder
     {
@@ -67,12 +67,8 @@ namespace EvlaLia.Windows.Converter.MQL.Wrappers
         {
             try
             {
-                using (var transaction = Order.Simulation.BeginTransaction())
-                {
-                    change();
-                    transaction.Commit();
-                    return true;
-                }
+                change();
+                return true;
             }
             catch (OrderException)
             {

@@ -1,0 +1,218 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using EvlaLia.Data.Quotes.Bars;
+using EvlaLia.Data.Quotes.Timeframes;
+using EvlaLia.Data.Simulations;
+using EvlaLia.Incremental;
+using EvlaLia.Reflection;
+using EvlaLia.Streams.Readers;
+using EvlaLia.Streams.Writers;
+using EvlaLia.Windows;
+using EvlaLia.Windows.Charts;
+using EvlaLia.Windows.Charts.DrawingTools;
+using EvlaLia.Windows.Charts.Indicators;
+using EvlaLia.Windows.Charts.Indicators.Custom;
+using EvlaLia.Windows.Charts.Types;
+using Xunit;
+
+namespace EvlaLia.Tests
+{
+    /// <summary>
+    /// Chart window (Window_BarChart): chart types, timeframes, zoom, indicators (built-in and the
+    /// custom C# samples shipped in Static/Indicators), drawing tools with undo/redo, and
+    /// templates, through the classes the window calls.
+    /// </summary>
+    public class ChartTests : IDisposable
+    {
+        readonly TestQuotes Quotes = new TestQuotes();
+
+        static ChartTests()
+        {
+            IncrementalORM.ClassFactory.Add<IncrementalTableAttribute>(typeof(Simulation).Assembly);
+            // Chart settings and the run-time compiler read the program's settings.
+            var settings = typeof(Settings).Assembly.GetType("EvlaLia.Windows.Program").GetProperty("Settings");
+            if (settings.GetValue(null) == null)
+                settings.SetValue(null, new Settings(Path.Combine(Path.GetTempPath(), "ChartTests.Settings")));
+            ProgramSettings = (Settings)settings.GetValue(null);
+        }
+
+        static readonly Settings ProgramSettings;
+
+        public void Dispose() => Quotes.Dispose();
+
+        static string StaticPath(string path, [CallerFilePath] string source = "") =>
+            Path.Combine(Path.GetDirectoryName(source), "..", "..", "001_EvlaLiaWindows", "Static", path);
+
+        MultiChart NewMultiChart()
+        {
+            var multiChart = new MultiChart { Timeframe = Timeframe.M1, Ticker = Quotes.Ticker };
+            multiChart.Charts.Add(new Chart { MultiChart = multiChart, Rect = new Rectangle(0, 0, 100, 100) });
+            return multiChart;
+        }
+
+        [Fact]
+        public void ChartType_RecentEntry_GivesTheChosenTypeAndSettings()
+        {
+            // The types menu stores "name settings" with newlines escaped and builds the type again.
+            var type = ChartType.Factory.CreateInstance("Bars_LineBreak");
+            ((ChartType_Bars_LineBreak)type).LineCount = 5;
+            var entry = ChartType.Factory.GetName(type) + ' ' + new ObjectProperties(type).Text.Replace("\n", "\\n");
+
+            var s = entry.Split(new[] { ' ' }, 2);
+            var restored = ChartType.Factory.CreateInstance(s[0]);
+            ObjectProperties.Deserialize(restored, s[1].Replace("\\n", "\n"));
+
+            Assert.Equal(5, Assert.IsType<ChartType_Bars_LineBreak>(restored).LineCount);
+        }
+
+        [Fact]
+        public void Timeframes_AddedAndDeleted_AreKeptForTheTicker()
+        {
+            Assert.NotNull(Timeframe.Check("X9"));
+            Assert.Null(Timeframe.Check("M2"));
+
+            var ticker = Quotes.Ticker;
+            ticker.Timeframes.Add(Timeframe.Get("M2"));
+            ticker.Timeframes.Delete(Timeframe.M5);
+
+            var names = Quotes.Ticker.Timeframes.Select(x => x.Name).ToArray();
+            using (var reopened = new EvlaLia.Data.Quotes.QuotesStorage(Quotes.StorageFolder))
+            {
+                var stored = reopened["EURUSD"].Timeframes.Select(x => x.Name).ToArray();
+                Assert.Equal(names, stored);
+            }
+            Assert.Contains("M2", names);
+            Assert.DoesNotContain("M5", names);
+
+            // Adding a deleted default brings it back.
+            ticker.Timeframes.Add(Timeframe.M5);
+            Assert.Contains(Timeframe.M5, ticker.Timeframes);
+        }
+
+        [Fact]
+        public void Zoom_StepsAndStopsAtTheLimits()
+        {
+            var settings = new ChartSettings { HorizontalZoom = 10 };
+            var distance = settings.BarWidth + settings.BarSpacing;
+            settings.ZoomIn();
+            Assert.Equal(11, settings.HorizontalZoom);
+            Assert.True(settings.BarWidth + settings.BarSpacing > distance);
+
+            for (var i = 0; i < 100; i++) settings.ZoomIn();
+            Assert.Equal(ProgramSettings.MaxHorizontalZoom, settings.HorizontalZoom);
+            for (var i = 0; i < 100; i++) settings.ZoomOut();
+            Assert.Equal(ProgramSettings.MinHorizontalZoom, settings.HorizontalZoom);
+        }
+
+        [Fact]
+        public void Indicators_ResetLockDelete_AndTheEmptyPaneCloses()
+        {
+            var multiChart = NewMultiChart();
+            var average = new Indicator_MovingAverage { Period = 7, Locked = true };
+            multiChart.FirstChart.Add(average);
+            var pane = new Chart { Type = new ChartType_Indicators(), Rect = new Rectangle(0, 0, 100, 100), MultiChart = multiChart };
+            multiChart.Charts.Add(pane);
+            pane.Add(new Indicator_RelativeStrengthIndex());
+
+            average.ResetToDefaults();
+            Assert.Equal(20, average.Period);
+            Assert.False(average.Locked);
+
+            multiChart.Remove(average);
+            multiChart.Remove(multiChart.Indicators.Single());
+            Assert.Empty(multiChart.Indicators);
+            Assert.Single(multiChart.Charts);
+        }
+
+        [Fact]
+        public void CustomIndicator_SampleCompilesAndCalculates()
+        {
+            var loader = CustomIndicatorLoader.Load(StaticPath(Path.Combine("Indicators", "Simple Moving Average.cs")));
+            Assert.False(loader.HasErrors, string.Join("\n", loader.Errors.Select(x => x.ErrorText)));
+
+            var wrapper = loader.CreateWrapper();
+            Assert.Equal("Simple Moving Average", wrapper.Name);
+            Assert.False(wrapper.SeparateChart);
+            wrapper.Inputs.Single(x => x.Name == "Period").Value = 2;
+            var output = wrapper.Outputs.Single();
+            Assert.Equal(CustomIndicatorWrapper.Output.Types.Curve, output.Type);
+
+            wrapper.Bars = Enumerable.Range(1, 6).Select(x => new Bar(TestQuotes.Day1.AddMinutes(x), 5, (double)x, x, x, x)).ToArray();
+            output.Value = new double[6];
+            wrapper.Calculate();
+            // Period 2 at index 4 averages the closes of bars 2 and 3 (3 and 4).
+            Assert.Equal(3.5, output.Value[4], 6);
+
+            Assert.True(new CustomIndicatorLoader("using System; class X { int }").HasErrors);
+        }
+
+        [Fact]
+        public void DrawingTool_AddedIsStored_UndoAndRedo()
+        {
+            var simulation = new Simulation(Quotes.Quotes);
+            var multiChart = NewMultiChart();
+            multiChart.Simulation = simulation;
+
+            multiChart.AddDrawingTool(new DrawingTool_HorizontalLine { Price = 1.105, Color = Color.Red });
+            var stored = new DrawingToolCollection(simulation, "EURUSD").Single();
+            Assert.Equal(1.105, Assert.IsType<DrawingTool_HorizontalLine>(stored).Price);
+
+            var tools = multiChart.DrawingTools;
+            tools.UndoRedo.Undo();
+            Assert.Equal(0, tools.Count);
+            Assert.Empty(new DrawingToolCollection(simulation, "EURUSD"));
+            Assert.True(tools.UndoRedo.CanRedo);
+            tools.UndoRedo.Redo();
+            Assert.Equal(1.105, ((DrawingTool_HorizontalLine)tools.Single()).Price);
+        }
+
+        [Fact]
+        public void IconTool_FontDrawsGlyphsNotBoxes()
+        {
+            // The icon tool and IconDialog draw glyphs of the shipped icon font; an empty box
+            // outline leaves far less ink than a filled heart.
+            using (var icons = new EvlaLia.Windows.Common.FontIcons(StaticPath("IconFonts")))
+            using (var bitmap = new Bitmap(40, 40))
+            using (var graphics = Graphics.FromImage(bitmap))
+            {
+                var icon = icons.GetFontAndIcon("fa-heart", 20).Value;
+                graphics.Clear(Color.White);
+                graphics.DrawString(icon.Value, icon.Key, Brushes.Black, 0, 0);
+                var ink = Enumerable.Range(0, 1600).Count(i => bitmap.GetPixel(i % 40, i / 40).R < 128);
+                Assert.True(ink > 100, "ink " + ink);
+            }
+        }
+
+        [Fact]
+        public void Template_SavedAndApplied_RestoresTypePanesAndIndicators()
+        {
+            var source = NewMultiChart();
+            source.Timeframe = Timeframe.H1;
+            source.FirstChart.Type = new ChartType_Bars_HeikinAshi();
+            source.FirstChart.Add(new Indicator_MovingAverage { Period = 9 });
+            var pane = new Chart { Type = new ChartType_Indicators(), Rect = new Rectangle(0, 0, 100, 100), MultiChart = source };
+            source.Charts.Add(pane);
+            pane.Add(new Indicator_RelativeStrengthIndex { Period = 5 });
+
+            var stream = new MemoryStream();
+            using (var writer = new Writer(stream))
+                new ChartTemplate { MultiChart = source }.Write(writer);
+
+            var target = NewMultiChart();
+            using (var reader = new Reader(new MemoryStream(stream.ToArray())))
+                new ChartTemplate { MultiChart = target }.Read(reader);
+
+            Assert.Equal("H1", target.Timeframe.Name);
+            Assert.IsType<ChartType_Bars_HeikinAshi>(target.FirstChart.Type);
+            Assert.Equal(9, Assert.IsType<Indicator_MovingAverage>(target.FirstChart.Indicators.Single()).Period);
+            Assert.Equal(2, target.Charts.Count);
+            Assert.Equal(5, Assert.IsType<Indicator_RelativeStrengthIndex>(target.Charts[1].Indicators.Single()).Period);
+
+            using (var reader = new Reader(new MemoryStream(new byte[] { 1, 65, 0, 0, 0, 0 })))
+                Assert.ThrowsAny<Exception>(() => new ChartTemplate { MultiChart = target }.Read(reader));
+        }
+    }
+}

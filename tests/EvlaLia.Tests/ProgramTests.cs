@@ -1,0 +1,283 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+using EvlaLia.Data.Quotes;
+using EvlaLia.Data.Simulations;
+using EvlaLia.Data.Simulations.Api;
+using EvlaLia.Incremental;
+using EvlaLia.Misc;
+using ApiServer = EvlaLia.Stubs.ApiServer;
+using EvlaLia.Windows;
+using EvlaLia.Windows.Common;
+using EvlaLia.Windows.Data;
+using EvlaLia.Windows.Forms;
+using EvlaLia.Windows.Windows;
+using Xunit;
+
+// Program's static members (settings, documents, the running flag) and MainForm.Current are shared
+// by every test class that builds the program's forms, so test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace EvlaLia.Tests
+{
+    /// <summary>
+    /// The program started the way Program.Run starts it, with its data under a temporary folder
+    /// and signed in to the local stand-in server, and its MainForm shown on a thread of its own
+    /// that runs the window messages and the work posted to it. (Mono's WindowsFormsSynchronizationContext
+    /// posts to the thread that first used it, which may be another test's.)
+    /// </summary>
+    public class ProgramFixture : IDisposable
+    {
+        /// <summary>
+        /// Kept after the run: the settings and the languages loaded from it stay in use.
+        /// </summary>
+        readonly string Folder = Path.Combine(Path.GetTempPath(), "ProgramTests." + Guid.NewGuid().ToString("N"));
+        readonly ApiServer Server;
+        readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
+        volatile bool Stopped;
+        readonly Dictionary<string, object> Saved = new[] { "IsRunning", "DataManager", "SDI" }.ToDictionary(x => x, x => typeof(Program).GetProperty(x).GetValue(null));
+        readonly MainForm SavedForm = MainForm.Current;
+        readonly Func<Progress, IDisposable> SavedProgress = Progress.ShowProgressIndicator;
+        readonly int SavedFrequency = Progress.UpdateFrequency;
+        readonly Dictionary<string, string> SavedDescriptions = Currency.Descriptions;
+        readonly string SavedDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        public readonly List<Exception> Errors = new List<Exception>();
+        public MainForm Form;
+
+        public ProgramFixture()
+        {
+            // Settings.DynamicDataFolder is the local application data folder.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Folder);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Server = new ApiServer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"), Path.Combine(Folder, "Run"));
+            Server.Start(port);
+
+            var thread = new Thread(() =>
+            {
+                WindowsFormsSynchronizationContext.AutoInstall = false;
+                SynchronizationContext.SetSynchronizationContext(new UiContext(this));
+                Application.ThreadException += (sender, e) => Errors.Add(e.Exception);
+                while (!Stopped)
+                {
+                    Application.DoEvents();
+                    if (Work.TryTake(out var work, 10))
+                        work();
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+
+            Run(() => Start("127.0.0.1:" + port + "/Simulator"));
+            var deadline = DateTime.Now.AddMinutes(2);
+            while (!Get(() => Form.Windows.Any()) && DateTime.Now < deadline)
+                Thread.Sleep(100);
+        }
+
+        static void Set(string property, object value) => typeof(Program).GetProperty(property).SetValue(null, value);
+
+        /// <summary>
+        /// What Program.Run does before Application.Run, with a stored login, no welcome form or
+        /// tips, and no check for updates.
+        /// </summary>
+        void Start(string apiUrl)
+        {
+            Set("IsRunning", true);
+            var settings = new Settings(Settings.DynamicDataFolder);
+            Set("Settings", settings);
+            settings["ApiUrl"] = apiUrl;
+            settings.ApiLogin = "demo";
+            settings.ApiPassword = "demo";
+            settings.WasWelcomeDialogShown = true;
+            settings.DontShowTipsOnStartup = true;
+            settings.CheckedForUpdates = DateTime.Now;
+
+            IncrementalORM.ClassFactory.Add<IncrementalTableAttribute>(typeof(Simulation).Assembly);
+            Set("Api", new ApiClient(settings.ApiUrl + "/", settings.ApiLogin, settings.ApiPassword) { Product = Settings.Product.Name + " v" + Settings.Product.Version, Https = settings.UseHTTPS, IID = settings.InstallationID, HID = settings.HardwareID, Demo = true });
+            Set("FontIcons", new FontIcons(Settings.StaticFolder.CombinePath("IconFonts")));
+            Set("Shortcuts", new Shortcuts(settings.Folder.CombinePath("Shortcuts")));
+            Set("Icons", new Icons(settings.IconsFolder));
+            Set("DataManager", new DataManager(settings.DataFolder, Program.Api));
+            Set("SDI", new SDI(settings.Folder.CombinePath("Simulations"), settings));
+
+            Form = new MainForm();
+            Form.Show();
+        }
+
+        /// <summary>
+        /// Runs the action on the form's thread and waits for it.
+        /// </summary>
+        public void Run(Action action)
+        {
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                Work.Add(() => { try { action(); } catch (Exception e) { error = e; } done.Set(); });
+                done.Wait();
+            }
+            if (error != null)
+                throw error;
+        }
+
+        class UiContext : SynchronizationContext
+        {
+            readonly ProgramFixture Fixture;
+
+            public UiContext(ProgramFixture fixture) => Fixture = fixture;
+
+            public override void Post(SendOrPostCallback d, object state) => Fixture.Work.Add(() =>
+            {
+                try { d(state); } catch (Exception e) { Fixture.Errors.Add(e); }
+            });
+        }
+
+        public T Get<T>(Func<T> get)
+        {
+            var result = default(T);
+            Run(() => result = get());
+            return result;
+        }
+
+        /// <summary>
+        /// Clicks the menu or toolbar item of that name, as a user would.
+        /// </summary>
+        public void Click(string name) => Run(() => Items(Form.Controls.OfType<Control>()).First(x => x.Name == name).PerformClick());
+
+        static IEnumerable<ToolStripItem> Items(IEnumerable<Control> controls) => controls
+            .SelectMany(x => (x is ToolStrip strip ? Items(strip.Items) : Enumerable.Empty<ToolStripItem>()).Concat(Items(x.Controls.OfType<Control>())));
+
+        static IEnumerable<ToolStripItem> Items(ToolStripItemCollection items) => items.OfType<ToolStripItem>()
+            .SelectMany(x => new[] { x }.Concat(x is ToolStripDropDownItem d ? Items(d.DropDownItems) : Enumerable.Empty<ToolStripItem>()));
+
+        public void Dispose()
+        {
+            Run(() =>
+            {
+                Program.SDI.Dispose();
+                Form.Dispose();
+                Program.DataManager.Dispose();
+                Stopped = true;
+            });
+            Server.Dispose();
+            foreach (var x in Saved)
+                Set(x.Key, x.Value);
+            typeof(MainForm).GetProperty("Current").SetValue(null, SavedForm);
+            Progress.ShowProgressIndicator = SavedProgress;
+            Progress.UpdateFrequency = SavedFrequency;
+            Currency.Descriptions = SavedDescriptions;
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", SavedDataHome);
+        }
+    }
+
+    /// <summary>
+    /// Start, the default workspace and the menus of the main window (jobs A, C and D), driven
+    /// through the program's own menu items.
+    /// </summary>
+    public class ProgramTests : IClassFixture<ProgramFixture>
+    {
+        readonly ProgramFixture App;
+
+        public ProgramTests(ProgramFixture app)
+        {
+            App = app;
+        }
+
+        [Fact]
+        public void Start_ShowsTheDefaultWorkspace()
+        {
+            var windows = App.Get(() => App.Form.Windows.ToArray());
+            Assert.Empty(App.Errors);
+
+            foreach (var type in new[] { typeof(Window_Tickers), typeof(Window_TickChart), typeof(Window_Trading), typeof(Window_Orders), typeof(Window_History), typeof(Window_BalanceChart), typeof(Window_Lessons) })
+                Assert.Contains(windows, x => x.GetType() == type);
+            Assert.Equal(new[] { "EURUSD", "GBPUSD", "USDJPY" }, App.Get(() => windows.OfType<Window_BarChart>().Select(x => x.Ticker.Name).OrderBy(x => x).ToArray()));
+        }
+
+        [Fact]
+        public void SimulationMenu_StartsSpeedsUpAndStops()
+        {
+            var simulation = App.Get(() => Program.SDI.Simulation);
+            var speed = simulation.Speed;
+
+            App.Click("menu_Simulation_Start");
+            Assert.True(simulation.IsRunning);
+            App.Click("menu_Simulation_SpeedUp");
+            Assert.True(simulation.Speed > speed);
+            App.Click("menu_Simulation_Stop");
+            Assert.False(simulation.IsRunning);
+        }
+
+        [Fact]
+        public void MouseWheel_SpeedsTheSimulationUpAndDown()
+        {
+            var simulation = App.Get(() => Program.SDI.Simulation);
+            var speed = simulation.Speed;
+
+            Assert.Equal(Settings.WheelActions.SimulationSpeed, App.Get(() => Program.SDI.OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 0, 0, 120), Keys.None, null, null)));
+            Assert.True(simulation.Speed > speed);
+            App.Run(() => Program.SDI.OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 0, 0, -120), Keys.None, null, null));
+            Assert.Equal(speed, simulation.Speed);
+        }
+
+        [Fact]
+        public void ViewMenu_HidesAndShowsADockedWindow_AndTheCompactMode()
+        {
+            App.Click("menu_View_Tickers");
+            Assert.DoesNotContain(App.Get(() => App.Form.Windows.ToArray()), x => x is Window_Tickers);
+            App.Click("menu_View_Tickers");
+            Assert.Contains(App.Get(() => App.Form.Windows.ToArray()), x => x is Window_Tickers);
+
+            App.Click("menu_View_CompactMode");
+            Assert.False(App.Get(() => App.Form.MainMenuStrip.Visible));
+            App.Click("toolbar_FullMode");
+            Assert.True(App.Get(() => App.Form.MainMenuStrip.Visible));
+        }
+
+        /// <summary>
+        /// File menu jobs on a document folder of their own: a new simulation takes the account
+        /// terms of the settings, and saving, reloading and opening give back its time.
+        /// </summary>
+        [Fact]
+        public void Simulation_NewSaveReloadOpen_KeepsTheAccountTermsAndTheTime()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "ProgramTests.SDI." + Guid.NewGuid().ToString("N"));
+            var settings = new Settings(folder) { Currency = "EUR", CurrencyFormatting = "{0} EUR", InitialBalance = 5000, Leverage = 100 };
+            try
+            {
+                using (var sdi = new SDI(Path.Combine(folder, "Simulations"), settings))
+                {
+                    sdi.New();
+                    var account = sdi.Simulation.Account;
+                    Assert.Equal(new object[] { "EUR", "{0} EUR", 5000d, 5000d, 100 }, new object[] { account.Currency, account.CurrencyFormatting, account.InitialBalance, account.Balance, account.Leverage });
+
+                    var path = sdi.FilePath;
+                    var dateTime = sdi.Simulation.DateTime.AddHours(1);
+                    sdi.Simulation.DateTime = dateTime;
+                    sdi.Save(false);
+                    sdi.Simulation.DateTime = dateTime.AddHours(1);
+                    sdi.Reload();
+                    Assert.Equal(dateTime, sdi.Simulation.DateTime);
+
+                    Assert.True(sdi.TryClose(false));
+                    Assert.Null(sdi.Simulation);
+                    sdi.Open(sdi.Recent.First());
+                    Assert.Equal(new object[] { path, dateTime, 5000d }, new object[] { sdi.FilePath, sdi.Simulation.DateTime, sdi.Simulation.Account.InitialBalance });
+                }
+            }
+            finally
+            {
+                settings.TradingProgress.Dispose();
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}

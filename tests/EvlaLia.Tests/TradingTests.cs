@@ -1,0 +1,153 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using EvlaLia.Data.Simulations;
+using EvlaLia.Data.Simulations.Accounts;
+using EvlaLia.Incremental;
+using EvlaLia.Windows.Common;
+using EvlaLia.Windows.Controls;
+using EvlaLia.Windows.Forms;
+using EvlaLia.Windows.Windows;
+using WeifenLuo.WinFormsUI.Docking;
+using Xunit;
+
+namespace EvlaLia.Tests
+{
+    /// <summary>
+    /// Trading jobs through the program's own windows and menus over a simulation of TestQuotes,
+    /// paused at 10:00 of the first day (bid 1.10203). The settings and icons the menus read are
+    /// given to Program the way Program.Run gives them, over a temporary folder; the icons take
+    /// their scale from a main form.
+    /// </summary>
+    public class TradingTests : IDisposable
+    {
+        readonly TestQuotes Quotes = new TestQuotes();
+        /// <summary>
+        /// Kept for the whole run: another test class may find Program's settings set from it.
+        /// </summary>
+        static readonly string Folder = Path.Combine(Path.GetTempPath(), "TradingTests.Program");
+        readonly Simulation Simulation;
+
+        static TradingTests()
+        {
+            IncrementalORM.ClassFactory.Add<IncrementalTableAttribute>(typeof(Simulation).Assembly);
+        }
+
+        public TradingTests()
+        {
+            Directory.CreateDirectory(Folder);
+            var program = typeof(MainForm).Assembly.GetType("EvlaLia.Windows.Program");
+            lock (program)
+            {
+                if (program.GetProperty("Settings").GetValue(null) == null)
+                    program.GetProperty("Settings").SetValue(null, new EvlaLia.Windows.Settings(Folder));
+                if (program.GetProperty("Icons").GetValue(null) == null)
+                    program.GetProperty("Icons").SetValue(null, new Icons(Folder));
+                if (program.GetProperty("SDI").GetValue(null) == null)
+                    program.GetProperty("SDI").SetValue(null, new EvlaLia.Windows.SDI(Path.Combine(Folder, "Simulations"), null));
+                if (MainForm.Current == null)
+                    new MainForm();
+            }
+
+            Simulation = new Simulation(Quotes.Quotes);
+            using (var transaction = Simulation.Data.BeginTransaction())
+            {
+                Simulation.Data.Create<Account>();
+                transaction.Commit(Simulation.DateTime);
+            }
+            Simulation.DateTime = TestQuotes.Day1.AddHours(10);
+        }
+
+        public void Dispose() => Quotes.Dispose();
+
+        Order Buy(double lots)
+        {
+            using (var transaction = Simulation.BeginTransaction())
+            {
+                var order = Simulation.Account.CreateMarketOrder("EURUSD", (long)(lots * Simulation.Account.GetLotSize("EURUSD")), true, 0, 0);
+                transaction.Commit();
+                return order;
+            }
+        }
+
+        static void Invoke(object target, string handler) =>
+            target.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, new object[] { target, EventArgs.Empty });
+
+        static ToolStripMenuItem Item(ToolStripItemCollection items, string text) => items.OfType<ToolStripMenuItem>().Single(x => x.Text == text);
+
+        [Fact]
+        public void TradingPanel_Close_ClosesTheNewestOrder_EvenWhenBothOpenedInTheSameTick()
+        {
+            var older = Buy(1);
+            var newer = Buy(1);
+            using (var window = new Window_Trading { Simulation = Simulation })
+                Invoke(window, "OnClose");
+
+            Assert.True(newer.IsClosed);
+            Assert.True(older.IsOpen);
+        }
+
+        [Fact]
+        public void OrderMenu_PartiallyClose_ClosesThatShareAndKeepsTheRestOpen()
+        {
+            var order = Buy(2);
+            using (var menu = new OrderMenu(order))
+                Item(Item(menu.Items, "Partially Close").DropDownItems, "25%").PerformClick();
+
+            Assert.True(order.IsOpen);
+            Assert.Equal(150000, order.Size);
+            var part = Simulation.Account.Orders.All.Single(x => x.IsClosed);
+            Assert.Equal(50000, part.Size);
+        }
+
+        [Fact]
+        public void OrderMenu_TrailingStop_PutsTheStopThatFarBelowTheBid()
+        {
+            var order = Buy(1);
+            using (var menu = new OrderMenu(order))
+                Item(Item(menu.Items, "Trailing Stop").DropDownItems, "20").PerformClick();
+
+            Assert.Equal(20, order.TrailingStopLevel);
+            Assert.Equal(1.10203 - 0.0002, order.StopLossPrice, 5);
+        }
+
+        [Fact]
+        public void OrderMenu_Close_AndClearStopLoss()
+        {
+            Order order;
+            using (var transaction = Simulation.BeginTransaction())
+            {
+                order = Simulation.Account.CreateMarketOrder("EURUSD", 100000, true, 1.1, 0);
+                transaction.Commit();
+            }
+            using (var menu = new OrderMenu(order))
+                Item(menu.Items, "Clear Stop Loss").PerformClick();
+            Assert.Equal(0, order.StopLossPrice);
+
+            using (var menu = new OrderMenu(order))
+                Item(menu.Items, "Close").PerformClick();
+            Assert.True(order.IsClosed);
+            Assert.DoesNotContain(new OrderMenu(order).Items.OfType<ToolStripMenuItem>(), x => x.Text == "Close");
+        }
+    
+        [Fact]
+        public void Layout_SavedAndApplied_BringsTheWindowsBackWhereTheyWere()
+        {
+            var form = new MainForm();
+            var panel = new DockPanel { Dock = DockStyle.Fill, DocumentStyle = DocumentStyle.DockingWindow, Theme = new MyDarkTheme() };
+            typeof(MainForm).GetField("DockPanel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, panel);
+            form.Controls.Add(panel);
+            new Window_Trading().Show(panel, DockState.DockRight);
+            new Window_Trading().Show(panel, DockState.DockBottom);
+
+            var layout = (string)typeof(MainForm).GetMethod("GetLayout", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, null);
+            form.Windows.First().Close();
+            typeof(MainForm).GetMethod("SetLayout", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { layout });
+
+            Assert.Equal(new[] { DockState.DockRight, DockState.DockBottom }, form.Windows.OfType<Window_Trading>().Select(x => x.DockState).OrderBy(x => x != DockState.DockRight).ToArray());
+            form.Dispose();
+        }
+    }
+}
