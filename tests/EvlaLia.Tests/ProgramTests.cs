@@ -243,6 +243,35 @@ namespace EvlaLia.Tests
         }
 
         /// <summary>
+        /// A key assigned to a chart-toolbar command reaches it through the chart window's
+        /// ProcessCmdKey; the screenshot goes to the screenshots folder as a PNG.
+        /// </summary>
+        [Fact]
+        public void ChartShortcut_SavesAScreenshotToTheFolder()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "ProgramTests.Shots." + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                App.Run(() =>
+                {
+                    Program.Settings.ScreenshotsFolder = folder;
+                    Program.Shortcuts["ScreenshotToFolder"] = "Ctrl+F12";
+                    var chart = App.Form.Windows.OfType<Window_BarChart>().Last();
+                    var args = new object[] { new Message(), Keys.Control | Keys.F12 };
+                    Assert.True((bool)typeof(Window_BarChart).GetMethod("ProcessCmdKey", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(chart, args));
+                });
+                using (var image = System.Drawing.Image.FromFile(Directory.GetFiles(folder, "*.png").Single()))
+                    Assert.Equal(System.Drawing.Imaging.ImageFormat.Png, image.RawFormat);
+            }
+            finally
+            {
+                App.Run(() => Program.Shortcuts["ScreenshotToFolder"] = null);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
         /// File menu jobs on a document folder of their own: a new simulation takes the account
         /// terms of the settings, and saving, reloading and opening give back its time.
         /// </summary>

@@ -9,6 +9,7 @@ using EvlaLia.Incremental;
 using EvlaLia.Windows.Common;
 using EvlaLia.Windows.Controls;
 using EvlaLia.Windows.Forms;
+using EvlaLia.Windows.Forms.Orders;
 using EvlaLia.Windows.Windows;
 using WeifenLuo.WinFormsUI.Docking;
 using Xunit;
@@ -47,6 +48,8 @@ namespace EvlaLia.Tests
                     program.GetProperty("Icons").SetValue(null, new Icons(Folder));
                 if (program.GetProperty("SDI").GetValue(null) == null)
                     program.GetProperty("SDI").SetValue(null, new EvlaLia.Windows.SDI(Path.Combine(Folder, "Simulations"), null));
+                if (program.GetProperty("Shortcuts").GetValue(null) == null)
+                    program.GetProperty("Shortcuts").SetValue(null, new Shortcuts(Path.Combine(Folder, "Shortcuts")));
                 if (MainForm.Current == null)
                     new MainForm();
             }
@@ -132,6 +135,59 @@ namespace EvlaLia.Tests
             Assert.DoesNotContain(new OrderMenu(order).Items.OfType<ToolStripMenuItem>(), x => x.Text == "Close");
         }
     
+        /// <summary>
+        /// A chart window over the simulation, built the way a running program builds it.
+        /// </summary>
+        Window_BarChart Chart()
+        {
+            var running = typeof(MainForm).Assembly.GetType("EvlaLia.Windows.Program").GetProperty("IsRunning");
+            running.SetValue(null, true);
+            try { return new Window_BarChart { Ticker = Quotes.Ticker, Simulation = Simulation }; }
+            finally { running.SetValue(null, false); }
+        }
+
+        static void Set(object target, string field, string text) =>
+            ((Control)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target)).Text = text;
+
+        [Fact]
+        public void NewOrderForm_MarketBuy_AndSellLimitAtTheTarget()
+        {
+            var chart = Chart();
+            var form = chart.NewOrderForm;
+            Set(form, "marketOrder_VolumeTextBox", "0.5");
+            Invoke(form, "OnMarketOrder_Buy");
+            var market = Simulation.Account.Orders.All.Single();
+            Assert.True(market.IsOpen && market.IsLong);
+            Assert.Equal(50000, market.Size);
+
+            form.Type = NewOrderForm.OrderTypes.SellLimit;
+            form.TargetPrice = 1.1030;
+            Invoke(form, "OnLimitOrder_Order");
+            var limit = Simulation.Account.Orders.All.Single(x => x != market);
+            Assert.False(limit.IsLong);
+            Assert.Equal(1.1030, limit.TargetPrice, 5);
+            chart.Dispose();
+        }
+
+        [Fact]
+        public void UpdateOrderForm_SetsStopLossAndTakeProfit_AndClosesPart()
+        {
+            var order = Buy(2);
+            var chart = Chart();
+            var form = new UpdateOrderForm(chart, order);
+            Set(form, "stopLossPriceTextBox", "1.10000");
+            Set(form, "takeProfitPriceTextBox", "1.10500");
+            Assert.Equal(1.1, order.StopLossPrice, 5);
+            Assert.Equal(1.105, order.TakeProfitPrice, 5);
+
+            Set(form, "closeVolumeTextBox", "0.5");
+            Invoke(form, "OnCloseOrder");
+            Assert.True(order.IsOpen);
+            Assert.Equal(150000, order.Size);
+            Assert.Equal(50000, Simulation.Account.Orders.All.Single(x => x.IsClosed).Size);
+            chart.Dispose();
+        }
+
         [Fact]
         public void Layout_SavedAndApplied_BringsTheWindowsBackWhereTheyWere()
         {

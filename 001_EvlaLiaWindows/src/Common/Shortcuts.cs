@@ -50,7 +50,7 @@ namespace EvlaLia.Windows.Common
 
     /// <summary>
     /// Every menu item with a string Tag becomes a command that clicks it. Keys set on the item
-    /// in the designer are its default shortcut.
+    /// in the designer, or the keys its shortcut text names, are its default shortcut.
     /// </summary>
     public void Add(MenuStrip menu)
     {
@@ -64,8 +64,9 @@ namespace EvlaLia.Windows.Common
       if (item.Tag is string id && item.DropDownItems.Count == 0)
       {
         Add(new Command { ID = id, Name = name, Action = item.PerformClick });
-        if (item.ShortcutKeys != System.Windows.Forms.Keys.None && !Keys.ContainsKey(id))
-          Keys[id] = ToString(item.ShortcutKeys);
+        var keys = item.ShortcutKeys != System.Windows.Forms.Keys.None ? ToString(item.ShortcutKeys) : item.ShortcutKeyDisplayString;
+        if (keys.HasValue() && !Keys.ContainsKey(id))
+          Keys[id] = keys;
       }
 
       foreach (var child in item.DropDownItems.OfType<ToolStripMenuItem>())
