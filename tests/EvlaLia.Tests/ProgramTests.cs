@@ -243,6 +243,42 @@ namespace EvlaLia.Tests
         }
 
         /// <summary>
+        /// A key assigned to a step of the step list runs it from the main window once a
+        /// simulation is open; the time moves by the step and no further than the data.
+        /// </summary>
+        [Fact]
+        public void StepShortcut_MovesTheTimeForwardAndStopsAtTheEnd()
+        {
+            var simulation = App.Get(() => Program.SDI.Simulation);
+            var start = simulation.DateTime;
+            var processCmdKey = typeof(MainForm).GetMethod("ProcessCmdKey", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            bool Press(Keys keys) => App.Get(() => (bool)processCmdKey.Invoke(App.Form, new object[] { new Message(), keys }));
+            try
+            {
+                App.Run(() =>
+                {
+                    App.Form.ShowBarChart(App.Form.Windows.OfType<Window_BarChart>().First().Ticker);
+                    Program.Shortcuts["Simulation/StepForward/1 hour"] = "Ctrl+F";
+                    Program.Shortcuts["Simulation/StepForward/1 day"] = "Ctrl+D";
+                });
+                Assert.True(Press(Keys.Control | Keys.F));
+                Assert.Equal(start.AddHours(1), simulation.DateTime);
+                for (var i = 0; i < 10; i++)
+                    Press(Keys.Control | Keys.D);
+                Assert.Equal(simulation.MaxDateTime, simulation.DateTime);
+            }
+            finally
+            {
+                App.Run(() =>
+                {
+                    Program.Shortcuts["Simulation/StepForward/1 hour"] = null;
+                    Program.Shortcuts["Simulation/StepForward/1 day"] = null;
+                    simulation.DateTime = start;
+                });
+            }
+        }
+
+        /// <summary>
         /// A key assigned to a chart-toolbar command reaches it through the chart window's
         /// ProcessCmdKey; the screenshot goes to the screenshots folder as a PNG.
         /// </summary>

@@ -247,7 +247,7 @@ namespace EvlaLia.Windows.Forms
 		{
 			// A chart flagged as activated wins over the dock panel's active content. The first
 			// chart is a fallback only while no ticker is active yet.
-			var window = Windows.OfType<Window_BarChart>().FirstOrDefault(x => x.IsActivated) ?? DockPanel.ActiveContent as Window_BarChart;
+			var window = Windows.OfType<Window_BarChart>().FirstOrDefault(x => x.IsActivated) ?? DockPanel.ActiveContent as Window_BarChart ?? (DockPanel.ActiveContent == null ? DockPanel.ActiveDocument as Window_BarChart : null);
 
 			if (ActiveTicker == null)
 				window = window ?? Windows.OfType<Window_BarChart>().FirstOrDefault();
@@ -498,6 +498,8 @@ namespace EvlaLia.Windows.Forms
 				window.Simulation = Simulation;
 
 			OnActiveTickerChanged(this, new EventArgs());
+			// The speed, step, mode, chart and layout commands take their keys from here on.
+			UpdateShortcuts();
 		}
 
 		bool CanStartSimulation
