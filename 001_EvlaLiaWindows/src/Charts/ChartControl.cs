@@ -253,7 +253,7 @@ namespace EvlaLia.Windows.Charts
         void OnMouseDown(object sender, MouseEventArgs e)
         {
             // Under Mono the wheel goes to the focused control, not to the one under the mouse.
-            if (Type.GetType("Mono.Runtime") != null) Focus();
+            if (Common.Win.IsMono) Focus();
             // Right and middle buttons are never passed to the chart.
             if (e.Button == MouseButtons.Right || e.Button == MouseButtons.Middle)
                 return;

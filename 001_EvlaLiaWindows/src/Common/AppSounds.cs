@@ -148,7 +148,7 @@ namespace EvlaLia.Windows.Common
       // Keeps the device volume matched to Volume before every sound; SystemVolume does the 0..100
       // scaling. Only Windows has the wave output device API; elsewhere the system mixer's volume
       // stays as it is.
-      if (Environment.OSVersion.Platform == PlatformID.Win32NT && SystemVolume != Volume) SystemVolume = Volume;
+      if (Win.IsWindows && SystemVolume != Volume) SystemVolume = Volume;
 
       var sound = new ObjectProperties(this)[soundName];
       if (!sound.HasValue()) return false;

@@ -31,7 +31,7 @@ namespace EvlaLia.Windows.Common
         var family = PrivateFontCollection.Families[PrivateFontCollection.Families.Length - 1];
         // libgdiplus draws fonts of a PrivateFontCollection as empty boxes; off Windows the family
         // installed on the system under the same name is used when there is one.
-        if (Environment.OSVersion.Platform != PlatformID.Win32NT && new InstalledFontCollection().Families.Any(x => x.Name == family.Name)) family = new FontFamily(family.Name);
+        if (!Win.IsWindows && new InstalledFontCollection().Families.Any(x => x.Name == family.Name)) family = new FontFamily(family.Name);
         var collection = new FontCollection(family);
         Collections.Add(collection);
         var lines = file.ReadAllLines();

@@ -17,14 +17,10 @@ namespace EvlaLia.Windows.Common
     [DllImport("user32")]
     private static extern int RegisterWindowMessage(string message);
     /// <summary>
-    /// Every process gets the same message id for the same string.
+    /// Every process gets the same message id for the same string. Only Windows has window
+    /// messages between processes; elsewhere the running copy is not woken.
     /// </summary>
-    public static int ActivateMessage = IsWindows ? RegisterWindowMessage("WM_ACTIVATEINSTANCE") : -1;
-
-    /// <summary>
-    /// Mono has no window messages between processes, so there the running copy is not woken.
-    /// </summary>
-    static bool IsWindows => Environment.OSVersion.Platform == PlatformID.Win32NT;
+    public static int ActivateMessage = Win.IsWindows ? RegisterWindowMessage("WM_ACTIVATEINSTANCE") : -1;
 
     public SingleInstance()
     {
@@ -32,7 +28,7 @@ namespace EvlaLia.Windows.Common
       {
         AlreadyRunning = true;
         // 0xffff broadcasts to all top-level windows, including the running copy.
-        if (IsWindows)
+        if (Win.IsWindows)
           PostMessage((IntPtr)0xffff, ActivateMessage, IntPtr.Zero, IntPtr.Zero);
       }
     }

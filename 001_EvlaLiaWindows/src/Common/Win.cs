@@ -16,7 +16,12 @@ namespace EvlaLia.Windows.Common
   /// </summary>
   public static class Win
   {
-    static readonly bool IsWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
+    public static readonly bool IsWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
+
+    /// <summary>
+    /// Mono's WinForms, on any system, where some of its behaviour differs from .NET's.
+    /// </summary>
+    public static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
 
     #region Dialogs
 

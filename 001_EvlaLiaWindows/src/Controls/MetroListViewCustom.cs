@@ -94,7 +94,7 @@ namespace EvlaLia.Windows.Controls
 
         private void ShowVerticalScrollbar()
         {
-            if (verticalScrollbarAlwaysVisible && IsHandleCreated && System.Environment.OSVersion.Platform == System.PlatformID.Win32NT)
+            if (verticalScrollbarAlwaysVisible && IsHandleCreated && Common.Win.IsWindows)
                 ShowScrollBar(Handle, SB_VERT, true);
         }
 

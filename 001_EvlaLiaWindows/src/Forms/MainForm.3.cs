@@ -347,7 +347,7 @@ public partial class MainForm
             // Items are built into newItems, away from the live menu, and are attached only in the
             // completion callback. Mono never shows a drop-down made on another thread, so there
             // they are built on this thread.
-            Action<Action, Action<Exception>> run = Type.GetType("Mono.Runtime") == null
+            Action<Action, Action<Exception>> run = !Win.IsMono
                 ? Background.Run
                 : (Action<Action, Action<Exception>>)((action, done) =>
                                                       {

@@ -198,7 +198,7 @@ namespace EvlaLia.Windows.Forms
             DockPanel.ActiveContentChanged += OnActiveTickerChanged;
             // Under Mono the dock panel does not follow the focus, so ActiveContent stays empty and
             // the active document tells which chart is active.
-            if (Type.GetType("Mono.Runtime") != null) DockPanel.ActiveDocumentChanged += OnActiveTickerChanged;
+            if (Win.IsMono) DockPanel.ActiveDocumentChanged += OnActiveTickerChanged;
 
             toolStripContainer.SetStyle();
             toolStripContainer.ContentPanel.Controls.Add(DockPanel);
