@@ -93,6 +93,35 @@ namespace EvlaLia.Tests
         }
 
         [Fact]
+        public void BarCache_AfterAJumpInTime_FetchesTheTimesNotCachedYet()
+        {
+            // The first fetches reach both ends of the data; times far from them are still fetched.
+            var bars = Quotes.Bars(Timeframe.M1);
+            var cache = new EvlaLia.Windows.Charts.Cache.BarCache(Quotes.Ticker, Timeframe.M1, new ChartType_Bars_Candlestick());
+            Assert.Equal(6, cache.GetDateTimesTo(bars[5].DateTime, 100).Count());
+            Assert.Equal(4, cache.GetDateTimesFrom(bars[bars.Length - 4].DateTime, 100).Count());
+
+            Assert.Equal(bars.Skip(200).Take(50).Reverse().Select(x => x.DateTime), cache.GetDateTimesTo(bars[249].DateTime, 50));
+            Assert.Equal(bars.Skip(100).Take(50).Select(x => x.DateTime), cache.GetDateTimesFrom(bars[100].DateTime, 50));
+        }
+
+        [Fact]
+        public void LineBreakAndPointAndFigure_DrawTheirBarsUpToTheSimulationTime()
+        {
+            var multiChart = NewMultiChart();
+            multiChart.DateTime = TestQuotes.Day2.AddHours(14).AddMinutes(29);
+            foreach (var type in new ChartType_Bars[] { new ChartType_Bars_LineBreak(), new ChartType_Bars_PointAndFigure() })
+            {
+                multiChart.FirstChart.Type = type;
+                var closes = Quotes.Bars(type.Timeframe);
+                type.PrepareDraw();
+
+                Assert.NotEmpty(type.Bars);
+                Assert.Equal(closes.Last(x => x.DateTime <= multiChart.DateTime).DateTime, type.Bars.Last().DateTime);
+            }
+        }
+
+        [Fact]
         public void Zoom_StepsAndStopsAtTheLimits()
         {
             var settings = new ChartSettings { HorizontalZoom = 10 };

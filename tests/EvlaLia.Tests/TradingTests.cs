@@ -6,6 +6,9 @@ using System.Windows.Forms;
 using EvlaLia.Data.Simulations;
 using EvlaLia.Data.Simulations.Accounts;
 using EvlaLia.Incremental;
+using EvlaLia.Reflection.Properties;
+using EvlaLia.Windows.Charts;
+using EvlaLia.Windows.Charts.DrawingTools;
 using EvlaLia.Windows.Common;
 using EvlaLia.Windows.Controls;
 using EvlaLia.Windows.Forms;
@@ -185,6 +188,48 @@ namespace EvlaLia.Tests
             Assert.True(order.IsOpen);
             Assert.Equal(150000, order.Size);
             Assert.Equal(50000, Simulation.Account.Orders.All.Single(x => x.IsClosed).Size);
+            chart.Dispose();
+        }
+
+        [Fact]
+        public void SelectedTrendLine_LineEndDropDownSetsEachEnd()
+        {
+            var chart = Chart();
+            var line = new DrawingTool_TrendLine();
+            chart.MultiChart.AddDrawingTool(line);
+            var toolbar = (DrawingToolToolbar)typeof(Window_BarChart).GetField("drawingToolToolbar", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chart);
+            toolbar.Tool = line;
+            foreach (var end in new[] { LineEnds.Dot, LineEnds.Ray, LineEnds.Segment })
+            {
+                var dropDown = toolbar.Items.OfType<ToolStripDropDownButton>().Single(x => ((Property)x.Tag).Name == "LeftEnd");
+                Item(dropDown.DropDownItems, end.ToString()).PerformClick();
+                Assert.Equal(end, line.LeftEnd);
+            }
+            chart.Dispose();
+        }
+
+        [Fact]
+        public void RewindToStart_GoesToTheDayItAsksAbout()
+        {
+            var chart = Chart();
+            // The move is announced to the main form's windows.
+            typeof(MainForm).GetField("DockPanel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(new MainForm(), new DockPanel());
+            string question = null;
+            using (var timer = new Timer { Interval = 100 })
+            {
+                // Mono's message box is a form that keeps its text in a field of its own.
+                timer.Tick += (sender, args) =>
+                {
+                    var box = Application.OpenForms.OfType<Form>().FirstOrDefault(x => x.GetType().Name == "MessageBoxForm");
+                    if (box == null) return;
+                    timer.Stop();
+                    question = (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+                    box.Controls.OfType<Button>().Single(x => x.Text == "OK").PerformClick();
+                };
+                timer.Start();
+                Invoke(chart, "OnRewindToStart");
+            }
+            Assert.Equal("Rewind to " + Simulation.DateTime.ToDateString() + "?", question);
             chart.Dispose();
         }
 

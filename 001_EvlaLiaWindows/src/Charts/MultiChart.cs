@@ -180,7 +180,7 @@ namespace EvlaLia.Windows.Charts
         {
             get
             {
-                var date = Timeframe.Reset(Ticker, DateTime);
+                var date = FirstChart.Type.Timeframe.Reset(Ticker, DateTime);
 
                 // Skip future dates
                 if(HorizontalScroll > 0)

@@ -230,12 +230,14 @@ namespace EvlaLia.Windows.Controls
         {
             var horiz = right ? "right" : "left";
             var theme = dark ? "black" : "white";
-            // Dot maps to a ray icon facing the side and Ray maps to a plain line icon. Any other
-            // member throws, so a new LineEnds member needs a case here.
+            // Dot maps to a ray icon facing the side, Ray maps to a plain line icon and Segment to
+            // the trend line tool's segment icon. Any other member throws, so a new LineEnds member
+            // needs a case here.
             switch (end)
             {
                 case LineEnds.Dot: return Program.Icons.GetDrawingToolIcon("horizontal_ray_{0}_{1}".R(horiz, theme));
                 case LineEnds.Ray: return Program.Icons.GetDrawingToolIcon("horizontal_line_{0}".R(theme));
+                case LineEnds.Segment: return Program.Icons.GetDrawingToolIcon("line_{0}".R(theme));
                 default: throw new NotSupportedException("Invalid line end: " + end);
             }
         }

@@ -1247,7 +1247,7 @@ namespace EvlaLia.Windows.Windows
         {
             if (Simulation != null)
             {
-                var dateTime = Ticker.MinDate + TimeSpan.FromDays(2);
+                var dateTime = Ticker.MinDate + TimeSpan.FromDays(1);
                 // Nothing changes unless the user confirms.
                 if (Win.ConfirmDialog(Format.R("Rewind to {0}?".Translate(), dateTime.ToDateString())))
                 {

@@ -79,10 +79,10 @@ namespace EvlaLia.Windows.Charts.Cache
                 {
                     // A forward fetch takes prefetch+1 times, starting with dateTime itself.
                     // Getting fewer than that marks the end of the data, and no forward fetch is
-                    // made again.
+                    // made again for a time already cached.
                     if (prefetch >= 0)
                     {
-                        if (!FetchedUntilTheEnd)
+                        if (!FetchedUntilTheEnd || index < 0)
                         {
                             var newItems =
                                 ChartType.GetDateTimesFrom(Ticker, Timeframe, dateTime)
@@ -97,7 +97,7 @@ namespace EvlaLia.Windows.Charts.Cache
                     {
                         // A backward fetch works the same way: prefetch -3 asks for 4 times ending
                         // at dateTime.
-                        if (!FetchedUntilTheBeginning)
+                        if (!FetchedUntilTheBeginning || index < 0)
                         {
                             var newItems =
                                 ChartType.GetDateTimesTo(Ticker, Timeframe, dateTime).Take(-prefetch + 1)
