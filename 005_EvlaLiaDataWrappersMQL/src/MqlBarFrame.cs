@@ -48,6 +48,13 @@ namespace EvlaLia.Data.Wrappers.MQL
         {
             Bars.AddLeft(bars);
             MqlBars.AddLeft(Bars.Items.Select(x => x.ToMqlBar()).ToArray());
+            MqlTime.AddLeft(MqlBars.Items.Select(x => x.Time.ToMqlDateTime()).ToArray());
+            MqlOpen.AddLeft(MqlBars.Items.Select(x => x.Open).ToArray());
+            MqlHigh.AddLeft(MqlBars.Items.Select(x => x.High).ToArray());
+            MqlLow.AddLeft(MqlBars.Items.Select(x => x.Low).ToArray());
+            MqlClose.AddLeft(MqlBars.Items.Select(x => x.Close).ToArray());
+            MqlVolume.AddLeft(MqlBars.Items.Select(x => x.Volume).ToArray());
+            MqlSpread.AddLeft(MqlBars.Items.Select(x => x.Spread).ToArray());
         }
 
         public Tick LastTick { get; private set; }

@@ -118,6 +118,26 @@ public class BuyAndClose : Series
 }
 ";
 
+        /// <summary>
+        /// Buys 0.1 lot on its first tick, numbered with the previous bar's close in points as
+        /// converted MQL4 reads it.
+        /// </summary>
+        const string LastCloseExpert = Runtime + @"
+[MqlIndicator]
+public class LastClose : Series
+{
+    public OrdersTotalDelegate OrdersTotal;
+    public OrderSendDelegate OrderSend;
+    public double Ask;
+
+    public void OnTick()
+    {
+        if (OrdersTotal() == 0)
+            OrderSend(""EURUSD"", (int)ENUM_ORDER_TYPE.OP_BUY, 0.1, Ask, 3, 0.0, 0.0, ""test"", (int)Math.Round(Close[1] * 100000), 0, -1);
+    }
+}
+";
+
         static MqlProgramTests()
         {
             // As the program does at start.
@@ -204,6 +224,30 @@ public class BuyAndClose : Series
                 Assert.Equal(start.AddMinutes(15), order.Closed);
             }
         }
+        /// <summary>
+        /// From the first tick on, Close[1] is the previous bar's: the 9:00 bar closes at the
+        /// 9:52:30 bid.
+        /// </summary>
+        [Fact]
+        public void Expert_OnAChartReadsThePreviousBarsClose()
+        {
+            using (var quotes = new TestQuotes())
+            {
+                var start = TestQuotes.Day1.AddHours(10);
+                var simulation = NewSimulation(quotes, start);
+                var backtester = new Backtester { Simulation = simulation, Ticker = quotes.Ticker, Timeframe = Timeframe.H1 };
+                backtester.Experts = new Expert[] { new Expert_MQL { FilePath = Write(quotes, "LastClose.cs", LastCloseExpert) } };
+
+                foreach (var time in new[] { start, start.AddSeconds(450) })
+                {
+                    simulation.DateTime = time;
+                    backtester.Simulate(quotes.Ticker.GetTick(time));
+                }
+
+                Assert.Equal(110193, simulation.Account.Orders.All.Single().MagicNumber);
+            }
+        }
+
         [Fact]
         public void Backtester_RunsTheExpertOverTheDateRange()
         {
