@@ -56,13 +56,14 @@ namespace EvlaLia.Data.Quotes
     }
 
     /// <summary>
-    /// Returns 0 instead of throwing, for example when the precision is beyond the divider table.
+    /// Rounds to the nearest whole point. Returns 0 instead of throwing, for example when the
+    /// precision is beyond the divider table.
     /// </summary>
     public static int ToInt32Safe(double value, byte precision)
     {
       try
       {
-        return (int)(value * DoublePrecisionDividers[precision]);
+        return (int)Math.Round(value * DoublePrecisionDividers[precision]);
       }
       catch
       {

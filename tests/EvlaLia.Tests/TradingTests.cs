@@ -191,6 +191,18 @@ namespace EvlaLia.Tests
             chart.Dispose();
         }
 
+        /// <summary>
+        /// Bought at 1.10207, the 10:07:30 bid of 1.10273 is 66 points, as the money says.
+        /// </summary>
+        [Fact]
+        public void Order_ProfitInPoints_AgreesWithTheMoney()
+        {
+            var order = Buy(1);
+            Simulation.DateTime = TestQuotes.Day1.AddHours(10).AddSeconds(450);
+            Assert.Equal(66, order.ProfitPips);
+            Assert.Equal(66, order.Profit, 2);
+        }
+
         [Fact]
         public void SelectedTrendLine_LineEndDropDownSetsEachEnd()
         {
