@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using EvlaLia.Data.Quotes;
 using EvlaLia.Data.Simulations;
 using EvlaLia.Data.Simulations.Api;
+using EvlaLia.Data.Simulations.Lessons;
 using EvlaLia.Incremental;
 using EvlaLia.Misc;
 using ApiServer = EvlaLia.Stubs.ApiServer;
@@ -304,6 +305,43 @@ namespace EvlaLia.Tests
             {
                 App.Run(() => Program.Shortcuts["ScreenshotToFolder"] = null);
                 Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// Practice starts the exercise with no orders and the reset balance: an order left with a
+        /// take profit that the exercise's prices pass is gone, not closed into its account.
+        /// </summary>
+        [Fact]
+        public void LessonPractice_StartsWithNoOrdersAndTheResetBalance()
+        {
+            var simulation = App.Get(() => Program.SDI.Simulation);
+            var start = simulation.DateTime;
+            var lesson = new Lesson { ID = "t", Name = "Test" };
+            lesson.Exercises = new[] { new Exercise { Lesson = lesson, ID = 1, Ticker = "EURUSD", Started = new DateTime(2024, 3, 6, 8, 0, 0), Ended = new DateTime(2024, 3, 6, 16, 0, 0) } };
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            try
+            {
+                App.Run(() =>
+                {
+                    using (var transaction = simulation.BeginTransaction())
+                    {
+                        simulation.Account.CreateMarketOrder("EURUSD", 100000, true, 0, 1.0855);
+                        transaction.Commit();
+                    }
+                    var window = App.Form.Windows.OfType<Window_Lessons>().Single();
+                    window.Ticker = simulation.Quotes["EURUSD"];
+                    typeof(Window_Lessons).GetProperty("Lesson", flags).SetValue(window, lesson);
+                    typeof(Window_Lessons).GetMethod("OnPractice", flags).Invoke(window, new object[] { window, EventArgs.Empty });
+                    simulation.IsRunning = false;
+                    simulation.Simulate(lesson.Exercises[0].Started.AddMinutes(30));
+                });
+                Assert.Empty(simulation.Account.Orders.All);
+                Assert.Equal(simulation.Account.InitialBalance, simulation.Account.Balance);
+            }
+            finally
+            {
+                App.Run(() => simulation.DateTime = start);
             }
         }
 

@@ -428,6 +428,8 @@ namespace EvlaLia.Windows.Windows
                 Simulation.Account.Balance = Simulation.Account.InitialBalance;
                 transaction.Commit();
             }
+            // The account's cached order lists still hold the deleted orders until flushed.
+            Simulation.Account.Orders.Flush();
 
             Simulation.IsRunning = true;
 
