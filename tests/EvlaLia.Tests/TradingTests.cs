@@ -203,6 +203,25 @@ namespace EvlaLia.Tests
             Assert.Equal(66, order.Profit, 2);
         }
 
+        /// <summary>
+        /// The edit dialog opens with the money of the order's own stop loss and take profit.
+        /// </summary>
+        [Fact]
+        public void UpdateOrderForm_OpensWithTheOrdersMoney()
+        {
+            Order order;
+            using (var transaction = Simulation.BeginTransaction())
+            {
+                order = Simulation.Account.CreateMarketOrder("EURUSD", 50000, true, 1.10151, 1.10287);
+                transaction.Commit();
+            }
+            var chart = Chart();
+            var form = new UpdateOrderForm(chart, order);
+            string Text(string field) => ((Control)typeof(UpdateOrderForm).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Text;
+            Assert.Equal(("-$28.00", "$40.00"), (Text("stopLossMoneyTextBox"), Text("takeProfitMoneyTextBox")));
+            chart.Dispose();
+        }
+
         [Fact]
         public void SelectedTrendLine_LineEndDropDownSetsEachEnd()
         {

@@ -139,9 +139,10 @@ namespace EvlaLia.Windows.Forms.Orders
 			limitOrder_VolumeComboBox.CustomButton.Image = Program.Icons["Menu"];
 			limitOrder_VolumeComboBox.CustomButton.MouseDown += this.OnSelectVolume;
 
-			// This must stay the last step of the constructor, so money labels are computed only
-			// once all fields are assigned.
+			// Set only once all fields are assigned, so money labels are computed from then on,
+			// first for the order as the dialog opens.
 			this.Initialized = true;
+			this.UpdateProfit();
 		}
 
 		private Ticker Ticker
