@@ -147,6 +147,33 @@ namespace EvlaLia.Tests
         }
 
         /// <summary>
+        /// Files that end together end the download once: each gives one DownloadFinished, and
+        /// only the last one's handler, however long the one before takes, finds nothing left.
+        /// </summary>
+        [Fact]
+        public void Download_OfSeveralFiles_EndsOnce()
+        {
+            var files = Directory.GetFiles(Path.Combine(Served, "Files", "Quotes", "Forex", "EURUSD"));
+            int finished = 0, ends = 0;
+            using (var downloads = new DownloadManager(Path.Combine(Folder, "Quotes.Forex", ".downloads"), "Quotes.Forex", Api()))
+            {
+                downloads.DownloadFinished += (sender, args) =>
+                {
+                    // As the data manager imports before it asks whether the download is over.
+                    Thread.Sleep(500);
+                    if (!downloads.IsDownloading) Interlocked.Increment(ref ends);
+                    Interlocked.Increment(ref finished);
+                };
+                Program.Settings.DownloadThreads = 5;
+                downloads.Add(files.Select(x => new Download { Path = "Quotes/Forex/EURUSD/" + Path.GetFileName(x), Size = new FileInfo(x).Length }));
+                downloads.IsActive = true;
+                WaitFor(() => finished == files.Length);
+                Thread.Sleep(1000);
+            }
+            Assert.Equal((files.Length, 1), (finished, ends));
+        }
+
+        /// <summary>
         /// A language loaded from the server is saved and, after the restart, translates the menu
         /// keys; the keys it has are the program's own. A key it lacks shows the text given and is
         /// kept for the translators.

@@ -116,7 +116,9 @@ namespace EvlaLia.Windows.Data
 			MeasureSpeed();
 			Autosave();
 
-			if (!IsActive) return;
+			// A tick that finds a download ending skips its turn, so a download is never started
+			// twice.
+			if (!IsActive || !Monitor.TryEnter(Downloads)) return;
 
 			while (Tasks.Count < Program.Settings.DownloadThreads)
 			{
@@ -148,25 +150,30 @@ namespace EvlaLia.Windows.Data
 					break;
 				}
 			}
+			Monitor.Exit(Downloads);
 		}
 
 		private void OnDownloaded(object sender, EventArgs eventArgs)
 		{
 			var task = (DownloadTask)sender;
 
-			Tasks.Remove(task);
-			Downloads.Remove(task.Download);
-
-			_downloadedSize += task.Download.Size;
-			if (Downloads.Count == 0 && Tasks.Count == 0)
+			// Downloads end one at a time, so only the last one's handlers find the queue empty.
+			lock (Downloads)
 			{
-				_downloadedSize = 0;
-				TotalSize = 0;
+				Tasks.Remove(task);
+				Downloads.Remove(task.Download);
 
-				StateFolder.DeleteFilesInDirectory();
+				_downloadedSize += task.Download.Size;
+				if (Downloads.Count == 0 && Tasks.Count == 0)
+				{
+					_downloadedSize = 0;
+					TotalSize = 0;
+
+					StateFolder.DeleteFilesInDirectory();
+				}
+
+				DownloadFinished?.Invoke(this, new EventArgs<Download, string>(task.Download, task.FilePath));
 			}
-
-			DownloadFinished?.Invoke(this, new EventArgs<Download, string>(task.Download, task.FilePath));
 		}
 
 		private void OnCancelled(object sender, EventArgs eventArgs)
