@@ -240,6 +240,28 @@ namespace EvlaLia.Tests
         }
 
         /// <summary>
+        /// EDIT in a properties dialog changes the selected value and leaves the dialog open; OK
+        /// then keeps the edit (here a yes/no setting, which EDIT flips).
+        /// </summary>
+        [Fact]
+        public void PropertiesDialog_Edit_StaysOpen_AndOkKeepsTheEdit()
+        {
+            var settings = new Settings(Path.Combine(Folder, "Settings"));
+            var before = settings.SlowDownOnOrders;
+            using (var form = new EvlaLia.Windows.Editors.PropertiesForm { Object = new SettingsProperties(settings) })
+            {
+                void Click(string name) => ((Button)form.Controls.Find(name, false).Single()).PerformClick();
+                form.Shown += (sender, e) =>
+                {
+                    Click("editButton");
+                    form.BeginInvoke(new Action(() => Click("okButton")));
+                };
+                Assert.Equal(DialogResult.OK, form.ShowDialog());
+            }
+            Assert.NotEqual(before, settings.SlowDownOnOrders);
+        }
+
+        /// <summary>
         /// Menu items become commands with their designer keys; keys given in the shortcuts dialog
         /// are saved, and after a restart they, not the old ones, click the item.
         /// </summary>

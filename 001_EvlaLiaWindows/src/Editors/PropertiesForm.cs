@@ -220,7 +220,6 @@ namespace EvlaLia.Windows.Editors
             okButton.Text = "OK";
             okButton.UseVisualStyleBackColor = false;
 
-            editButton.DialogResult = DialogResult.OK;
             editButton.FlatStyle = FlatStyle.Flat;
             editButton.Font = new Font("Segoe UI", 9F, FontStyle.Regular, GraphicsUnit.Point, 204);
             editButton.ForeColor = Color.Black;
