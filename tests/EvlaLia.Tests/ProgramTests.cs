@@ -237,8 +237,11 @@ namespace EvlaLia.Tests
             App.Click("menu_View_Tickers");
             Assert.Contains(App.Get(() => App.Form.Windows.ToArray()), x => x is Window_Tickers);
 
+            // The toolbar, with its Full Mode button, stays within the top panel.
+            var toolbar = App.Get(() => App.Form.MainMenuStrip.Parent.Controls["toolbar"]);
             App.Click("menu_View_CompactMode");
             Assert.False(App.Get(() => App.Form.MainMenuStrip.Visible));
+            Assert.True(App.Get(() => toolbar.Parent.ClientRectangle.Contains(toolbar.Bounds)));
             App.Click("toolbar_FullMode");
             Assert.True(App.Get(() => App.Form.MainMenuStrip.Visible));
         }

@@ -466,6 +466,10 @@ namespace EvlaLia.Windows.Forms
 					SuspendLayout();
 					toolStripContainer.SuspendLayout();
 					mainMenu.Visible = false;
+					// Mono's tool-strip panel keeps the row of a hidden menu, which pushes the
+					// toolbar out of sight; there the menu leaves the panel, and full mode adds it
+					// back ahead of the toolbar.
+					if (Win.IsMono) toolStripContainer.TopToolStripPanel.Controls.Remove(mainMenu);
 					DisplayHeader = false;
 					Padding = new Padding(0);
 					Invalidate(true);
@@ -478,6 +482,11 @@ namespace EvlaLia.Windows.Forms
 				{
 					SuspendLayout();
 					toolStripContainer.SuspendLayout();
+					if (Win.IsMono)
+					{
+						toolStripContainer.TopToolStripPanel.Controls.Remove(toolbar);
+						toolStripContainer.TopToolStripPanel.Controls.AddRange(new Control[] { mainMenu, toolbar });
+					}
 					mainMenu.Visible = true;
 					DisplayHeader = true;
 					Padding = new Padding(10);
