@@ -247,6 +247,26 @@ namespace EvlaLia.Tests
         }
 
         /// <summary>
+        /// The Windows menu's next and previous walk every chart, and the Trading window follows
+        /// the chart they activate.
+        /// </summary>
+        [Fact]
+        public void WindowsMenu_NextAndPrevious_WalkAllCharts_AndTheTradingWindowFollows()
+        {
+            string Active() => App.Get(() => App.Form.ActiveBarChart.Ticker.Name);
+            var seen = new List<string>();
+            for (var i = 0; i < 3; i++)
+            {
+                App.Click("menu_Windows_Next");
+                seen.Add(Active());
+                Assert.Equal(seen.Last(), App.Get(() => App.Form.Windows.OfType<Window_Trading>().First().Ticker.Name));
+            }
+            Assert.Equal(new[] { "EURUSD", "GBPUSD", "USDJPY" }, seen.OrderBy(x => x));
+            App.Click("menu_Windows_Previous");
+            Assert.Equal(seen[1], Active());
+        }
+
+        /// <summary>
         /// A key assigned to a step of the step list runs it from the main window once a
         /// simulation is open; the time moves by the step and no further than the data.
         /// </summary>

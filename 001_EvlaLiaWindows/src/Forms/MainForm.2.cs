@@ -245,9 +245,10 @@ namespace EvlaLia.Windows.Forms
 
 		void OnActiveTickerChanged(object sender, EventArgs e)
 		{
-			// A chart flagged as activated wins over the dock panel's active content. The first
-			// chart is a fallback only while no ticker is active yet.
-			var window = Windows.OfType<Window_BarChart>().FirstOrDefault(x => x.IsActivated) ?? DockPanel.ActiveContent as Window_BarChart ?? (DockPanel.ActiveContent == null ? DockPanel.ActiveDocument as Window_BarChart : null);
+			// A chart flagged as activated wins over the dock panel's active content. Under Mono,
+			// which keeps neither up to date, the chart that tells it is activated wins, else the
+			// last one that did. The first chart is a fallback only while no ticker is active yet.
+			var window = (Win.IsMono ? sender as Window_BarChart ?? ActiveBarChart : null) ?? Windows.OfType<Window_BarChart>().FirstOrDefault(x => x.IsActivated) ?? DockPanel.ActiveContent as Window_BarChart ?? (DockPanel.ActiveContent == null ? DockPanel.ActiveDocument as Window_BarChart : null);
 
 			if (ActiveTicker == null)
 				window = window ?? Windows.OfType<Window_BarChart>().FirstOrDefault();

@@ -196,9 +196,16 @@ namespace EvlaLia.Windows.Forms
                     (ThemeBase)new MyLightTheme()
             };
             DockPanel.ActiveContentChanged += OnActiveTickerChanged;
-            // Under Mono the dock panel does not follow the focus, so ActiveContent stays empty and
-            // the active document tells which chart is active.
-            if (Win.IsMono) DockPanel.ActiveDocumentChanged += OnActiveTickerChanged;
+            // Under Mono the dock panel follows neither the focus nor the tabs, so a chart tells
+            // that it is the active one when its tab shows it or a click enters it.
+            if (Win.IsMono) DockPanel.ContentAdded += (sender, e) =>
+            {
+                if (e.Content is EvlaLia.Windows.Windows.Window_BarChart chart)
+                {
+                    chart.VisibleChanged += (o, args) => { if (chart.Visible && chart.Ticker != null) OnActiveTickerChanged(chart, args); };
+                    chart.Chart.Enter += (o, args) => OnActiveTickerChanged(chart, args);
+                }
+            };
 
             toolStripContainer.SetStyle();
             toolStripContainer.ContentPanel.Controls.Add(DockPanel);
