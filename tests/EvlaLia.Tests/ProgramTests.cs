@@ -16,6 +16,7 @@ using EvlaLia.Misc;
 using ApiServer = EvlaLia.Stubs.ApiServer;
 using EvlaLia.Windows;
 using EvlaLia.Windows.Common;
+using EvlaLia.Windows.Controls;
 using EvlaLia.Windows.Data;
 using EvlaLia.Windows.Forms;
 using EvlaLia.Windows.Windows;
@@ -264,6 +265,23 @@ namespace EvlaLia.Tests
             Assert.Equal(new[] { "EURUSD", "GBPUSD", "USDJPY" }, seen.OrderBy(x => x));
             App.Click("menu_Windows_Previous");
             Assert.Equal(seen[1], Active());
+        }
+
+        /// <summary>
+        /// A click on the arrow part of a left-toolbar button below the top one opens its
+        /// drop-down.
+        /// </summary>
+        [Fact]
+        public void DrawingToolsButton_ArrowClick_OpensTheDropDown()
+        {
+            App.Run(() =>
+            {
+                var button = App.Form.Windows.OfType<Window_BarChart>().First(x => x.Visible).DrawingToolsToolbar.Items.OfType<DrawingToolsButton>().Last();
+                var click = new MouseEventArgs(MouseButtons.Left, 1, button.Bounds.Right - 2, button.Bounds.Top + button.Bounds.Height / 2, 0);
+                typeof(ToolStripItem).GetMethod("OnMouseDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(button, new object[] { click });
+                Assert.True(button.DropDown.Visible);
+                button.HideDropDown();
+            });
         }
 
         /// <summary>

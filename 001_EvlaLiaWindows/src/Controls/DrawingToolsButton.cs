@@ -135,6 +135,16 @@ namespace EvlaLia.Windows.Controls
             ActiveCommand.Action();
         }
 
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            // Mono tests the arrow part from y = 0 rather than from the button's top, so in the
+            // vertical strip only the top button's arrow opened its drop-down.
+            if (Common.Win.IsMono && e.X >= DropDownButtonBounds.Left && !DropDown.Visible)
+                ShowDropDown();
+            else
+                base.OnMouseDown(e);
+        }
+
         public void Add(Command command)
         {
             Commands.Add(command);
