@@ -15,6 +15,7 @@ using EvlaLia.Incremental;
 using EvlaLia.Misc;
 using ApiServer = EvlaLia.Stubs.ApiServer;
 using EvlaLia.Windows;
+using EvlaLia.Windows.Charts.DrawingTools;
 using EvlaLia.Windows.Common;
 using EvlaLia.Windows.Controls;
 using EvlaLia.Windows.Data;
@@ -282,6 +283,37 @@ namespace EvlaLia.Tests
                 Assert.True(button.DropDown.Visible);
                 button.HideDropDown();
             });
+        }
+
+        /// <summary>
+        /// Every chart registers the same drawing-tool commands; the key acts on the active chart,
+        /// not on the one opened last.
+        /// </summary>
+        [Fact]
+        public void DrawingToolShortcut_ActsOnTheActiveChart()
+        {
+            var id = DrawingTool.Factory.GetName<DrawingTool_HorizontalLine>();
+            var charts = App.Get(() => App.Form.Windows.OfType<Window_BarChart>().ToArray());
+            try
+            {
+                App.Run(() =>
+                {
+                    App.Form.ShowBarChart(charts[0].Ticker);
+                    Program.Shortcuts[id] = "Ctrl+Shift+H";
+                    var message = new Message();
+                    Assert.True(Program.Shortcuts.ProcessCmdKey(ref message, Keys.Control | Keys.Shift | Keys.H));
+                    Assert.Equal(new[] { true, false, false }, charts.Select(x => x.DrawingTool is DrawingTool_HorizontalLine));
+                });
+            }
+            finally
+            {
+                App.Run(() =>
+                {
+                    Program.Shortcuts[id] = null;
+                    foreach (var chart in charts)
+                        chart.DrawingTool = null;
+                });
+            }
         }
 
         /// <summary>

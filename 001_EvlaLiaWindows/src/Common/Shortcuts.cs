@@ -40,12 +40,13 @@ namespace EvlaLia.Windows.Common
     }
 
     /// <summary>
-    /// The commands of a drawing-tools button that may have shortcuts, under their own IDs.
+    /// The commands of a drawing-tools button that may have shortcuts, under their own IDs. Every
+    /// chart registers the same IDs, so a command runs on the active chart.
     /// </summary>
     public void Add(Controls.DrawingToolsButton button)
     {
       foreach (var command in button.Commands.Where(x => x.CanHaveShortcuts))
-        Add(new Command { ID = command.ID, Name = "Drawing".Translate() + "/" + button.ID.Translate() + "/" + command.Title, Action = command.Action });
+        Add(new Command { ID = command.ID, Name = "Drawing".Translate() + "/" + button.ID.Translate() + "/" + command.Title, Action = () => Forms.MainForm.Current.ActiveBarChart?.OnShortcut(command.ID) });
     }
 
     /// <summary>
