@@ -89,16 +89,16 @@ namespace EvlaLia.Windows
 
 		public void Open()
 		{
-			var path = Win.OpenFileDialog("Open Simulation".Translate(), Extention, Filter);
+			var path = Win.OpenFileDialog("Open Simulation".Translate(), Extention, Filter, Folder);
 			if (path.HasValue())
 				Open(path);
 		}
 
+		/// <summary>
+		/// The open simulation is closed only once the new one loaded.
+		/// </summary>
 		public void Open(string path)
 		{
-			if (!TryClose(true))
-				return;
-
 			var simulation = new Simulation(Program.DataManager.ActiveQuotesDataSet.Quotes);
 			simulation.Load(path);
 
@@ -107,6 +107,9 @@ namespace EvlaLia.Windows
 				Win.ErrorDialog(simulation.Error.Translate() + "\n" + path, "Can't open simulation".Translate());
 				return;
 			}
+
+			if (!TryClose(true))
+				return;
 
 			Attach(simulation, path);
 
@@ -157,7 +160,7 @@ namespace EvlaLia.Windows
 			if (Simulation == null)
 				return;
 
-			var path = Win.SaveFileDialog("Save Simulation As".Translate(), SimulationName + Extention, Extention, Filter);
+			var path = Win.SaveFileDialog("Save Simulation As".Translate(), SimulationName + Extention, Extention, Filter, Folder);
 			if (!path.HasValue())
 				return;
 

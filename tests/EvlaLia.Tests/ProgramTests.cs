@@ -419,6 +419,141 @@ namespace EvlaLia.Tests
         }
 
         /// <summary>
+        /// Windows > Layouts > Manage Layouts and the chart's Templates > Manage open their folder
+        /// without an error.
+        /// </summary>
+        [Fact]
+        public void ManageLayoutsAndTemplates_OpenTheFolder()
+        {
+            App.Click("menu_Windows_Layouts_Manage");
+            App.Click("toolbar_Templates_Manage");
+        }
+
+        /// <summary>
+        /// A second copy of the program of the same user finds the first one running and ends.
+        /// </summary>
+        [Fact]
+        public void Start_SecondCopyOfTheSameUser_Ends()
+        {
+            using (var first = new SingleInstance())
+            using (var second = System.Diagnostics.Process.Start("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EvlaLia.Windows.exe") + "\""))
+            {
+                Assert.False(first.AlreadyRunning);
+                var ended = second.WaitForExit(30000);
+                if (!ended)
+                    second.Kill();
+                Assert.True(ended && second.ExitCode == 0);
+            }
+        }
+
+        /// <summary>
+        /// The login form's link shows its whole text, and the updates form's text box ends above
+        /// its buttons.
+        /// </summary>
+        [Fact]
+        public void LoginAndUpdatesForms_DrawTheirControlsWhole()
+        {
+            using (var form = new EvlaLia.Windows.Forms.Onboarding.LoginForm())
+            {
+                var link = (LinkLabel)form.GetType().GetField("resetPasswordLabel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(form);
+                form.Show();
+                using (var bitmap = new System.Drawing.Bitmap(link.Width, link.Height))
+                {
+                    link.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, link.Width, link.Height));
+                    var background = bitmap.GetPixel(0, 0);
+                    var left = Enumerable.Range(0, link.Width).First(x => Enumerable.Range(0, link.Height).Any(y => bitmap.GetPixel(x, y) != background));
+                    Assert.True(left + TextRenderer.MeasureText(link.Text, link.Font).Width <= link.Width + 4);
+                }
+            }
+            using (var form = new UpdatesForm())
+            {
+                form.Show();
+                var controls = form.Controls.OfType<Control>().ToArray();
+                Assert.True(controls.OfType<TextBox>().Single().Bottom < controls.OfType<Button>().Min(x => x.Top));
+            }
+        }
+
+        /// <summary>
+        /// Runs the action while the dialogs it opens are answered as the user would: the file
+        /// name typed into a file dialog and OK, any other box closed.
+        /// </summary>
+        static void Answering(string fileName, Action action)
+        {
+            using (var timer = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                // One dialog a tick, the topmost; OK is pressed after the tick, which may open a box.
+                timer.Tick += (sender, e) =>
+                {
+                    var form = Application.OpenForms.OfType<Form>().LastOrDefault(x => x.Modal);
+                    if (form?.AcceptButton is Button ok && form.ActiveControl is ComboBox name && name.Text == "")
+                    {
+                        name.Text = fileName;
+                        form.BeginInvoke(new Action(ok.PerformClick));
+                    }
+                    else
+                        form?.Close();
+                };
+                timer.Start();
+                action();
+            }
+        }
+
+        /// <summary>
+        /// Opening a file that is not a simulation tells so and keeps the open simulation.
+        /// </summary>
+        [Fact]
+        public void Simulation_FailedOpen_KeepsTheOpenSimulation()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "ProgramTests.SDI." + Guid.NewGuid().ToString("N"));
+            var settings = new Settings(folder);
+            try
+            {
+                using (var sdi = new SDI(Path.Combine(folder, "Simulations"), settings))
+                {
+                    sdi.New();
+                    var simulation = sdi.Simulation;
+                    var path = Path.Combine(folder, "Not a simulation.simulation");
+                    File.WriteAllText(path, "text");
+                    Answering(null, () => sdi.Open(path));
+                    Assert.Same(simulation, sdi.Simulation);
+                }
+            }
+            finally
+            {
+                settings.TradingProgress.Dispose();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// The Open dialog starts in the simulations folder: the bare name of a simulation there
+        /// opens it.
+        /// </summary>
+        [Fact]
+        public void Simulation_OpenDialog_StartsInTheSimulationsFolder()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "ProgramTests.SDI." + Guid.NewGuid().ToString("N"));
+            var settings = new Settings(folder);
+            try
+            {
+                using (var sdi = new SDI(Path.Combine(folder, "Simulations"), settings))
+                {
+                    sdi.New();
+                    var path = sdi.FilePath;
+                    Assert.True(sdi.TryClose(false));
+                    Answering(Path.GetFileName(path), () => sdi.Open());
+                    Assert.NotNull(sdi.Simulation);
+                    Assert.Equal(path, sdi.FilePath);
+                }
+            }
+            finally
+            {
+                settings.TradingProgress.Dispose();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
         /// File menu jobs on a document folder of their own: a new simulation takes the account
         /// terms of the settings, and saving, reloading and opening give back its time.
         /// </summary>

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
 
@@ -7,10 +8,15 @@ namespace EvlaLia.Windows.Common
   public class SingleInstance : IDisposable
   {
     /// <summary>
-    /// The name is system-wide, so every copy of the tool opens the same mutex.
+    /// On Windows the name is system-wide, so every copy of the tool opens the same mutex.
     /// </summary>
     private readonly Mutex Mutex = new Mutex(true, "EvlaLia.SingleInstance");
     public readonly bool AlreadyRunning;
+    /// <summary>
+    /// Mono keeps a named mutex to its own process. A lock on a file in the user's folder is seen
+    /// by every process of that user and goes with the process that holds it.
+    /// </summary>
+    private readonly FileStream LockFile;
 
     [DllImport("user32")]
     private static extern bool PostMessage(IntPtr hwnd, int msg, IntPtr wparam, IntPtr lparam);
@@ -24,6 +30,17 @@ namespace EvlaLia.Windows.Common
 
     public SingleInstance()
     {
+      if (Win.IsMono)
+        try
+        {
+          LockFile = new FileStream(Settings.DynamicDataFolder.CombinePath("SingleInstance.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+          LockFile.Lock(0, 1);
+        }
+        catch (IOException)
+        {
+          AlreadyRunning = true;
+        }
+
       if (!Mutex.WaitOne(TimeSpan.Zero, true))
       {
         AlreadyRunning = true;
@@ -37,6 +54,7 @@ namespace EvlaLia.Windows.Common
     {
       // Only the copy that owns the mutex releases it.
       if (!AlreadyRunning) Mutex.ReleaseMutex();
+      LockFile?.Dispose();
     }
   }
 }

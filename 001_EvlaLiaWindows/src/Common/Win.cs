@@ -64,20 +64,20 @@ namespace EvlaLia.Windows.Common
     }
 
     /// <summary>
-    /// Returns the chosen path, or null when the dialog is cancelled.
+    /// Returns the chosen path, or null when the dialog is cancelled. It starts in the folder, when given.
     /// </summary>
-    public static string OpenFileDialog(string title, string defaultExtention, string filter)
+    public static string OpenFileDialog(string title, string defaultExtention, string filter, string folder = null)
     {
-      using (var dialog = new OpenFileDialog { Title = title, DefaultExt = defaultExtention, Filter = filter })
+      using (var dialog = new OpenFileDialog { Title = title, DefaultExt = defaultExtention, Filter = filter, InitialDirectory = folder })
         return dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : null;
     }
 
     /// <summary>
-    /// Returns the chosen path, or null when the dialog is cancelled.
+    /// Returns the chosen path, or null when the dialog is cancelled. It starts in the folder, when given.
     /// </summary>
-    public static string SaveFileDialog(string title, string fileName, string defaultExtention, string filter)
+    public static string SaveFileDialog(string title, string fileName, string defaultExtention, string filter, string folder = null)
     {
-      using (var dialog = new SaveFileDialog { Title = title, FileName = fileName, DefaultExt = defaultExtention, Filter = filter })
+      using (var dialog = new SaveFileDialog { Title = title, FileName = fileName, DefaultExt = defaultExtention, Filter = filter, InitialDirectory = folder })
         return dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : null;
     }
 
@@ -91,7 +91,8 @@ namespace EvlaLia.Windows.Common
         if (IsWindows)
           Process.Start(url);
         else
-          Process.Start("xdg-open", url);
+          // Quoted, so a path with spaces stays one argument.
+          Process.Start("xdg-open", "\"" + url + "\"");
       }
       catch { }
     }

@@ -798,7 +798,7 @@ public partial class MainForm
 
     private void On_Windows_Layouts_Manage(object sender, EventArgs e)
     {
-        Process.Start(Program.Settings.LayoutsFolder);
+        Win.OpenBrowser(Program.Settings.LayoutsFolder);
     }
 
     private void On_Windows_TileHorizontally(object sender, EventArgs e)

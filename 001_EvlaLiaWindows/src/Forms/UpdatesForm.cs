@@ -34,10 +34,11 @@ namespace EvlaLia.Windows.Forms
             AutoScaleMode = AutoScaleMode.Dpi;
             ClientSize = new Size(560, 404);
             MinimumSize = new Size(400, 300);
+            // Before the controls: Mono moves the anchored buttons by a padding set after them.
+            Padding = new Padding(20, 60, 20, 20);
             Controls.AddRange(new Control[] { textLabel, changesTextBox, okButton, cancelButton });
             AcceptButton = okButton;
             CancelButton = cancelButton;
-            Padding = new Padding(20, 60, 20, 20);
             ShadowType = MetroFormShadowType.None;
             StartPosition = FormStartPosition.CenterScreen;
             Text = "Updates";

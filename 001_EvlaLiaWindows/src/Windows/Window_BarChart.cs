@@ -1611,7 +1611,7 @@ namespace EvlaLia.Windows.Windows
 
         private void OnManageTemplates(object sender, EventArgs e)
         {
-            Process.Start(Program.Settings.TemplatesFolder);
+            Win.OpenBrowser(Program.Settings.TemplatesFolder);
         }
 
         public void LoadTemplate(string name)
@@ -1821,7 +1821,7 @@ namespace EvlaLia.Windows.Windows
             mql.DropDown.Items.Add(new ToolStripSeparator());
 
             var openMqlFolderItem = new ToolStripMenuItem("Open Folder".Translate(), Program.Icons["Folder"]);
-            openMqlFolderItem.Click += (o, args) => Process.Start(Program.Settings.MQLIndicatorsSourceFolder);
+            openMqlFolderItem.Click += (o, args) => Win.OpenBrowser(Program.Settings.MQLIndicatorsSourceFolder);
             mql.DropDown.Items.Add(openMqlFolderItem);
 
             var learnMoreMqlItem = new ToolStripMenuItem("Learn more...".Translate()) { Image = Program.Icons["Help"] };
@@ -1838,7 +1838,7 @@ namespace EvlaLia.Windows.Windows
             custom.DropDown.Items.Add(new ToolStripSeparator());
 
             var openFolderItem = new ToolStripMenuItem("Open Folder".Translate(), Program.Icons["Folder"]);
-            openFolderItem.Click += (o, args) => Process.Start(Program.Settings.CustomIndicatorsFolder);
+            openFolderItem.Click += (o, args) => Win.OpenBrowser(Program.Settings.CustomIndicatorsFolder);
             custom.DropDown.Items.Add(openFolderItem);
 
             var learnMoreItem = new ToolStripMenuItem("Learn more...".Translate()) { Image = Program.Icons["Help"] };
@@ -2020,7 +2020,7 @@ namespace EvlaLia.Windows.Windows
                     if (loader.HasErrors)
                     {
                         if (Win.YesNoCancelDialog(Format.R("{0} compilation errors found. Edit code?".Translate(), loader.Errors.Length.ToInvariantString()), "Can't add indicator".Translate()) == DialogResult.Yes)
-                            Process.Start(filePath);
+                            Win.OpenBrowser(filePath);
                         return;
                     }
 
@@ -2095,7 +2095,7 @@ namespace EvlaLia.Windows.Windows
         {
             var indicator = ClickedIndicator as Indicator_Custom;
             if (indicator != null)
-                Process.Start(indicator.FilePath);
+                Win.OpenBrowser(indicator.FilePath);
         }
 
         private void OnIndicators(object sender, EventArgs e)
@@ -2146,7 +2146,7 @@ namespace EvlaLia.Windows.Windows
             mql.DropDown.Items.Add(new ToolStripSeparator());
 
             var openMqlFolderItem = new ToolStripMenuItem("Open Folder".Translate(), Program.Icons["Folder"]);
-            openMqlFolderItem.Click += (o, args) => Process.Start(Program.Settings.MQLExpertsSourceFolder);
+            openMqlFolderItem.Click += (o, args) => Win.OpenBrowser(Program.Settings.MQLExpertsSourceFolder);
             mql.DropDown.Items.Add(openMqlFolderItem);
 
             var learnMoreMqlItem = new ToolStripMenuItem("Learn more...".Translate()) { Image = Program.Icons["Help"] };

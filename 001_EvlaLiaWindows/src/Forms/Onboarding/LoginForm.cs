@@ -31,7 +31,8 @@ namespace EvlaLia.Windows.Forms.Onboarding
             passwordTextBox = new TextBox { Location = new Point(20, 140), Size = new Size(360, 23), UseSystemPasswordChar = true };
             errorLabel = new Label { Location = new Point(20, 170), Size = new Size(360, 36), ForeColor = Color.OrangeRed };
             signUpLabel = new LinkLabel { Location = new Point(20, 212), Size = new Size(170, 20), Text = "Sign up" };
-            resetPasswordLabel = new LinkLabel { Location = new Point(200, 212), Size = new Size(180, 20), Text = "Forgot password?", TextAlign = ContentAlignment.TopRight };
+            // Mono's LinkLabel moves right-aligned text right once more and cuts it off.
+            resetPasswordLabel = new LinkLabel { Location = new Point(200, 212), Size = new Size(180, 20), Text = "Forgot password?", TextAlign = Win.IsMono ? ContentAlignment.TopLeft : ContentAlignment.TopRight };
             okButton = new Button { Location = new Point(174, 246), Size = new Size(100, 28), Text = "Login", Tag = "Button.Login", FlatStyle = FlatStyle.Flat };
             cancelButton = new Button { Location = new Point(280, 246), Size = new Size(100, 28), Text = "Cancel", Tag = "Button.Cancel", DialogResult = DialogResult.Cancel, FlatStyle = FlatStyle.Flat };
 
