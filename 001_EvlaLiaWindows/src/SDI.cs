@@ -95,10 +95,14 @@ namespace EvlaLia.Windows
 		}
 
 		/// <summary>
-		/// The open simulation is closed only once the new one loaded.
+		/// Another open simulation is closed only once the new one loaded.
 		/// </summary>
 		public void Open(string path)
 		{
+			// The open file itself is offered for saving before it is read again.
+			if (path == FilePath && !TryClose(true))
+				return;
+
 			var simulation = new Simulation(Program.DataManager.ActiveQuotesDataSet.Quotes);
 			simulation.Load(path);
 

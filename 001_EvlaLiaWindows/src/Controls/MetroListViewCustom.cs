@@ -107,7 +107,15 @@ namespace EvlaLia.Windows.Controls
             if (count == 0)
                 return;
 
-            EnsureVisible(System.Math.Max(0, System.Math.Min(index, count - 1)));
+            try
+            {
+                EnsureVisible(System.Math.Max(0, System.Math.Min(index, count - 1)));
+            }
+            catch (System.ArgumentOutOfRangeException) when (Common.Win.IsMono)
+            {
+                // Mono scrolls past the bar's range while the list is too small to show the row,
+                // so there is nothing to scroll then.
+            }
         }
 
         /// <summary>
