@@ -79,6 +79,16 @@ namespace MetroFramework.Forms
         }
 
         /// <summary>
+        /// While the header is displayed, the top of the padding keeps the 60 pixels the title is
+        /// drawn in, so content never covers it.
+        /// </summary>
+        public new Padding Padding
+        {
+            get { return base.Padding; }
+            set { base.Padding = displayHeader && value.Top < 60 ? new Padding(value.Left, 60, value.Right, value.Bottom) : value; }
+        }
+
+        /// <summary>
         /// Largest size, in pixels, a background image is drawn at.
         /// </summary>
         public int BackMaxSize { get; set; } = 50;
@@ -99,7 +109,7 @@ namespace MetroFramework.Forms
             {
                 using (var font = new Font(Font.FontFamily, 24f, FontStyle.Regular, GraphicsUnit.Pixel))
                 {
-                    var header = new Rectangle(Padding.Left, 0, ClientSize.Width - Padding.Horizontal, Padding.Top);
+                    var header = new Rectangle(Padding.Left, 0, ClientSize.Width - Padding.Horizontal, 60);
                     TextRenderer.DrawText(e.Graphics, Text, font, header, ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.SingleLine | TextFormatFlags.NoPrefix);
                 }
             }
