@@ -224,6 +224,7 @@ public class LastClose : Series
                 Assert.Equal(start.AddMinutes(15), order.Closed);
             }
         }
+
         /// <summary>
         /// From the first tick on, Close[1] is the previous bar's: the 9:00 bar closes at the
         /// 9:52:30 bid.

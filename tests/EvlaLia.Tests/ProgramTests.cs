@@ -453,31 +453,35 @@ namespace EvlaLia.Tests
         [Fact]
         public void LoginAndUpdatesForms_DrawTheirControlsWhole()
         {
-            using (var form = new EvlaLia.Windows.Forms.Onboarding.LoginForm())
+            App.Run(() =>
             {
-                var link = (LinkLabel)form.GetType().GetField("resetPasswordLabel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(form);
-                form.Show();
-                using (var bitmap = new System.Drawing.Bitmap(link.Width, link.Height))
+                using (var form = new EvlaLia.Windows.Forms.Onboarding.LoginForm())
                 {
-                    link.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, link.Width, link.Height));
-                    var background = bitmap.GetPixel(0, 0);
-                    var left = Enumerable.Range(0, link.Width).First(x => Enumerable.Range(0, link.Height).Any(y => bitmap.GetPixel(x, y) != background));
-                    Assert.True(left + TextRenderer.MeasureText(link.Text, link.Font).Width <= link.Width + 4);
+                    var link = (LinkLabel)form.GetType().GetField("resetPasswordLabel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(form);
+                    form.Show();
+                    using (var bitmap = new System.Drawing.Bitmap(link.Width, link.Height))
+                    {
+                        link.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, link.Width, link.Height));
+                        var background = bitmap.GetPixel(0, 0);
+                        var left = Enumerable.Range(0, link.Width).First(x => Enumerable.Range(0, link.Height).Any(y => bitmap.GetPixel(x, y) != background));
+                        Assert.True(left + TextRenderer.MeasureText(link.Text, link.Font).Width <= link.Width + 4);
+                    }
                 }
-            }
-            using (var form = new UpdatesForm())
-            {
-                form.Show();
-                var controls = form.Controls.OfType<Control>().ToArray();
-                Assert.True(controls.OfType<TextBox>().Single().Bottom < controls.OfType<Button>().Min(x => x.Top));
-            }
+                using (var form = new UpdatesForm())
+                {
+                    form.Show();
+                    var controls = form.Controls.OfType<Control>().ToArray();
+                    Assert.True(controls.OfType<TextBox>().Single().Bottom < controls.OfType<Button>().Min(x => x.Top));
+                }
+            });
         }
 
         /// <summary>
         /// Runs the action while the dialogs it opens are answered as the user would: the file
-        /// name typed into a file dialog and OK, any other box closed.
+        /// name typed into a file dialog and OK, any other box closed. All runs on the program's
+        /// thread, the one thread that draws.
         /// </summary>
-        static void Answering(string fileName, Action action)
+        void Answering(string fileName, Action action) => App.Run(() =>
         {
             using (var timer = new System.Windows.Forms.Timer { Interval = 200 })
             {
@@ -496,41 +500,14 @@ namespace EvlaLia.Tests
                 timer.Start();
                 action();
             }
-        }
-
-        /// <summary>
-        /// Opening a file that is not a simulation tells so and keeps the open simulation.
-        /// </summary>
-        [Fact]
-        public void Simulation_FailedOpen_KeepsTheOpenSimulation()
-        {
-            var folder = Path.Combine(Path.GetTempPath(), "ProgramTests.SDI." + Guid.NewGuid().ToString("N"));
-            var settings = new Settings(folder);
-            try
-            {
-                using (var sdi = new SDI(Path.Combine(folder, "Simulations"), settings))
-                {
-                    sdi.New();
-                    var simulation = sdi.Simulation;
-                    var path = Path.Combine(folder, "Not a simulation.simulation");
-                    File.WriteAllText(path, "text");
-                    Answering(null, () => sdi.Open(path));
-                    Assert.Same(simulation, sdi.Simulation);
-                }
-            }
-            finally
-            {
-                settings.TradingProgress.Dispose();
-                Directory.Delete(folder, true);
-            }
-        }
+        });
 
         /// <summary>
         /// The Open dialog starts in the simulations folder: the bare name of a simulation there
-        /// opens it.
+        /// opens it. Opening a file that is not a simulation tells so and keeps the open one.
         /// </summary>
         [Fact]
-        public void Simulation_OpenDialog_StartsInTheSimulationsFolder()
+        public void Simulation_Open_StartsInTheSimulationsFolder_AndAFailedOpenKeepsTheSimulation()
         {
             var folder = Path.Combine(Path.GetTempPath(), "ProgramTests.SDI." + Guid.NewGuid().ToString("N"));
             var settings = new Settings(folder);
@@ -542,8 +519,14 @@ namespace EvlaLia.Tests
                     var path = sdi.FilePath;
                     Assert.True(sdi.TryClose(false));
                     Answering(Path.GetFileName(path), () => sdi.Open());
-                    Assert.NotNull(sdi.Simulation);
+                    var simulation = sdi.Simulation;
+                    Assert.NotNull(simulation);
                     Assert.Equal(path, sdi.FilePath);
+
+                    var notASimulation = Path.Combine(folder, "Not a simulation.simulation");
+                    File.WriteAllText(notASimulation, "text");
+                    Answering(null, () => sdi.Open(notASimulation));
+                    Assert.Same(simulation, sdi.Simulation);
                 }
             }
             finally
