@@ -203,6 +203,10 @@ namespace EvlaLia.Tests
             foreach (var type in new[] { typeof(Window_Tickers), typeof(Window_TickChart), typeof(Window_Trading), typeof(Window_Orders), typeof(Window_History), typeof(Window_BalanceChart), typeof(Window_Lessons) })
                 Assert.Contains(windows, x => x.GetType() == type);
             Assert.Equal(new[] { "EURUSD", "GBPUSD", "USDJPY" }, App.Get(() => windows.OfType<Window_BarChart>().Select(x => x.Ticker.Name).OrderBy(x => x).ToArray()));
+
+            // The first simulation's file holds these windows, which File > Open restores.
+            var layout = App.Get(() => { var saved = new Simulation(Program.DataManager.ActiveQuotesDataSet.Quotes); saved.Load(Program.SDI.FilePath); return saved.Layout; });
+            Assert.Contains(Window.Factory.GetName<Window_BarChart>(), layout);
         }
 
         [Fact]
@@ -249,23 +253,33 @@ namespace EvlaLia.Tests
         }
 
         /// <summary>
-        /// The Windows menu's next and previous walk every chart, and the Trading window follows
-        /// the chart they activate.
+        /// With the charts tiled, the Windows menu's next and previous and Alt+N walk every chart,
+        /// and the Trading window follows the chart they activate.
         /// </summary>
         [Fact]
         public void WindowsMenu_NextAndPrevious_WalkAllCharts_AndTheTradingWindowFollows()
         {
             string Active() => App.Get(() => App.Form.ActiveBarChart.Ticker.Name);
-            var seen = new List<string>();
-            for (var i = 0; i < 3; i++)
+            App.Click("menu_Windows_TileVertically");
+            try
             {
-                App.Click("menu_Windows_Next");
-                seen.Add(Active());
-                Assert.Equal(seen.Last(), App.Get(() => App.Form.Windows.OfType<Window_Trading>().First().Ticker.Name));
+                var seen = new List<string>();
+                for (var i = 0; i < 3; i++)
+                {
+                    App.Click("menu_Windows_Next");
+                    seen.Add(Active());
+                    Assert.Equal(seen.Last(), App.Get(() => App.Form.Windows.OfType<Window_Trading>().First().Ticker.Name));
+                }
+                Assert.Equal(new[] { "EURUSD", "GBPUSD", "USDJPY" }, seen.OrderBy(x => x));
+                App.Click("menu_Windows_Previous");
+                Assert.Equal(seen[1], Active());
+                App.Run(() => Program.Shortcuts.First(x => x.ID == "Windows/3").Action());
+                Assert.Equal(App.Get(() => App.Form.Windows.OfType<Window_BarChart>().Last().Ticker.Name), Active());
             }
-            Assert.Equal(new[] { "EURUSD", "GBPUSD", "USDJPY" }, seen.OrderBy(x => x));
-            App.Click("menu_Windows_Previous");
-            Assert.Equal(seen[1], Active());
+            finally
+            {
+                App.Click("menu_Windows_Dock");
+            }
         }
 
         /// <summary>

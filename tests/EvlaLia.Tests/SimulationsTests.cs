@@ -81,6 +81,10 @@ namespace EvlaLia.Tests
             Simulation.StepBack(Ticker, Timeframe.H1, Simulation.ParseStep("1 bar"));
             Assert.Equal(Start.AddHours(-1), Simulation.DateTime);
             Assert.Equal(Simulation.InvalidStep, Simulation.ParseStep("99 ticks"));
+
+            // A jump forward that is not a whole number of the 10 s chunks lands on its time.
+            Simulation.StepForward(Ticker, Timeframe.M1, new TimeSpan(1, 0, 3));
+            Assert.Equal(Start.AddSeconds(3), Simulation.DateTime);
         }
 
         [Fact]

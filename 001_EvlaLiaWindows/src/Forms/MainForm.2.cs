@@ -237,7 +237,7 @@ namespace EvlaLia.Windows.Forms
 			if (activate)
 			{
 				window.Activate();
-				OnActiveTickerChanged(this, new EventArgs());
+				OnActiveTickerChanged(window, new EventArgs());
 			}
 
 			return window;

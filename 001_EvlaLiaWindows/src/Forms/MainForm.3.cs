@@ -686,7 +686,7 @@ public partial class MainForm
                                                        return;
                                                    }
 
-                                                   windows[index].Activate();
+                                                   ActivateChart(windows[index]);
                                                }
                                   });
 

@@ -81,7 +81,7 @@ namespace EvlaLia.Windows.Forms
             if (index < 0) index = 0;
             else index++;
             if (index >= windows.Count) index = 0;
-            windows[index].Activate();
+            ActivateChart(windows[index]);
         }
 
         private void On_Windows_Previous(object sender, EventArgs e)
@@ -96,7 +96,17 @@ namespace EvlaLia.Windows.Forms
             if (index < 0) index = 0;
             else index--;
             if (index < 0) index = windows.Count - 1;
-            windows[index].Activate();
+            ActivateChart(windows[index]);
+        }
+
+        /// <summary>
+        /// Under Mono the dock panel reports no activation of a chart that already shows, as in a
+        /// tile or a floating window, so the chart is made the active one here.
+        /// </summary>
+        void ActivateChart(Window_BarChart window)
+        {
+            window.Activate();
+            if (Win.IsMono) OnActiveTickerChanged(window, EventArgs.Empty);
         }
 
         private void On_Windows_CloseAll(object sender, EventArgs e)

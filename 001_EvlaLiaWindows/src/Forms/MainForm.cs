@@ -390,8 +390,13 @@ namespace EvlaLia.Windows.Forms
                 if (FailedLoad)
                     foreach (var window in Windows.ToArray()) window.Dispose();
                 // Default windows are shown only when neither the recent simulation nor earlier
-                // steps left any window open.
-                if (!Windows.Any()) ShowDefaultWindows();
+                // steps left any window open. The simulation is saved with them, since a new one
+                // was saved before any window existed.
+                if (!Windows.Any())
+                {
+                    ShowDefaultWindows();
+                    Program.SDI.Save(true);
+                }
 
                 // Updates are checked only if the last check is more than 10 minutes old, and then
                 // only after a 10 second wait. The handler is called with a null sender.

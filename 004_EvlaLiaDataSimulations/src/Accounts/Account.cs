@@ -727,8 +727,7 @@ namespace EvlaLia.Data.Simulations.Accounts
 
         /// <summary>
         /// Steps through the span in increments of tick; tick must be positive or the loop never
-        /// ends. The last step runs to dateTime + tick, which can pass endDateTime when the span is
-        /// not a whole number of ticks.
+        /// ends. The last step ends on endDateTime when the span is not a whole number of ticks.
         /// </summary>
         public void OnDateTimeChanged(DateTime startDateTime, DateTime endDateTime, TimeSpan tick, Progress progress)
         {
@@ -737,7 +736,7 @@ namespace EvlaLia.Data.Simulations.Accounts
 
             for (var dateTime = startDateTime; dateTime < endDateTime; dateTime += tick)
             {
-                OnNextTick(dateTime, dateTime + tick);
+                OnNextTick(dateTime, dateTime + tick < endDateTime ? dateTime + tick : endDateTime);
 
                 if (progress != null) progress.Current = (int)(dateTime - startDateTime).TotalSeconds;
             }
