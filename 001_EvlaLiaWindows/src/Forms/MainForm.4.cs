@@ -100,13 +100,16 @@ namespace EvlaLia.Windows.Forms
         }
 
         /// <summary>
-        /// Under Mono the dock panel reports no activation of a chart that already shows, as in a
-        /// tile or a floating window, so the chart is made the active one here.
+        /// Under Mono the dock panel neither focuses a chart nor reports its activation when it
+        /// already shows, as in a tile or a floating window, so its window comes to the front and
+        /// the chart is made the active one here.
         /// </summary>
         void ActivateChart(Window_BarChart window)
         {
             window.Activate();
-            if (Win.IsMono) OnActiveTickerChanged(window, EventArgs.Empty);
+            if (!Win.IsMono) return;
+            window.TopLevelControl?.BringToFront();
+            OnActiveTickerChanged(window, EventArgs.Empty);
         }
 
         private void On_Windows_CloseAll(object sender, EventArgs e)
