@@ -3,6 +3,7 @@ using EvlaLia.Data.Quotes;
 using EvlaLia.Data.Quotes.Timeframes;
 using EvlaLia.Windows.Charts.Types;
 using EvlaLia.Collections;
+using System.Collections.Generic;
 
 namespace EvlaLia.Windows.Charts.Cache
 {
@@ -15,6 +16,11 @@ namespace EvlaLia.Windows.Charts.Cache
         /// Cache dictionary.
         /// </summary>
         private readonly CacheDictionary<String, BarCache> Cache = new CacheDictionary<String, BarCache>(10000);
+
+        /// <summary>
+        /// Ticker whose update handler is already attached for each key.
+        /// </summary>
+        private readonly Dictionary<String, Ticker> Subscribed = new Dictionary<String, Ticker>();
 
         /// <summary>
         /// Gets a cache by ticker, timeframe and chart type.
@@ -43,6 +49,10 @@ namespace EvlaLia.Windows.Charts.Cache
 
                         // Remove the cache in case this ticker changes the quotes
 
+                        Ticker subscribedTicker;
+                        if (!Subscribed.TryGetValue(key, out subscribedTicker) || !ReferenceEquals(subscribedTicker, ticker))
+                        {
+                        Subscribed[key] = ticker;
                         ticker.Updated += delegate
                         {
                             // Dropping the entry on a quote update makes the next access build a
@@ -50,6 +60,7 @@ namespace EvlaLia.Windows.Charts.Cache
                             // key, so it removes only this combination.
                             Cache.Remove(key);
                         };
+                        }
                     }
                 }
 
