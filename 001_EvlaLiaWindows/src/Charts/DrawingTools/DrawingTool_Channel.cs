@@ -404,7 +404,7 @@ public class DrawingTool_Channel : DrawingTool<DrawingTool_Channel.CurrentContex
                     {
                         // Point 1 must stay earlier than point 2. A drag past it is refused with
                         // the No cursor.
-                        if (chart.MultiChart.XToDateTime(point.X) >= Channel.DateTime2) return Cursors.No;
+                        if (chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(point.X)) >= Channel.DateTime2) return Cursors.No;
                         var dateTime = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(point.X));
                         if (!dateTime.HasValue) return Cursors.No;
                         Channel.DateTime1 = dateTime.Value;
@@ -416,7 +416,7 @@ public class DrawingTool_Channel : DrawingTool<DrawingTool_Channel.CurrentContex
                 case Primitive_TrendLine.HitTestResults.Point2:
                     {
                         // Point 2 must likewise stay later than point 1.
-                        if (chart.MultiChart.XToDateTime(point.X) <= Channel.DateTime1) return Cursors.No;
+                        if (chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(point.X)) <= Channel.DateTime1) return Cursors.No;
                         var dateTime = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(point.X));
                         if (!dateTime.HasValue) return Cursors.No;
                         Channel.DateTime2 = dateTime.Value;
@@ -442,8 +442,8 @@ public class DrawingTool_Channel : DrawingTool<DrawingTool_Channel.CurrentContex
                         var dx = point.X - StartingPoint.X;
                         var xx1 = chart.MultiChart.DateTimeToX(StartingDateTime1) + dx;
                         var xx2 = chart.MultiChart.DateTimeToX(StartingDateTime2) + dx;
-                        var dateTime1 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(xx1));
-                        var dateTime2 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(xx2));
+                        var dateTime1 = chart.MultiChart.XToDateTime(xx1);
+                        var dateTime2 = chart.MultiChart.XToDateTime(xx2);
                         if (!dateTime1.HasValue || !dateTime2.HasValue) return Cursors.No;
                         Channel.DateTime1 = dateTime1.Value;
                         Channel.DateTime2 = dateTime2.Value;
