@@ -448,7 +448,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                     case Primitive_TrendLine.HitTestResults.Point1:
                         // Point 1 must stay strictly earlier than point 2. Otherwise the cursor
                         // shows No and nothing changes.
-                        if (chart.MultiChart.XToDateTime(point.X) >= Channel.DateTime2)
+                        if (chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(point.X)) >= Channel.DateTime2)
                             return Cursors.No;
 
                         var dateTime1 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(point.X));
@@ -461,7 +461,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 
                     case Primitive_TrendLine.HitTestResults.Point2:
                         // Point 2 must stay strictly later than point 1.
-                        if (chart.MultiChart.XToDateTime(point.X) <= Channel.DateTime1)
+                        if (chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(point.X)) <= Channel.DateTime1)
                             return Cursors.No;
 
                         var dateTime2 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(point.X));
