@@ -259,6 +259,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                 }
                 else if (Price3 == NA)
                 {
+                    if (ChartName != chart.Name) return Cursors.No;
                     var dateTime2 = multiChart.XToDateTime(multiChart.ScreenToX(multiChart.MousePoint.X));
                     if (!dateTime2.HasValue) return Cursors.No;
                     DateTime2 = dateTime2.Value;
@@ -272,6 +273,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                 }
                 else
                 {
+                    if (ChartName != chart.Name) return Cursors.No;
                     var dateTime3 = multiChart.XToDateTime(multiChart.ScreenToX(multiChart.MousePoint.X));
                     if (!dateTime3.HasValue) return Cursors.No;
                     DateTime3 = dateTime3.Value;
