@@ -271,6 +271,8 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                     }
                     else
                     {
+                        if (this.ChartName != tool.Name)
+                            return Cursors.No;
                         this.Price2 = tool.MagnetPrice(multiChart.MousePoint);
                         this.DateTime2 = nullable.Value;
                         // The tool is added only on the second click, and Mode becomes Saved only
