@@ -164,7 +164,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                     ChartName = chart.Name;
                     Price = chart.MagnetPrice(multiChart.MousePoint);
                     {
-                        var dateTime = multiChart.XToDateTime(multiChart.MousePoint.X);
+                        var dateTime = multiChart.XToDateTime(multiChart.ScreenToX(multiChart.MousePoint.X));
                         if (dateTime != null) DateTime = dateTime.Value;
                     }
                     break;
