@@ -365,7 +365,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 
 					var deltaX = point.X - this.StartingPoint.X;
 					var x = chart.MultiChart.DateTimeToX(this.StartingDateTime) + deltaX;
-					var dateTime = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(x));
+					var dateTime = chart.MultiChart.XToDateTime(x);
 					if (dateTime == null)
 						return Cursors.No;
 					this.Icon.DateTime = dateTime.Value;
