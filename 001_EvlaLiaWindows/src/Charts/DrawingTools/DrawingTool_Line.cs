@@ -380,8 +380,8 @@ public class DrawingTool_Line : DrawingTool<DrawingTool_Line.CurrentContext>
                         var dx = point.X - StartingPoint.X;
                         var xx1 = chart.MultiChart.DateTimeToX(StartingDateTime1) + dx;
                         var xx2 = chart.MultiChart.DateTimeToX(StartingDateTime2) + dx;
-                        var dateTime1 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(xx1));
-                        var dateTime2 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(xx2));
+                        var dateTime1 = chart.MultiChart.XToDateTime(xx1);
+                        var dateTime2 = chart.MultiChart.XToDateTime(xx2);
                         // If either end would leave the date range, the dates stay as they were.
                         if (!dateTime1.HasValue || !dateTime2.HasValue) return Cursors.No;
                         Line.DateTime1 = dateTime1.Value;
