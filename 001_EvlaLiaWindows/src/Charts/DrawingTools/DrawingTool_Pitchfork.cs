@@ -256,7 +256,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                 var forkColors = LevelColors
                     .SplitWithoutEmptyEntries(" ")
                     .Select(x => x.Replace("#", ""))
-                    .Select(x => new ColorConverter().ConvertFromString("#" + x))
+                    .Select(x => ParseLevelColor(x))
                     .Where(x => x != null)
                     .Select(x => (Color)x)
                     .ToArray();
@@ -332,6 +332,18 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                         prevRightPoint2 = right1Point2;
                     }
                 }
+            }
+        }
+
+        private static object ParseLevelColor(string text)
+        {
+            try
+            {
+                return new ColorConverter().ConvertFromString("#" + text);
+            }
+            catch(Exception)
+            {
+                return null;
             }
         }
 
