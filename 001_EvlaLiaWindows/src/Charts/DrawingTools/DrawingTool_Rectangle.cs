@@ -337,12 +337,12 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 								// mapped back to a date. Both must map before anything is written,
 								// so a failed step leaves the tool unchanged.
 								int offsetStartingX = chart.MultiChart.DateTimeToX(StartingDateTime1) + offsetX;
-								DateTime? offsetStartingDateTime = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(offsetStartingX));
+								DateTime? offsetStartingDateTime = chart.MultiChart.XToDateTime(offsetStartingX);
 								if (offsetStartingDateTime == null)
 									return Cursors.No;
 
 								int offsetEndingX = chart.MultiChart.DateTimeToX(StartingDateTime2) + offsetX;
-								DateTime? offsetEndingDateTime = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(offsetEndingX));
+								DateTime? offsetEndingDateTime = chart.MultiChart.XToDateTime(offsetEndingX);
 								if (offsetEndingDateTime == null)
 									return Cursors.No;
 
