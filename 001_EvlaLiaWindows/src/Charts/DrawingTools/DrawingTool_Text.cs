@@ -321,7 +321,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                     // The start anchor's x is shifted by the mouse delta. Example: anchor at 300,
                     // mouse moved +15 gives 315, which is then turned back into a time.
                     var x = chart.MultiChart.DateTimeToX(StartingDateTime) + deltaX;
-                    var dateTime2 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(x));
+                    var dateTime2 = chart.MultiChart.XToDateTime(x);
                     if (!dateTime2.HasValue)
                         return Cursors.No;
                     Text.DateTime = dateTime2.Value; 
