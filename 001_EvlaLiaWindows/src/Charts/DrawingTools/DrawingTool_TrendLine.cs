@@ -195,6 +195,9 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 					}
 					else
 					{
+						if (ChartName != chart.Name)
+							return Cursors.No;
+
 						Price2 = chart.MagnetPrice(multiChart.MousePoint);
 						DateTime2 = dateTime.Value;
 
