@@ -49,11 +49,13 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 
         protected override bool HitTest(MultiChart multiChart, CurrentContext context)
         {
+            if (multiChart.FirstChart.Name != ChartName) return false;
             return context.VerticalLine != null && context.VerticalLine.HitTest(multiChart.MousePoint);
         }
 
         protected override bool RectangleHitTest(MultiChart multiChart, CurrentContext context, Rectangle rectangle)
         {
+            if (multiChart.FirstChart.Name != ChartName) return false;
             return context.VerticalLine != null && context.VerticalLine.HitTest(rectangle);
         }
 
