@@ -292,12 +292,14 @@ namespace EvlaLia.Windows.Charts.Experts
         {
             if (Wrapper == null)
                 GetWrapper(chart);
+            if (Wrapper == null) return;
             if (Wrapper.Chart != GetChart(chart, chart.MultiChart.Ticker.Name, Extentions.ToMqlTimeframe(chart.Timeframe)))
             {
                 _wrapper = null;
                 GetWrapper(chart);
             }
 
+            if (Wrapper == null) return;
             ((MqlChartWrapper) Wrapper.Chart).Chart = chart;
             ((MqlChartWrapper) Wrapper.Chart).Symbol.CurrentTick = barFrame.LastMqlTick;
 
