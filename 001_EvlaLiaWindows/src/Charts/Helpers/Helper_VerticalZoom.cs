@@ -12,6 +12,7 @@ namespace EvlaLia.Windows.Charts.Helpers
     public class Helper_VerticalZoom : Helper
     {
         private Point HitPoint;
+        private double HitZoom;
         /// <summary>
         /// Must be set before any mouse event, because HitTest reads its Rect.
         /// </summary>
@@ -37,6 +38,7 @@ namespace EvlaLia.Windows.Charts.Helpers
             if (HitTest(multiChart))
             {
                 HitPoint = multiChart.MousePoint;
+                HitZoom = Chart.VerticalZoom;
             }
             return base.OnMouseDown(multiChart);
         }
@@ -50,9 +52,9 @@ namespace EvlaLia.Windows.Charts.Helpers
                 if (HitPoint != new Point())
                 {
                     // Factor is 1 minus the drag as a share of chart height, applied to the
-                    // current zoom on each move. For example, dragging down a quarter of the
+                    // zoom at mouse down on each move. For example, dragging down a quarter of the
                     // height gives 0.75. The result is clamped to Min..Max.
-                    Chart.VerticalZoom = System.Math.Min(System.Math.Max((1 - (double)(multiChart.MousePoint.Y - HitPoint.Y) / Chart.Rect.Height) * Chart.VerticalZoom, Program.Settings.MinVerticalZoom), Program.Settings.MaxVerticalZoom);
+                    Chart.VerticalZoom = System.Math.Min(System.Math.Max((1 - (double)(multiChart.MousePoint.Y - HitPoint.Y) / Chart.Rect.Height) * HitZoom, Program.Settings.MinVerticalZoom), Program.Settings.MaxVerticalZoom);
                 }
 
                 return Cursors.SizeNS;
