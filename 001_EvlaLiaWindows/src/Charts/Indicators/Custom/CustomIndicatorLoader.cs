@@ -39,11 +39,15 @@ namespace EvlaLia.Windows.Charts.Indicators.Custom
 
 				// Add used namespaces from using statements
 				foreach (var x in code.SplitWithoutEmptyEntries("\n").Select(x => x.Trim()))
-					if (x.ToLower().StartsWith("using "))
-						p.ReferencedAssemblies.Add(x.Replace("using ", "").Replace(";", "").Trim() + ".dll");
+					if (x.ToLower().StartsWith("using ") && !x.Contains("("))
+					{
+						var reference = FindReference(x.Replace("using ", "").Replace(";", "").Trim());
+						if (reference != null && !p.ReferencedAssemblies.Contains(reference))
+							p.ReferencedAssemblies.Add(reference);
+					}
 
-				// Each using line was already added as a reference, e.g. "using System.Drawing;"
-				// adds System.Drawing.dll.
+				// Using lines were already added as references where an assembly was found, e.g.
+				// "using System.Drawing;" adds System.Drawing.dll.
 				Compilation = provider.CompileAssemblyFromSource(p, code);
 			}
 
@@ -64,6 +68,15 @@ namespace EvlaLia.Windows.Charts.Indicators.Custom
 					break;
 				}
 			}
+		}
+
+		private static String FindReference(String ns)
+		{
+			var name = ns + ".dll";
+			if (System.IO.File.Exists(System.IO.Path.Combine(System.Runtime.InteropServices.RuntimeEnvironment.GetRuntimeDirectory(), name)) || System.IO.File.Exists(name))
+				return name;
+			var assembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => !a.IsDynamic && a != typeof(Object).Assembly && !String.IsNullOrEmpty(a.Location) && a.GetTypes().Any(t => t.Namespace == ns));
+			return assembly == null ? null : assembly.Location;
 		}
 
 		public Boolean HasErrors { get { return Errors.Length > 0; } }
