@@ -81,9 +81,9 @@ namespace EvlaLia.Windows.Charts.Indicators
                 {
                     var p = di.PositiveDI;
                     var m = di.NegativeDI;
-                    // A zero sum gives NA on all three lines and leaves the ADX average unfed for
-                    // this bar.
-                    if (p + m != 0d)
+                    // A zero sum or a zero average true range gives NA on all three lines and
+                    // leaves the ADX average unfed for this bar.
+                    if (p != double.MinValue && m != double.MinValue && p + m != 0d)
                     {
                         plusValues[barNumber] = p;
                         minusValues[barNumber] = m;
