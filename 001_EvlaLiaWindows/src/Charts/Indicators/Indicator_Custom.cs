@@ -34,7 +34,7 @@ namespace EvlaLia.Windows.Charts.Indicators
 		/// <summary>
 		/// A failed compilation cannot build a wrapper, so the name falls back to the file name.
 		/// </summary>
-		public override string Name { get { return Loader.HasErrors ? FilePath.FileNameWithoutExtention() : Wrapper.Name; }}
+		public override string Name { get { return Loader == null || Loader.HasErrors ? FilePath.FileNameWithoutExtention() : Wrapper.Name; }}
 
 		/// <summary>
 		/// Built on first use; Load returns null for an empty FilePath and shares loaders whose
@@ -384,11 +384,11 @@ namespace EvlaLia.Windows.Charts.Indicators
 		{
 			get
 			{
-				if (Loader.HasErrors)
+				if (Loader != null && Loader.HasErrors)
 					return String.Join("\r\n", Loader.Errors.Select(x => x.ToString()));
 				var ex = Exception;
 				if (ex != null)
-					return ("Exception: " + ex.GetType() + "\r\n" + ex.Message + "\r\n" + (ex.StackTrace.Replace(Loader.TempSourcePath, FilePath)));
+					return ("Exception: " + ex.GetType() + "\r\n" + ex.Message + "\r\n" + (Loader == null ? ex.StackTrace : ex.StackTrace.Replace(Loader.TempSourcePath, FilePath)));
 				return null;
 			}
 		}
