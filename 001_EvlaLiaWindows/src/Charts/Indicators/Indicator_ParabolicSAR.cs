@@ -39,7 +39,7 @@ namespace EvlaLia.Windows.Charts.Indicators
             bool trendUp = true;
             double previousPoint = bars[0].Low;
             double min = 0;
-            double max = 0;
+            double max = bars[0].High;
             for (var i = 1; i < bars.Length; i++)
             {
                 if (trendUp)
