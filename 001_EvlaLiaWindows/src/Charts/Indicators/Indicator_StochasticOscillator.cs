@@ -71,7 +71,9 @@ namespace EvlaLia.Windows.Charts.Indicators
 
 				// Raw %K is the close's place in the KPeriod low-high range. Example: low 1.2000,
 				// high 1.2100, close 1.2075 gives 75.
-				double k = (bar.Close - movingMinMaxL.Min) / (movingMinMaxH.Max - movingMinMaxL.Min) * 100;
+				// A flat range gives 100, since the close then sits at the high.
+				double range = movingMinMaxH.Max - movingMinMaxL.Min;
+				double k = range > 0 ? (bar.Close - movingMinMaxL.Min) / range * 100 : 100;
 
 				maK.Add(k);
 				// k is overwritten with its smoothed value, so the main line and the %D input are
