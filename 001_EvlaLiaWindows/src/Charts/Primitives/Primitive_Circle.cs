@@ -49,6 +49,7 @@ namespace EvlaLia.Windows.Charts.Primitives
     private void Draw(GDI gdi, int x1, int y1, int x2, int y2)
     {
       // X is pulled in to the chart edges. Y is left to the clipping region.
+      if (x2 < x1) { var t = x1; x1 = x2; x2 = t; }
       if (x1 < MultiChart.Rect.Left)
         x1 = MultiChart.Rect.Left;
       if (x2 > MultiChart.Rect.Right)
