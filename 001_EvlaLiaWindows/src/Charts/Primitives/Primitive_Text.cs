@@ -45,6 +45,7 @@ namespace EvlaLia.Windows.Charts.Primitives
 				return;
 			var rectangle = TextRectangle.Value;
 			rectangle = new Rectangle(rectangle.X + XOffset, rectangle.Y + YOffset, rectangle.Width, rectangle.Height);
+			TextRectangle = rectangle;
 
 			using (AntiAliasing(gdi, true))
 			using (Clipping(gdi))
