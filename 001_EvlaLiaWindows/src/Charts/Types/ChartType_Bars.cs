@@ -313,9 +313,9 @@ namespace EvlaLia.Windows.Charts.Types
                 }
                 if (bar != null)
                 {
-                    // The right-most slot is filled only by lastBar above. A cached bar at that
-                    // time is skipped even when lastBar was not yielded.
-                    if (bar.DateTime == MultiChart.RightBarDateTime) continue;
+                    // The right-most slot is filled only by lastBar above while the chart shows the
+                    // current time; scrolled back, the cached bar there is a finished one.
+                    if (bar.DateTime == MultiChart.RightBarDateTime && MultiChart.HorizontalScroll <= 0) continue;
 
                     // Avoids yielding lastBar a second time.
                     if (lastBar == null || lastBar.DateTime != bar.DateTime)
