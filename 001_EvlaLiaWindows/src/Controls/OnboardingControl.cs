@@ -18,6 +18,7 @@ namespace EvlaLia.Windows.Controls
 
         public Positions Position = Positions.Bottom;
         public int CornerMargin = 10;
+        private Control resizeParent;
         public readonly string ID;
         public readonly string HelpText;
         public readonly string HelpUrl;
@@ -61,6 +62,9 @@ namespace EvlaLia.Windows.Controls
 
         private void OnParentChanged(object sender, EventArgs e)
         {
+            if (resizeParent != null)
+                resizeParent.Resize -= OnParentResize;
+            resizeParent = Parent;
             if (Parent != null)
             {
                 // The banner is positioned at once and again on every parent resize. BringToFront
