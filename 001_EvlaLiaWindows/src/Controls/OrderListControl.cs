@@ -190,7 +190,7 @@ namespace EvlaLia.Windows.Controls
                     var font = new Font(listView.Font, FontStyle.Italic);
                     // The left status text is drawn from the first column. The right text goes in
                     // the last column, kept clear of its close button when it has one.
-                    var rect = new Rectangle(e.Bounds.Left + 10, e.Bounds.Top + 1, columns.TakeButLast().Sum(x => x.Width), e.Bounds.Height);
+                    var rect = new Rectangle(e.Bounds.Left + 10, e.Bounds.Top + 1, listView.Columns.Cast<ColumnHeader>().Take(listView.Columns.Count - 1).Sum(x => x.Width), e.Bounds.Height);
                     if (e.ColumnIndex == 0)
                         e.Graphics.DrawString(StatusLineLeft(), font, Brushes.Black, rect, stringFormat);
 
