@@ -205,8 +205,8 @@ namespace EvlaLia.Windows.Controls
 
 			foreach (var oldLabel in oldLabels)
 			{
-				oldLabel.MouseDown += this.OnMouseDown;
 				this.ordersPanel.Controls.Remove(oldLabel);
+				oldLabel.Dispose();
 			}
 
 			
