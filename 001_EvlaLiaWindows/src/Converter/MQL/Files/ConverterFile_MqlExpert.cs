@@ -106,6 +106,7 @@ namespace EvlaLia.Windows.Converter.MQL.Files
             Mql_Debug_FilePath.DeleteFile();
             Mql_Error_FilePath.DeleteFile();
 
+            var timedOut = false;
             var process = new Process()
             {
                 StartInfo = new ProcessStartInfo(Converter.CompilerFilePath, $"{AbsolutePath.ToCompilerFilePath()} {Mql_Debug_FilePath.ToCompilerFilePath()}")
@@ -123,6 +124,7 @@ namespace EvlaLia.Windows.Converter.MQL.Files
                 // twice the timeout, for example 20 s with the default 10000 ms.
                 if (!process.WaitForExit(timeout))
                 {
+                    timedOut = true;
                     process.Kill();
                     process.WaitForExit(timeout);
                 }
@@ -133,8 +135,8 @@ namespace EvlaLia.Windows.Converter.MQL.Files
             }
             // Drops the cached State and StateColor so they reflect the new files.
             Update();
-            // Success means only that no compile error file exists.
-            return !FailedToCompile;
+            // Success means the compiler finished in time and no compile error file exists.
+            return !timedOut && !FailedToCompile;
         }
 
         public void AddToMetaTrader() => AbsolutePath.CopyFile(Converter.MetaTraderExpertsDebugFolder.CombinePath(Name), true);
@@ -176,7 +178,7 @@ namespace EvlaLia.Windows.Converter.MQL.Files
                             result = UnimplementedFunctions[file] = wrapper.UnimplementedFunctions.ToArray();
                         }
                     }
-                    return result;
+                    return result ?? new string[] { };
                 }
                 return result;
             }
