@@ -158,8 +158,8 @@ namespace EvlaLia.Windows.Converter.MQL.Files
 			}
 
 			Update();
-			// This returns true whenever no compiler error file exists.
-			return FailedToCompile == false;
+			// This returns true when a compiled file exists and no compiler error file exists.
+			return IsCompiled && FailedToCompile == false;
 		}
 
 		public void AddToMetaTrader()
@@ -213,6 +213,7 @@ namespace EvlaLia.Windows.Converter.MQL.Files
 					// results are cached per source text.
 					if (UnimplementedFunctions.TryGetValue(text, out unimplementedFunctions) == false)
 					{
+						unimplementedFunctions = new string[0];
 						var chart = new Indicator_MQL { FilePath = Mql_Debug_FilePath };
 						// This needs the active quotes data set to contain EURUSD.
 						var settings = Extentions.ShowBarChart(Program.DataManager.ActiveQuotesDataSet.Quotes["EURUSD"], true, true, true);
