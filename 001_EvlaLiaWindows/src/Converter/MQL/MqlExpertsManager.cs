@@ -184,14 +184,18 @@ public class MqlExpertsManager : IDisposable
         // tick after 10:00:08.
         if (LastSourceChangeDateTime != DateTime.MinValue)
         {
-            if ((DateTime.Now - LastSourceChangeDateTime).TotalSeconds > 5)
+            var changeDateTime = LastSourceChangeDateTime;
+            if ((DateTime.Now - changeDateTime).TotalSeconds > 5)
             {
                 if (IsSourceFolderUpdated)
                 {
                     UploadSourceFiles();
                 }
 
-                LastSourceChangeDateTime = DateTime.MinValue;
+                if (LastSourceChangeDateTime == changeDateTime)
+                {
+                    LastSourceChangeDateTime = DateTime.MinValue;
+                }
             }
         }
 
