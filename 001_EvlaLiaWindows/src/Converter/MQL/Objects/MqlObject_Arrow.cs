@@ -51,7 +51,7 @@ namespace EvlaLia.Windows.Converter.MQL.Objects
           y = top + y;
           break;
         case ENUM_ANCHOR_POINT.ANCHOR_UPPER:
-          x = wx / 2 + x;
+          x = left + wx + x;
           y = top + y;
           break;
         case ENUM_ANCHOR_POINT.ANCHOR_RIGHT_UPPER:
@@ -60,22 +60,22 @@ namespace EvlaLia.Windows.Converter.MQL.Objects
           break;
         case ENUM_ANCHOR_POINT.ANCHOR_LEFT:
           x = left + x;
-          y = wy / 2 + y;
+          y = top + wy + y;
           break;
         case ENUM_ANCHOR_POINT.ANCHOR_CENTER:
-          x = wx / 2 + x;
-          y = wy / 2 + y;
+          x = left + wx + x;
+          y = top + wy + y;
           break;
         case ENUM_ANCHOR_POINT.ANCHOR_RIGHT:
           x = right - x;
-          y = wy / 2 + y;
+          y = top + wy + y;
           break;
         case ENUM_ANCHOR_POINT.ANCHOR_LEFT_LOWER:
           x = left + x;
           y = bottom - y;
           break;
         case ENUM_ANCHOR_POINT.ANCHOR_LOWER:
-          x = wx / 2 + x;
+          x = left + wx + x;
           y = bottom - y;
           break;
         case ENUM_ANCHOR_POINT.ANCHOR_RIGHT_LOWER:
