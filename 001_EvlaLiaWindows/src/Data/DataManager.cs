@@ -204,7 +204,7 @@ namespace EvlaLia.Windows.Data {
 
 		public DataSet_Quotes ActiveQuotesDataSet {
 			get { return _activeQuotesDataSet ?? (_activeQuotesDataSet = Get<DataSet_Quotes>(Folder.CombinePath(".activeQuotes").ReadAllText()) ?? Get<DataSet_Quotes>("Quotes.Demo")); }
-			set { Folder.CombinePath(".activeQuotes").WriteAllText(value.Name); }
+			set { Folder.CombinePath(".activeQuotes").WriteAllText(value.Name); _activeQuotesDataSet = value; }
 		}
 
 		public void Activate(DataSet dataSet) {
