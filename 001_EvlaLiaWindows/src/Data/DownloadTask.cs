@@ -124,6 +124,8 @@ namespace EvlaLia.Windows.Data
 		{
 			if (DateTime.Now - LastDataReceived <= Timeout) return;
 
+			IsDownloading = false;
+
 			Downloader?.CancelAsync();
 			Failed?.Invoke(this, new EventArgs<string>("Download timeout".Translate()));
 		}
