@@ -57,7 +57,7 @@ namespace EvlaLia.Windows.Data
 					if (systemProxy != null)
 					{
 						Uri proxyUri = systemProxy.GetProxy(new Uri(url));
-						if (proxyUri.ToString() != url && !string.IsNullOrEmpty(proxyUri?.AbsoluteUri))
+						if (proxyUri != null && !proxyUri.Equals(new Uri(url)) && !string.IsNullOrEmpty(proxyUri?.AbsoluteUri))
 						{
 							Proxy = new WebProxy(proxyUri);
 						}
@@ -272,9 +272,12 @@ namespace EvlaLia.Windows.Data
 		{
 			// 상태줄 읽기
 			var statusLine = await ReadLineAsync(stream);
+			var statusParts = statusLine.Split(' ');
+			if (statusParts.Length < 2 || statusParts[1].Length != 3 || statusParts[1][0] != '2')
+				throw new Exception($"HTTP request failed: {statusLine}");
 			
 			// 헤더들 읽기
-			long contentLength = 0;
+			long contentLength = -1;
 			bool isChunked = false;
 			
 			string line;
@@ -344,7 +347,7 @@ namespace EvlaLia.Windows.Data
 				// 청크 크기 읽기
 				string chunkSizeHex = await ReadLineAsync(stream);
 				if (string.IsNullOrEmpty(chunkSizeHex))
-					break;
+					throw new IOException("Connection closed before the last chunk");
 				
 				int chunkSize = int.Parse(chunkSizeHex, NumberStyles.HexNumber);
 				if (chunkSize == 0)
@@ -357,7 +360,7 @@ namespace EvlaLia.Windows.Data
 				while (totalRead < chunkSize)
 				{
 					int bytesRead = await stream.ReadAsync(buffer, totalRead, chunkSize - totalRead);
-					if (bytesRead == 0) break;
+					if (bytesRead == 0) throw new IOException($"Connection closed after {totalRead} of {chunkSize} chunk bytes");
 					totalRead += bytesRead;
 				}
 				
@@ -379,9 +382,9 @@ namespace EvlaLia.Windows.Data
 			int writeBufferPos = 0;
 			long totalRead = 0;
 			
-			while (totalRead < contentLength)
+			while (contentLength < 0 || totalRead < contentLength)
 			{
-				int toRead = (int)Math.Min(networkBuffer.Length, contentLength - totalRead);
+				int toRead = contentLength < 0 ? networkBuffer.Length : (int)Math.Min(networkBuffer.Length, contentLength - totalRead);
 				int bytesRead = await stream.ReadAsync(networkBuffer, 0, toRead);
 				
 				if (bytesRead == 0) break;
@@ -414,6 +417,9 @@ namespace EvlaLia.Windows.Data
 			{
 				await fileStream.WriteAsync(writeBuffer, 0, writeBufferPos);
 			}
+			
+			if (contentLength >= 0 && totalRead < contentLength)
+				throw new IOException($"Connection closed after {totalRead} of {contentLength} bytes");
 		}
 	}
 }
