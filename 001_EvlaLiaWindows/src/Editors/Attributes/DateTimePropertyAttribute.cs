@@ -36,7 +36,7 @@ namespace EvlaLia.Windows.Editors.Attributes
 				else
 				{
                     parsed = DateTime.Now;
-                    return true;
+                    return false;
                 }
 
             }
