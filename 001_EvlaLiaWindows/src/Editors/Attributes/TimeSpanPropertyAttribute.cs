@@ -38,7 +38,7 @@ namespace EvlaLia.Windows.Editors.Attributes
 				else
 				{
                     parsed = TimeSpan.FromSeconds(0);
-                    return true;
+                    return false;
                     
                 }
 			}
@@ -71,7 +71,13 @@ namespace EvlaLia.Windows.Editors.Attributes
                     return false;
                 }
 
-                newValue = TimeSpan.Parse(dialog.Value);
+                if (!TimeSpan.TryParse(dialog.Value, out TimeSpan ts))
+                {
+                    newValue = TimeSpan.FromSeconds(0);
+                    return false;
+                }
+
+                newValue = ts;
                 return true;
             }
         }
