@@ -27,6 +27,8 @@ namespace EvlaLia.Windows.Forms.Experts
 
         private string ExpertSettings = "";
 
+        private Dictionary<string, string> ExpertSettingsByPath = new Dictionary<string, string>();
+
         private List<Expert> _experts;
 
         /// <summary>
@@ -71,7 +73,7 @@ namespace EvlaLia.Windows.Forms.Experts
                         var expert = new Expert_MQL()
                         {
                             FilePath = f.ConvertedFilePath,
-                            Settings = ExpertSettings,
+                            Settings = ExpertSettingsByPath.ContainsKey(f.ConvertedFilePath) ? ExpertSettingsByPath[f.ConvertedFilePath] : "",
                         };
 
                         var chart = expert.GetWrapper(Backtester.Chart);
@@ -235,6 +237,7 @@ namespace EvlaLia.Windows.Forms.Experts
 
                 if (expert is Expert_MQL mql)
                 {
+                    ExpertSettingsByPath[mql.FilePath] = ExpertSettings;
                     mql.GetWrapper(Backtester.Chart);
                 }
             }
@@ -283,6 +286,18 @@ namespace EvlaLia.Windows.Forms.Experts
 
         private void OnStartBacktesting(object sender, EventArgs e)
         {
+            if (Ticker == null)
+            {
+                Win.ErrorDialog("No symbol selected");
+                return;
+            }
+
+            if (Expert == null)
+            {
+                Win.ErrorDialog("No expert selected");
+                return;
+            }
+
             Ticker.ShowBarChart(true, true, true).Timeframe = Timeframe;
 
             Simulation.DateTime = startDateBox.Value;
