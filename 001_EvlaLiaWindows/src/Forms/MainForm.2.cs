@@ -231,7 +231,7 @@ namespace EvlaLia.Windows.Forms
 			// In unique mode an existing chart for the same ticker is reused instead of opening a
 			// second one.
 			var window = unique
-				? Windows.OfType<Window_BarChart>().FirstOrDefault(x => x.Ticker == ticker) ?? (Window_BarChart)ShowWindow(new Window_BarChart(), DockState.Document, ticker)
+				? Windows.OfType<Window_BarChart>().FirstOrDefault(x => x.Ticker == ticker) ?? (Window_BarChart)ShowWindow(new Window_BarChart() { ShouldLoadTemplate = loadTemplate }, DockState.Document, ticker)
 				: (Window_BarChart)ShowWindow(new Window_BarChart() { ShouldLoadTemplate = loadTemplate }, DockState.Document, ticker);
 
 			if (activate)
