@@ -741,9 +741,9 @@ namespace EvlaLia.Windows.Forms
             if (Simulation.Modified)
                 Program.SDI.Save(false);
 
-            // A mode change is refused while the account has no orders, whatever the target mode.
+            // A switch to replay is refused while the account has no orders.
             // The check runs after the save above.
-            if (Simulation.SimulationMode.Account.Orders.All.Length == 0)
+            if (typeof(SimulationMode_Replay).IsAssignableFrom(type) && Simulation.SimulationMode.Account.Orders.All.Length == 0)
             {
                 Win.InfoDialog(EvlaLia.Extentions.Translate("There is nothing to replay. Please make some trades first."), EvlaLia.Extentions.Translate("Nothing to replay"));
                 return;
