@@ -364,6 +364,13 @@ namespace EvlaLia.Windows.Forms
             // depends on that initialization having finished.
             Threads.Background.Run(Program.Initialize, exception =>
             {
+                if (exception != null)
+                {
+                    Win.ErrorDialog(exception.Message);
+                    Application.ExitThread();
+                    return;
+                }
+
                 // The pre-initialization size is kept in InitialSize before the form is stretched
                 // to the primary screen's working area.
                 InitialSize = Size;
@@ -463,6 +470,7 @@ namespace EvlaLia.Windows.Forms
                             Program.Settings.ApiPassword = null;
                             Win.OpenBrowser(error);
                             Application.ExitThread();
+                            return;
                         }
 
                         // After any error message the login dialog follows. The welcome or tips
