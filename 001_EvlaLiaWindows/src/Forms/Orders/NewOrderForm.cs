@@ -194,11 +194,14 @@ namespace EvlaLia.Windows.Forms.Orders
         }
 
         /// <summary>
-        /// Closing only hides the form so the same instance and its pipes, registered on the owner
-        /// chart, are reused on the next open.
+        /// A user close only hides the form so the same instance and its pipes, registered on the
+        /// owner chart, are reused on the next open.
         /// </summary>
         private void NewOrderForm_FormClosing(object sender, FormClosingEventArgs e)
         {
+            if (e.CloseReason != CloseReason.UserClosing)
+                return;
+
             Hide();
             e.Cancel = true;
 
