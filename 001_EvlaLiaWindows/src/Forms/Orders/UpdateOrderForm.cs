@@ -825,7 +825,7 @@ namespace EvlaLia.Windows.Forms.Orders
 			{
 				if (this.Order.IsOpen)
 				{
-					var takeProfitSpread = this.Order.IsLong ? this.Order.TakeProfitPrice - this.Order.OpenPrice : this.Order.OpenPrice - this.Order.TakeProfitPrice;
+					var takeProfitSpread = this.Order.IsLong ? this.takeProfitPriceTextBox.Text.ToDouble(0) - this.Order.OpenPrice : this.Order.OpenPrice - this.takeProfitPriceTextBox.Text.ToDouble(0);
 
 					try
 					{
@@ -842,7 +842,7 @@ namespace EvlaLia.Windows.Forms.Orders
 				}
 				else
 				{
-					var takeProfitSpread = this.Order.IsLong ? this.Order.TakeProfitPrice - this.Order.TargetPrice : this.Order.TargetPrice - this.Order.TakeProfitPrice;
+					var takeProfitSpread = this.Order.IsLong ? this.takeProfitPriceTextBox.Text.ToDouble(0) - this.Order.TargetPrice : this.Order.TargetPrice - this.takeProfitPriceTextBox.Text.ToDouble(0);
 
 					try
 					{
