@@ -66,8 +66,12 @@ namespace EvlaLia.Windows
 
             // A missing language resolves to language 1, and that instance is then cached under
             // the requested id.
-            if (!filePath.FileExists())
+            if (!filePath.FileExists() && id != 1)
                 return LoadLanguage(1);
+
+            // Language 1 with no file anywhere starts empty; its unknown keys are saved there.
+            if (!filePath.FileExists())
+                filePath.WriteAllText("");
 
             var language = new Language(filePath);
 
