@@ -94,7 +94,7 @@ namespace EvlaLia.Windows.Reports.Progress
             this.LosingShortTrades = progress.LosingShortTrades;
             this.LosingShortTradesRatio = (double)this.LosingShortTrades / Math.Max(this.ShortTrades, 1);
 
-            this.ScreenTime = (int)progress.ScreenTime.TotalDays;
+            this.ScreenTime = (int)progress.ScreenTime.TotalMinutes;
         }
     }
 }
