@@ -1634,8 +1634,7 @@ namespace EvlaLia.Windows.Windows
             catch (Exception ex)
             {
                 Win.ErrorDialog(ex.Message);
-                // A template that fails to load is reported and then deleted from disk.
-                filePath.DeleteFile(false);
+                // A template that fails to load is reported and kept on disk.
             }
         }
 
