@@ -284,7 +284,7 @@ namespace EvlaLia.Windows.Windows
             indicator.Settings = ObjectProperties.Serialize(indicator);
             indicator.Reload();
             var window = Extentions.ShowBarChart(Ticker, true, true, true);
-            var graph = indicator.GetWrapper(Extentions.ShowBarChart(Ticker, true, true, true).Chart.MainChart);
+            var graph = indicator.GetWrapper(window.Chart.MainChart);
             if (graph is null)
             {
                 Win.ErrorDialog("Can't load indicator");
@@ -333,9 +333,15 @@ namespace EvlaLia.Windows.Windows
             dialog.Object = indicator;
             // Cancelling the properties dialog adds nothing to the chart.
             if (dialog.ShowDialog() != DialogResult.OK) return;
+            indicator.Settings = ObjectProperties.Serialize(indicator);
             indicator.Reload();
             var window = Extentions.ShowBarChart(Ticker, true, true, true);
-            var graph = indicator.GetWrapper(Extentions.ShowBarChart(Ticker, true, true, true).Chart.MainChart);
+            var graph = indicator.GetWrapper(window.Chart.MainChart);
+            if (graph is null)
+            {
+                Win.ErrorDialog("Can't load expert");
+                return;
+            }
             if (graph.IsInSeparateWindow)
             {
                 Chart chart = new Chart() { Type = new ChartType_Indicators(), Rect = new Rectangle(0, 0, 100, 100), };
