@@ -86,6 +86,7 @@ namespace EvlaLia.Windows.Windows
             set
             {
                 _simulation = value;
+                _tickers = null;
                 OnSimulationUpdated();
             }
         }
@@ -94,7 +95,7 @@ namespace EvlaLia.Windows.Windows
         {
             get
             {
-                // Built once and cached until Ticker or the data sets change. It is sorted by
+                // Built once and cached until Ticker, Simulation or the data sets change. It is sorted by
                 // name, and row indices from the list view point into this order.
                 return _tickers
                        ?? (_tickers = Simulation == null || Simulation.Quotes == null
