@@ -188,6 +188,9 @@ namespace EvlaLia.Windows.Windows
 
 		private void OnTakeProfitChanged(object sender, EventArgs e)
 		{
+			if (Simulation == null) return;
+			if (Simulation.Account == null) return;
+
 			takeProfitTextBox.WithError = TakeProfitPips != 0 && TakeProfitPips < Simulation.Account.MinStopDistance;
 			if (!takeProfitTextBox.WithError)
 				Program.Settings.QuickOrderTakeProfit = takeProfitTextBox.Text;
@@ -297,7 +300,7 @@ namespace EvlaLia.Windows.Windows
 		/// </summary>
 		private bool CanOrder()
 		{
-			if (Simulation == null)
+			if (Simulation == null || Simulation.Account == null)
 			{
 				Win.ErrorDialog("No active simulation".Translate());
 				return false;
@@ -397,7 +400,7 @@ namespace EvlaLia.Windows.Windows
 
 		private void OnClose(object sender, EventArgs e)
 		{
-			if (Simulation == null)
+			if (Simulation == null || Simulation.Account == null)
 			{
 				Win.ErrorDialog("No active simulation".Translate());
 				return;
