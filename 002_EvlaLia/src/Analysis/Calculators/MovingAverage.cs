@@ -147,10 +147,10 @@ namespace EvlaLia.Analysis.Calculators {
             public override double Output {
                 get {
                     var output = 0.0;
-                    // Element i gets weight Count − i, so index 0 weighs most. The weights sum to
+                    // Element i gets weight i + 1, so the most recent input weighs most. The weights sum to
                     // n(n + 1)/2, for example 10 for four inputs.
                     for (var i = 0; i < this.Inputs.Count; i++) {
-                        output += this.Inputs[i] * (this.Inputs.Count - i);
+                        output += this.Inputs[i] * (i + 1);
                     }
                     return output / (this.Inputs.Count * (this.Inputs.Count + 1) / 2.0);
                 }
