@@ -56,7 +56,7 @@ namespace EvlaLia.Analysis.DTW {
         /// Yields points from the one found for endDateTime back to index 0, newest first.
         /// </summary>
         public IEnumerable<KeyValuePair<DateTime, double>> Skip(DateTime endDateTime) {
-            for (var i = this.IndexOf(endDateTime); i >= 0; i -= 1) {
+            for (var i = Math.Min(this.IndexOf(endDateTime), this.Count - 1); i >= 0; i -= 1) {
                 yield return this[i];
             }
         }
