@@ -130,6 +130,7 @@ namespace EvlaLia.Incremental
 				MinDateTime = DateTime.MinValue;
 				MaxDateTime = DateTime.MaxValue;
 
+				Data.Position = 0;
 				using(var stream = new Reader(Data, 1024 * 64))
 				{
 					while(!stream.End)
