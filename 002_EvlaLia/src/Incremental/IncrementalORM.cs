@@ -64,8 +64,16 @@ namespace EvlaLia.Incremental
         public Transaction BeginTransaction()
         {
             System.Threading.Monitor.Enter(TransactionLock);
-            if (ActiveTransaction != null) throw new NotSupportedException("Parallel transactions detected");
-            ActiveTransaction = new Transaction(this);
+            try
+            {
+                if (ActiveTransaction != null) throw new NotSupportedException("Parallel transactions detected");
+                ActiveTransaction = new Transaction(this);
+            }
+            catch
+            {
+                System.Threading.Monitor.Exit(TransactionLock);
+                throw;
+            }
             ActiveTransaction.Disposed += Transaction_Disposed;
             return ActiveTransaction;
         }
@@ -99,7 +107,7 @@ namespace EvlaLia.Incremental
                 IncrementalRow row = Session[table][id];
                 if (row == null) return null;
                 string discriminator = row["Discriminator"];
-                string fullTypeName = fullName + (discriminator == null ? null : "." + discriminator);
+                string fullTypeName = discriminator == null ? fullName : table + "." + discriminator;
                 obj = ClassFactory.CreateInstance<T>(fullTypeName);
                 obj.ORM = this;
                 obj.Row = row;
@@ -115,7 +123,7 @@ namespace EvlaLia.Incremental
         /// </summary>
         public IEnumerable<T> List<T>() where T : Object
         {
-            string name = ClassFactory.GetName<T>();
+            string name = ClassFactory.GetName<T>().SplitWithoutEmptyEntries('.').First();
             return Session[name].Select(i => Get<T>(i)).Where(x => x != null);
         }
 
@@ -262,7 +270,7 @@ namespace EvlaLia.Incremental
             /// </summary>
             public IEnumerable<T> GetOneToMany<T>(string parentPropertyName) where T : Object
             {
-                string name = ClassFactory.GetName<T>();
+                string name = ClassFactory.GetName<T>().SplitWithoutEmptyEntries('.').First();
                 foreach (int i in ORM.Session[name].SelectWhereEqual(parentPropertyName, ID.ToString()))
                     yield return ORM.Get<T>(i);
             }
