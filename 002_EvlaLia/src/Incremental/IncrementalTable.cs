@@ -78,7 +78,10 @@ namespace EvlaLia.Incremental
         /// </summary>
         public IEnumerable<int> SelectWhereEqual(string column, string value)
         {
-            return (Indices.GetValue(column) ?? (Indices[column] = new Index(this, column))).Lookup(value);
+            lock (this)
+            {
+                return (Indices.GetValue(column) ?? (Indices[column] = new Index(this, column))).Lookup(value);
+            }
         }
 
         /// <summary>
