@@ -126,11 +126,15 @@ namespace EvlaLia.Data.Quotes.Bars
             public override IEnumerator<Bar> GetEnumerator()
             {
                 // Total is 100 while waiting, then the block count; Current counts finished
-                // blocks. The wait polls every 100 ms until import ends and the file has at least
-                // one bar.
+                // blocks. The wait polls every 100 ms until import ends; if the file then has no
+                // bar, the enumeration ends empty.
                 Total = 100;
                 while (File.IsImporting) System.Threading.Thread.Sleep(100);
-                while (!File.Any()) System.Threading.Thread.Sleep(100);
+                while (!File.Any())
+                {
+                    while (File.IsImporting) System.Threading.Thread.Sleep(100);
+                    if (!File.Any()) yield break;
+                }
                 Total = File.Blocks.Length;
                 foreach (var items in File.Blocks)
                 {
