@@ -124,6 +124,8 @@ namespace EvlaLia.Data.Quotes.Import
 				foreach (var file in files)
 				{
 					var ticks = Tick.ReadAll(file).ToArray();
+					if (ticks.Length == 0)
+						continue;
 					var data = TickDayBlock.Generate(ticks);
 					count += data.Length;
 					index.Write(ticks[0].DateTime);
@@ -519,8 +521,10 @@ namespace EvlaLia.Data.Quotes.Import
 		/// </summary>
 		private static bool IsValidTick(Tick tick, Tick prevTick)
 		{
+			if (tick.Ask32 == 0 || tick.Bid32 == 0) return false;
 			if (tick.Ask32 / tick.Bid32 >= 2) return false;
 			if (tick.Bid32 / tick.Ask32 >= 2) return false;
+			if (prevTick.Bid32 == 0 || prevTick.Ask32 == 0) return true;
 			if (tick.Bid32 / prevTick.Bid32 >= 2) return false;
 			if (prevTick.Bid32 / tick.Bid32 >= 2) return false;
 			if (tick.Ask32 / prevTick.Ask32 >= 2) return false;
