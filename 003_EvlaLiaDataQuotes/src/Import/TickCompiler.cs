@@ -36,7 +36,9 @@ namespace EvlaLia.Data.Quotes.Import
 			var timei = Format.ToInt32(time, 0);
 
 			// Time 093015250 gives 09:30:15.250.
-			var dateTime = new DateTime(datei / 10000, (datei / 100) % 100, datei % 100, timei / 10000000, (timei / 100000) % 100, (timei / 1000) % 100, timei % 1000);
+			DateTime dateTime;
+			try { dateTime = new DateTime(datei / 10000, (datei / 100) % 100, datei % 100, timei / 10000000, (timei / 100000) % 100, (timei / 1000) % 100, timei % 1000); }
+			catch (ArgumentOutOfRangeException) { return null; }
 
 			index = TakeChar(index, ';');
 			if (index == -1) return null;
