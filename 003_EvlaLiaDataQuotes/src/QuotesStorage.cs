@@ -113,7 +113,7 @@ namespace EvlaLia.Data.Quotes
             }
             else
             {
-              // Retries until the scan and the file write both succeed. A failed attempt discards
+              // Scans once; if the scan or the file write fails, the set is left empty. A failed attempt discards
               // the partial set and the file, so a half-built list is never read later.
               while (true)
               {
@@ -134,6 +134,7 @@ namespace EvlaLia.Data.Quotes
                 {
                   _marketHours.Clear();
                   file.DeleteFile(false);
+                  break;
                 }
               }
             }
