@@ -27,7 +27,7 @@ namespace EvlaLia.Data.Quotes.Ticks
     public DateTime DateTime
     {
       get { return Ticker == null ? _dateTime : _dateTime + Ticker.TimeZoneConverter.Shift; }
-      set { _dateTime = value; }
+      set { _dateTime = Ticker == null ? value : value - Ticker.TimeZoneConverter.Shift; }
     }
     public double Bid { get { return Price.ToDouble(Bid32, Precision); } }
     public int Ask32
