@@ -173,7 +173,7 @@ namespace EvlaLia.Data.Quotes.Timeframes
                 Deleted.Remove(timeframe);
                 Extentions.WriteAllText(DeletedFilePath, string.Join(" ", Deleted.Select(x => x.Name)));
             }
-            else
+            else if (!Timeframe.DefaultTimeframes.Contains(timeframe))
             {
                 Custom.Add(timeframe);
                 Extentions.WriteAllText(CustomFilePath, string.Join(" ", Custom.Select(x => x.Name)));
