@@ -115,7 +115,7 @@ namespace EvlaLia.Data.Quotes.Timeframes
         var lastTick = ticker.GetTick(dateTime);
         if (lastTick == null)
           return null;
-        if (barStart < dateTime)
+        if (barStart > dateTime)
           return null;
         // PrevTicks walks backward in time, so the ticks are reversed to feed the builder oldest
         // first.
