@@ -482,7 +482,8 @@ namespace EvlaLia.Data.Simulations.Accounts
                         splitOrder.StopLossPrice = order.StopLossPrice;
                         splitOrder.TakeProfitPrice = order.TakeProfitPrice;
                         splitOrder.TargetPrice = order.TargetPrice;
-                        splitOrder.Commission = order.Commission;
+                        splitOrder.Commission = order.Commission * size / order.Size;
+                        order.Commission -= splitOrder.Commission;
                         // On close, slippage lowers the exit for a long and raises it for a short.
                         splitOrder.ClosePrice = price + (order.IsLong ? -1 : 1) * GetSlippage(order.Ticker, dateTime);
 
@@ -620,6 +621,8 @@ namespace EvlaLia.Data.Simulations.Accounts
             }
             else
             {
+                var tick = ticker.GetTick(Simulation.DateTime);
+                if (tick == null) return 0;
                 var d = ticker.CrossName;
                 var dc = Simulation.Quotes[d + Currency];
                 if (dc.IsReady)
@@ -639,6 +642,7 @@ namespace EvlaLia.Data.Simulations.Accounts
                     }
                     else return 0;
                 }
+                price *= isLong ? tick.Ask : tick.Bid;
             }
 
             return price / Leverage * amount;
