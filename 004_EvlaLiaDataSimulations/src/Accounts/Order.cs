@@ -372,6 +372,7 @@ namespace EvlaLia.Data.Simulations.Accounts
 					else
 					{
 						var tick = Ticker.GetTick(Simulation.DateTime);
+						if (tick == null) return;
 						trailingStopPrice = IsLong ? tick.Bid - Price.ToDouble(TrailingStopLevel, Ticker.Precision) : tick.Ask + Price.ToDouble(TrailingStopLevel, Ticker.Precision);
 					}
 					if (StopLossPrice == 0) StopLossPrice = trailingStopPrice;
@@ -631,7 +632,7 @@ namespace EvlaLia.Data.Simulations.Accounts
 					{
 						var tick = reverseCrossTicker.GetTick(Opened.Value);
 						if (tick == null) return 0;
-						priceInAccountCurrency = IsLong ? tick.Ask : tick.Bid;
+						priceInAccountCurrency = OpenPrice * (IsLong ? tick.Ask : tick.Bid);
 					}
 					else
 					{
@@ -640,7 +641,7 @@ namespace EvlaLia.Data.Simulations.Accounts
 						{
 							var tick = directCrossTicker.GetTick(Opened.Value);
 							if (tick == null) return 0;
-							priceInAccountCurrency = IsLong ? 1 / tick.Ask : 1 / tick.Bid;;
+							priceInAccountCurrency = OpenPrice * (IsLong ? 1 / tick.Ask : 1 / tick.Bid);
 						}
 						else return 0;
 					}
