@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Globalization;
 using EvlaLia.Data.Wrappers.MQL.Chart;
 using EvlaLia.Data.Wrappers.MQL.Functions.Parameters;
 
@@ -92,11 +93,11 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             FunctionParameters parameters = Parameters(p);
             double value = parameters.Next(0.0);
             int count = parameters.Next(8);
-            // Zero or negative digits truncate toward zero, so 2.7 gives "2" and -2.7 gives "-2".
-            if (count <= 0) return ((int)value).ToString();
-            // Each '#' drops trailing zeros, so 1.50 with 2 digits gives "1.5". The current
-            // culture decides the decimal separator.
-            return value.ToString("0." + new string('#', count));
+            // Zero or negative digits round to a whole number, so 2.7 gives "3" and -2.7 gives "-3".
+            if (count <= 0) return Math.Round(value, MidpointRounding.AwayFromZero).ToString("F0", CultureInfo.InvariantCulture);
+            // Trailing zeros are kept, so 1.5 with 2 digits gives "1.50". The decimal separator
+            // is always '.'.
+            return value.ToString("F" + count, CultureInfo.InvariantCulture);
         }
 
         public override string DoubleToString(params object[] p)
@@ -126,8 +127,8 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             FunctionParameters parameters = Parameters(p);
             double value = parameters.Next(0.0);
             int digits = parameters.Next(0);
-            // Zero or negative digits truncate instead of rounding, so 2.7 gives 2.
-            if (digits <= 0) return (int)value;
+            // Zero or negative digits round to a whole number, so 2.7 gives 3.
+            if (digits <= 0) return Math.Round(value, MidpointRounding.AwayFromZero);
             // This rounds by formatting and parsing back, so 1.23456 with 2 digits gives 1.23.
             return value.ToString("0." + new string('#', digits)).ToDouble();
         }
@@ -236,10 +237,10 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             FunctionParameters parameters = Parameters(p);
             string prefix_name = parameters.Next("");
             long limit_data = parameters.Next(0L);
-            // An empty prefix matches every name. Only variables created strictly after limit_data
-            // are deleted.
+            // An empty prefix matches every name. A zero limit_data deletes all matches; otherwise
+            // only variables created strictly before limit_data are deleted.
             MqlGlobalVariable[] variables = Wrapper.GlobalVariables.Values.Where(x => x.Name.StartsWith(prefix_name))
-                .Where(x => x.Created > MqlExtentions.FromMqlDateTime(limit_data)).ToArray();
+                .Where(x => limit_data == 0 || x.Created < MqlExtentions.FromMqlDateTime(limit_data)).ToArray();
             // The matches were copied to an array first, so removing from the dictionary here does
             // not change the collection being enumerated.
             foreach (MqlGlobalVariable variable in variables) Wrapper.GlobalVariables.Remove(variable.Name);
