@@ -690,9 +690,22 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             for (var i = 1; i < par.Count; i++)
                 args.Add(par[i].Get((object) null));
             var count = 0;
-            // Each "%" plus the single character after it becomes the next numbered placeholder,
-            // so "%d of %s" turns into "{0} of {1}" and the count ends at 2.
-            format = System.Text.RegularExpressions.Regex.Replace(format, "%.", m => "{" + count++ + "}");
+            // Each "%" conversion, with its flags, width, precision and length characters, becomes
+            // the next numbered placeholder, so "%d of %s" turns into "{0} of {1}" and the count
+            // ends at 2. "%%" becomes a literal "%", and braces are doubled to stay literal.
+            format = System.Text.RegularExpressions.Regex.Replace(format, @"%%|[{}]|%([-+ #0]*)(\d*)(?:\.(\d*))?[hlLI]*[a-zA-Z]", m =>
+            {
+                if (m.Value == "%%") return "%";
+                if (m.Value == "{") return "{{";
+                if (m.Value == "}") return "}}";
+                var spec = "{" + count++;
+                if (m.Groups[2].Length > 0)
+                    spec += "," + (m.Groups[1].Value.Contains('-') ? "-" : "") + m.Groups[2].Value;
+                var kind = m.Value[m.Value.Length - 1];
+                if (m.Groups[3].Success && (kind == 'f' || kind == 'F'))
+                    spec += ":F" + (m.Groups[3].Length > 0 ? m.Groups[3].Value : "0");
+                return spec + "}";
+            });
             // Pads with empty strings so every placeholder the rewrite produced has an argument;
             // "%d %d" with one argument fills the second slot with "". Arguments beyond the
             // placeholder count are ignored by string.Format.
