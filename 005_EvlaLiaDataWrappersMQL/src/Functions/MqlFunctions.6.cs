@@ -303,7 +303,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             mqlDateTime.hour = value.Hour;
             mqlDateTime.min = value.Minute;
             mqlDateTime.sec = value.Second;
-            mqlDateTime.day_of_week = value.DayOfWeek;
+            mqlDateTime.day_of_week = (int)value.DayOfWeek;
             mqlDateTime.day_of_year = value.DayOfYear;
         }
 
