@@ -395,7 +395,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             else if (value is byte)
                 return (char)(byte)value;
             else if (value is char)
-                return (char)(ushort)char.GetNumericValue((char)value);
+                return (char)value;
             else if (value is int)
                 return (char)(int)value;
             else if (value is uint)
