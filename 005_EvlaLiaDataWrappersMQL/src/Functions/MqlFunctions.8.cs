@@ -83,6 +83,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
             // The first token is the date and the second the time; any further tokens are ignored.
             string[] ss = s.SplitWithoutEmptyEntries(' ');
+            if (ss.Length == 0) return 0;
             string dateStr = ss[0];
             string timeStr = (ss.Length > 1) ? ss[1] : "";
 
@@ -172,7 +173,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 {
                     for (int j = 0; j < array.Dimensions[1]; j++)
                     {
-                        object obj = array[i] ?? "";
+                        object obj = array[i * array.Dimensions[1] + j] ?? "";
                         arr[i, j] = obj.ToString();
                     }
                 }
