@@ -101,10 +101,9 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                         var type = Wrapper.GetEnumValue<ENUM_OBJECT>(type4, ENUM_OBJECT.OBJ_EVENT);
                         objects4 = objects4.Where(x => x.Type == type);
                     }
-                    // An object matches when either its description or its name starts with the
-                    // prefix. StartsWith compares using the current culture, and an empty prefix
-                    // matches every object.
-                    objects4 = objects4.Where(x => x.Description.StartsWith(prefix) || x.Name.StartsWith(prefix));
+                    // An object matches when its name starts with the prefix. StartsWith compares
+                    // using the current culture, and an empty prefix matches every object.
+                    objects4 = objects4.Where(x => x.Name.StartsWith(prefix));
                     int counter4 = 0;
                     foreach (MqlChartObject obj in objects4.ToArray())
                     {
