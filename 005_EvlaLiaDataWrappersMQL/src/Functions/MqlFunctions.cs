@@ -575,9 +575,9 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
       if (array == null)
         return 0;
       var arr = new MqlArrayWrapper(array);
-      // Count 0 means as many elements as the array holds, written from start onward.
+      // Count 0 means every element from start to the end of the array.
       if (count == 0)
-        count = arr.Count;
+        count = arr.Count - start;
       for (int i = start; i < start + count; i++)
         arr[i] = value;
       return 0;
@@ -699,11 +699,11 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
         return 0;
       var arr = new MqlArrayWrapper(array);
       if (count == 0)
-        count = arr.Count;
-      // The scan starts one past start and stops before index count, so count acts as an end index
-      // here. With count 0 it runs to the last element.
+        count = arr.Count - start;
+      // The scan starts one past start and stops before index start + count, so count is the number
+      // of elements searched. With count 0 it runs to the last element.
       int index = start;
-      for (int i = index + 1; i < count; i++)
+      for (int i = index + 1; i < start + count; i++)
         {
         var current = ((IComparable)arr[i]).CompareTo(arr[index]);
         // A strict comparison keeps the earliest index when several elements share the maximum.
@@ -735,9 +735,9 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
         return 0;
       var arr = new MqlArrayWrapper(array);
       if (count == 0)
-        count = arr.Count;
+        count = arr.Count - start;
       int index = start;
-      for (int i = index + 1; i < count; i++)
+      for (int i = index + 1; i < start + count; i++)
         {
         var current = ((IComparable)arr[i]).CompareTo(arr[index]);
         // A strict comparison keeps the earliest index when several elements share the minimum.
