@@ -549,7 +549,8 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
                     // The close's position within the KPeriod range, as a percentage. For example,
                     // with a low of 1.00, a high of 1.20 and a close of 1.15, the result is 75.
-                    double Value = (Bar.Close - Calculator1.Min) / (Calculator2.Max - Calculator1.Min) * 100;
+                    // A flat range gives 100, since the close then sits at the high.
+                    double Value = Calculator2.Max - Calculator1.Min != 0 ? (Bar.Close - Calculator1.Min) / (Calculator2.Max - Calculator1.Min) * 100 : 100;
                     Calculator3.Add(Value);
                     // The main line is %K after smoothing over Slowing bars. The signal line
                     // averages that smoothed value over DPeriod bars.
