@@ -247,9 +247,9 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 					int wBarPos = iBarsCount - i - 1;
 					// True range is the largest of three spans; high 1.20, low 1.10 and previous
 					// close 1.25 give 0.10, 0.05 and 0.15, so 0.15.
-					double d1 = wBars[i].High - wBars[i].Low;
-					double d2 = Math.Abs(wBars[i - 1].Close - wBars[i].High);
-					double d3 = Math.Abs(wBars[i - 1].Close - wBars[i].Low);
+					double d1 = wBars[wBarPos].High - wBars[wBarPos].Low;
+					double d2 = Math.Abs(wBars[wBarPos + 1].Close - wBars[wBarPos].High);
+					double d3 = Math.Abs(wBars[wBarPos + 1].Close - wBars[wBarPos].Low);
 					double d = Math.Max(Math.Max(d1, d2), d3);
 					wMa.Add(d);
 					if(i >= iPeriod) {
@@ -372,8 +372,8 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
 				for(int i = 1; i < iBarsCount; i++) {
 					int wBarPos = iBarsCount - i - 1;
-					double dbLow = wData[i].Low;
-					wMa.Add(wData[i].GetValue(eAppliedPrice));
+					double dbLow = wData[wBarPos].Low;
+					wMa.Add(wData[wBarPos].GetValue(eAppliedPrice));
 					// Bears power is the bar's low minus the EMA of the applied price.
 					double dbVal = dbLow - wMa.Output;
 					if(i >= iPeriod) {
@@ -406,9 +406,9 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
 				for(int i = 1; i < iBarsCount; i++) {
 					int wBarPos = iBarsCount - i - 1;
-					double dbLow = wData[i].High;
+					double dbLow = wData[wBarPos].High;
 
-					wMa.Add(wData[i].GetValue(eAppliedPrice));
+					wMa.Add(wData[wBarPos].GetValue(eAppliedPrice));
 					// Bulls power is the bar's high minus the EMA of the applied price.
 					double dbVal = dbLow - wMa.Output;
 					if(i >= iPeriod) {
@@ -580,7 +580,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 							   wBars[iPos].High > wBars[iPos - 1].High &&
 							   wBars[iPos].High > wBars[iPos + 1].High &&
 							   wBars[iPos].High > wBars[iPos + 2].High) {
-								wCache[i] = wBars[iPos].High;
+								wCache[iPos] = wBars[iPos].High;
 							}
 							break;
 						case ENUM_INDICATOR_LINES.MODE_MINUSDI:
@@ -588,7 +588,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 							   wBars[iPos].Low < wBars[iPos - 1].Low &&
 							   wBars[iPos].Low < wBars[iPos + 1].Low &&
 							   wBars[iPos].Low < wBars[iPos + 2].Low) {
-								wCache[i] = wBars[iPos].Low;
+								wCache[iPos] = wBars[iPos].Low;
 							}
 							break;
 					}
