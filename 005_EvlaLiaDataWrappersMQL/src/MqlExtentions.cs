@@ -235,8 +235,8 @@ namespace EvlaLia.Data.Wrappers.MQL
 
         public static MqlTick ToMqlTick(this Tick tick)
         {
-            // Tick volume is fixed at 1. time_msc holds whole seconds from ToMqlDateTime, taken
-            // after subtracting the ticker's time-zone Shift.
+            // Tick volume is fixed at 1. time_msc holds milliseconds since MqlConstants.ZeroDateTime,
+            // on the same clock as time.
             return new MqlTick
             {
                 time = tick.DateTime.ToMqlDateTime(),
@@ -244,7 +244,9 @@ namespace EvlaLia.Data.Wrappers.MQL
                 ask = (double)tick.Ask,
                 volume = 1,
                 volume_real = 1,
-                time_msc = (tick.DateTime - tick.Ticker.TimeZoneConverter.Shift).ToMqlDateTime(),
+                time_msc = tick.DateTime == DateTime.MinValue
+                    ? 0
+                    : (Int64)(tick.DateTime - MqlConstants.ZeroDateTime).TotalMilliseconds,
             };
         }
     }
