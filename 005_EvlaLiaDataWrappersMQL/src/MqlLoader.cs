@@ -54,7 +54,7 @@ namespace EvlaLia.Data.Wrappers.MQL
                 // Reference used dlls; the program's own dlls are taken from its folder, whatever
                 // the current folder is
                 foreach (string line in code.SplitWithoutEmptyEntries("\n", StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()))
-                    if (line.ToLower().StartsWith("using "))
+                    if (line.ToLower().StartsWith("using ") && line.Contains("(") == false)
                     {
                         var dll = line.Replace("using ", "").Replace(";", "").Trim() + ".dll";
                         var local = Path.GetDirectoryName(GetType().Assembly.Location).CombinePath(dll);
