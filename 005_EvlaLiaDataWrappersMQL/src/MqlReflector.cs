@@ -73,7 +73,8 @@ namespace EvlaLia.Data.Wrappers.MQL
 
         private MqlArrayWrapper GetMqlArray(string name)
         {
-            return new MqlArrayWrapper(GetPropertyWrapper(name).Value);
+            var wrapper = GetPropertyWrapper(name);
+            return wrapper == null ? null : new MqlArrayWrapper(wrapper.Value);
         }
 
         /// <summary>
