@@ -161,7 +161,18 @@ namespace EvlaLia.Data.Wrappers.MQL
 
         public virtual void Dispose()
         {
+            if (Timer != null)
+            {
+                Timer.Dispose();
+                Timer = null;
+            }
 
+            foreach (var indicator in CustomIndicators.Values)
+            {
+                var disposable = (object)indicator as IDisposable;
+                if (disposable != null) disposable.Dispose();
+            }
+            CustomIndicators.Clear();
         }
 
         /// <summary>
