@@ -72,11 +72,11 @@ namespace EvlaLia.Data.Wrappers.MQL
                 switch (name)
                 {
                     case "indicator_minimum":
-                        Minimum = (int)wrapper.Value;
+                        Minimum = ((object)wrapper.Value).CastValue<double>();
                         break;
 
                     case "indicator_maximum":
-                        Maximum = (int)wrapper.Value;
+                        Maximum = ((object)wrapper.Value).CastValue<double>();
                         break;
 
                     case "indicator_levelcolor":
