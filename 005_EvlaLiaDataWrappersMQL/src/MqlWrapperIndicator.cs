@@ -55,11 +55,11 @@ namespace EvlaLia.Data.Wrappers.MQL
                 switch (name)
                 {
                     case "indicator_minimum":
-                        Minimum = ((object)wrapper.Value).CastValue<int>();
+                        Minimum = ((object)wrapper.Value).CastValue<double>();
                         break;
 
                     case "indicator_maximum":
-                        Maximum = ((object)wrapper.Value).CastValue<int>();
+                        Maximum = ((object)wrapper.Value).CastValue<double>();
                         break;
 
                     case "indicator_levelcolor":
