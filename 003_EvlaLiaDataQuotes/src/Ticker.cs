@@ -435,9 +435,17 @@ namespace EvlaLia.Data.Quotes
     public Transaction BeginTransaction()
     {
       Monitor.Enter(TransactionLock);
-      if (ActiveTransaction != null)
-        throw new NotSupportedException("Parallel transactions detected");
-      ActiveTransaction = new Transaction(this);
+      try
+      {
+        if (ActiveTransaction != null)
+          throw new NotSupportedException("Parallel transactions detected");
+        ActiveTransaction = new Transaction(this);
+      }
+      catch
+      {
+        Monitor.Exit(TransactionLock);
+        throw;
+      }
       ActiveTransaction.Disposed += (sender, args) =>
       {
         ActiveTransaction = null;

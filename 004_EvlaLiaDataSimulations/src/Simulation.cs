@@ -632,7 +632,15 @@ namespace EvlaLia.Data.Simulations
             // The lock is held until the transaction is disposed, and Monitor.Exit must run on the
             // thread that entered, so dispose on the same thread.
             Monitor.Enter(TransactionLock);
-            CurrentTransation = new Transaction(this);
+            try
+            {
+                CurrentTransation = new Transaction(this);
+            }
+            catch
+            {
+                Monitor.Exit(TransactionLock);
+                throw;
+            }
             CurrentTransation.Disposed += OnTransactionDisposed;
             return CurrentTransation;
         }

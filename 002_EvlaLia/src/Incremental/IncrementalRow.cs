@@ -35,7 +35,7 @@ namespace EvlaLia.Incremental
                 UpdatedData[column] = value;
                 // Any write can move the row to another value bucket, so every index of the table
                 // is dropped.
-                Table.Indices.Clear();
+                lock (Table) Table.Indices.Clear();
             }
         }
 

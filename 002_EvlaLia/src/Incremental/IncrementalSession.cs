@@ -38,8 +38,16 @@ namespace EvlaLia.Incremental
         public IncrementalTransaction BeginTransaction()
         {
             System.Threading.Monitor.Enter(TransactionLock);
-            if (Transaction != null) throw new NotSupportedException("Parallel transactions detected");
-            Transaction = new IncrementalTransaction(this);
+            try
+            {
+                if (Transaction != null) throw new NotSupportedException("Parallel transactions detected");
+                Transaction = new IncrementalTransaction(this);
+            }
+            catch
+            {
+                System.Threading.Monitor.Exit(TransactionLock);
+                throw;
+            }
             Transaction.Disposed += Transaction_Disposed;
             return Transaction;
         }
