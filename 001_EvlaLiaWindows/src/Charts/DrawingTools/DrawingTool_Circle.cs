@@ -425,11 +425,11 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 							var x1 = chart.MultiChart.DateTimeToX(this.StartingDateTime1) + deltaX;
 							// Both dates are mapped before any field is written, so an X with no
 							// date leaves the ellipse unchanged.
-							var dateTime1 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(x1));
+							var dateTime1 = chart.MultiChart.XToDateTime(x1);
 							if (dateTime1 == null)
 								return Cursors.No;
 							var x2 = chart.MultiChart.DateTimeToX(this.StartingDateTime2) + deltaX;
-							var dateTime2 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(x2));
+							var dateTime2 = chart.MultiChart.XToDateTime(x2);
 							if (dateTime2 == null)
 								return Cursors.No;
 

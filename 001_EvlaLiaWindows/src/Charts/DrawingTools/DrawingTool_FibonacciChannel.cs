@@ -499,8 +499,8 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                         var newX1 = chart.MultiChart.DateTimeToX(StartingDateTime1) + deltaX;
                         var newX2 = chart.MultiChart.DateTimeToX(StartingDateTime2) + deltaX;
 
-                        var newDateTime1 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(newX1));
-                        var newDateTime2 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(newX2));
+                        var newDateTime1 = chart.MultiChart.XToDateTime(newX1);
+                        var newDateTime2 = chart.MultiChart.XToDateTime(newX2);
                         if (newDateTime1 == null || newDateTime2 == null)
                             return Cursors.No;
 

@@ -425,13 +425,13 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                     // Time is shifted in screen X and then mapped back to a date, so every point
                     // moves the same number of pixels and lands on a valid chart time.
                     var x1 = chart.MultiChart.DateTimeToX(StartingDateTime1) + deltaX;
-                    var dateTime1 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(x1));
+                    var dateTime1 = chart.MultiChart.XToDateTime(x1);
 
                     var x2 = chart.MultiChart.DateTimeToX(StartingDateTime2) + deltaX;
-                    var dateTime2 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(x2));
+                    var dateTime2 = chart.MultiChart.XToDateTime(x2);
 
                     var x3 = chart.MultiChart.DateTimeToX(StartingDateTime3) + deltaX;
-                    var dateTime3 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(x3));
+                    var dateTime3 = chart.MultiChart.XToDateTime(x3);
                     #region Validation
                     // All three dates are checked before any field is written, so a drag past the
                     // data range leaves the tool unchanged.

@@ -427,8 +427,8 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                         int num2 = point.X - this.StartingPoint.X;
                         int x1 = chart.MultiChart.DateTimeToX(this.StartingDateTime1) + num2;
                         int x2 = chart.MultiChart.DateTimeToX(this.StartingDateTime2) + num2;
-                        DateTime? nullable3 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(x1));
-                        DateTime? nullable4 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(x2));
+                        DateTime? nullable3 = chart.MultiChart.XToDateTime(x1);
+                        DateTime? nullable4 = chart.MultiChart.XToDateTime(x2);
                         if (!nullable3.HasValue || !nullable4.HasValue)
                             return Cursors.No;
 

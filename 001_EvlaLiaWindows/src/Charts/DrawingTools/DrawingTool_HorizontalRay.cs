@@ -82,7 +82,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                             // pointer between bars.
                             var cd = point.X - StartingPoint.X;
                             var t = chart.MultiChart.DateTimeToX(StartingDateTime) + cd;
-                            var dateTime = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(t));
+                            var dateTime = chart.MultiChart.XToDateTime(t);
                             // When the shifted X has no time, the new price stays and only the
                             // time keeps its old value.
                             if (dateTime == null) return Cursors.No;

@@ -105,17 +105,17 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                             // one point would leave the time axis, the drag step is refused and
                             // the fork stays where it was.
                             var movedX = chart.MultiChart.DateTimeToX(StartingDateTime1) + diffX;
-                            var movedDate = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(movedX));
+                            var movedDate = chart.MultiChart.XToDateTime(movedX);
                             if(movedDate == null)
                                 return Cursors.No;
 
                             var movedX2 = chart.MultiChart.DateTimeToX(StartingDateTime2) + diffX;
-                            var movedDate2 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(movedX2));
+                            var movedDate2 = chart.MultiChart.XToDateTime(movedX2);
                             if(movedDate2 == null)
                                 return Cursors.No;
 
                             var movedX3 = chart.MultiChart.DateTimeToX(StartingDateTime3) + diffX;
-                            var movedDate3 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(movedX3));
+                            var movedDate3 = chart.MultiChart.XToDateTime(movedX3);
                             if(movedDate3 == null)
                                 return Cursors.No;
 

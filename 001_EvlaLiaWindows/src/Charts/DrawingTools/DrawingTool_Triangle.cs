@@ -322,15 +322,15 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 							// All three times are checked before any field is written. If one
 							// corner would land where no date/time exists, the whole shape stays
 							// where it was.
-							var dateTime1a = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(dateTime1));
+							var dateTime1a = chart.MultiChart.XToDateTime(dateTime1);
 							if (dateTime1a == null)
 								return Cursors.No;
 							var dateTime2 = chart.MultiChart.DateTimeToX(StartingDateTime2) + offset1;
-							var dateTime2a = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(dateTime2));
+							var dateTime2a = chart.MultiChart.XToDateTime(dateTime2);
 							if (dateTime2a == null)
 								return Cursors.No;
 							var dateTime3 = chart.MultiChart.DateTimeToX(StartingDateTime3) + offset1;
-							var dateTime3a = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(dateTime3));
+							var dateTime3a = chart.MultiChart.XToDateTime(dateTime3);
 							if (dateTime3a == null)
 								return Cursors.No;
 							//Set the values
