@@ -221,6 +221,7 @@ public class DrawingTool_Line : DrawingTool<DrawingTool_Line.CurrentContext>
                     }
                     else
                     {
+                        if (ChartName != chart.Name) return Cursors.No;
                         DateTime2 = dateTime.Value;
                         Price2 = chart.MagnetPrice(multiChart.MousePoint);
                         // The tool is registered with the chart only after both points are placed.

@@ -184,6 +184,8 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 					}
 					else if (Price3 == NA)
 					{
+						if (ChartName != chart.Name)
+							return Cursors.No;
 						var dateTime = multiChart.XToDateTime(multiChart.ScreenToX(multiChart.MousePoint.X));
 						if (dateTime == null)
 							return Cursors.No;
@@ -196,6 +198,8 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 					}
 					else
 					{
+						if (ChartName != chart.Name)
+							return Cursors.No;
 						var dateTime = multiChart.XToDateTime(multiChart.ScreenToX(multiChart.MousePoint.X));
 						if (dateTime == null)
 							return Cursors.No;
