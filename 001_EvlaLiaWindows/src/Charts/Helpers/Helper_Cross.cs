@@ -30,7 +30,7 @@ namespace EvlaLia.Windows.Charts.Helpers
             double value = chart.YToValue(chart.ScreenToY(multiChart.MousePoint.Y));
             yield return new Primitive_HorizontalLevel(chart, gdi.Pen(multiChart.Settings.Colors.CrossColor, DashStyle.Dash), value, chart.Settings.Colors.DrawingToolTextColor, null) { DrawLine = DrawLines};
 
-            var dateTime = multiChart.XToDateTime(multiChart.MousePoint.X);
+            var dateTime = multiChart.XToDateTime(multiChart.ScreenToX(multiChart.MousePoint.X));
             // The vertical line is added only when the mouse X maps to a bar time.
             if (dateTime.HasValue)
             {

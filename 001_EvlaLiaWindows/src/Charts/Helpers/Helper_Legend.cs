@@ -29,7 +29,7 @@ namespace EvlaLia.Windows.Charts.Helpers
             if (multiChart.Settings.ShowLegend)
             {
                 string text = multiChart.FirstChart.Name + " " + multiChart.Timeframe.Name;
-                DateTime? barDateTime = multiChart.XToDateTime(multiChart.MousePoint.X);
+                DateTime? barDateTime = multiChart.XToDateTime(multiChart.ScreenToX(multiChart.MousePoint.X));
                 if (barDateTime.HasValue)
                 {
                     EvlaLia.Data.Quotes.Bars.Bar bar = multiChart.GetBarAt(barDateTime.Value);
