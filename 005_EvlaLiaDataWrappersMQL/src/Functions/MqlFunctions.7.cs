@@ -271,7 +271,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             else if (value is byte)
                 return (byte)value;
             else if (value is char)
-                return (int)char.GetNumericValue((char)value);
+                return (char)value;
             else if (value is int)
                 return (int)value;
             else if (value is uint)
@@ -302,7 +302,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             else if (value is byte)
                 return (byte)value;
             else if (value is char)
-                return (uint)char.GetNumericValue((char)value);
+                return (char)value;
             else if (value is int)
                 return (uint)(int)value;
             else if (value is uint)
@@ -333,7 +333,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             else if (value is byte)
                 return (byte)value;
             else if (value is char)
-                return (double)char.GetNumericValue((char)value);
+                return (char)value;
             else if (value is int)
                 return (int)value;
             else if (value is uint)
@@ -364,7 +364,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             else if (value is byte)
                 return (byte)value;
             else if (value is char)
-                return (int)char.GetNumericValue((char)value);
+                return (char)value;
             else if (value is int)
                 return (int)value;
             else if (value is uint)

@@ -34,9 +34,8 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             if (s != null) return Format.ToInt32(s) != 0;
 
             if (o is byte) return (byte)o != 0;
-            // A char counts by its digit value, so '0' is false and '5' is true; a non-digit char
-            // yields -1 and so counts as true.
-            if (o is char) return (int)char.GetNumericValue((char)o) != 0;
+            // A char counts by its code, so only '\0' is false.
+            if (o is char) return (char)o != 0;
             if (o is int) return (int)o != 0;
             if (o is uint) return (uint)o != 0;
             if (o is long) return (long)o != 0;
