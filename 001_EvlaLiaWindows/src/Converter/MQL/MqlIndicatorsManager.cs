@@ -173,7 +173,8 @@ public class MqlIndicatorsManager : IDisposable
         {
             // Debounce: with the last event at 12:00:00, the check runs at the first tick after
             // 12:00:05.
-            if ((DateTime.Now - LastSourceChangeDateTime).TotalSeconds > 5)
+            var changeDateTime = LastSourceChangeDateTime;
+            if ((DateTime.Now - changeDateTime).TotalSeconds > 5)
             {
                 if (IsSourceFolderUpdated)
                 {
@@ -182,7 +183,10 @@ public class MqlIndicatorsManager : IDisposable
 
                 // Reset even when the hash matched, so an unchanged folder is not rechecked every
                 // second.
-                LastSourceChangeDateTime = DateTime.MinValue;
+                if (LastSourceChangeDateTime == changeDateTime)
+                {
+                    LastSourceChangeDateTime = DateTime.MinValue;
+                }
             }
         }
 
