@@ -59,9 +59,9 @@ namespace EvlaLia.Windows.Charts.Types
             var last = timeframe.GetLastBar(Ticker, MultiChart.DateTime, bars);
 
             // The first entry is replaced by the timeframe's bar as of MultiChart.DateTime. This
-            // happens only when the list is non-empty and that bar carries a real date, not
-            // DateTime.MinValue.
-            if (bars.Count > 0 && last != null && last.DateTime != DateTime.MinValue)
+            // happens only when the list is non-empty, that bar carries a real date, not
+            // DateTime.MinValue, and the chart is not scrolled back.
+            if (bars.Count > 0 && last != null && last.DateTime != DateTime.MinValue && MultiChart.HorizontalScroll <= 0)
             {
                 bars[0] = last;
             }

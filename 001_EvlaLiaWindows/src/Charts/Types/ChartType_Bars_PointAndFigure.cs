@@ -64,8 +64,9 @@ namespace EvlaLia.Windows.Charts.Types
             var last = timeframe.GetLastBar(Ticker, MultiChart.DateTime, bars);
 
             // The first entry is replaced by the timeframe's bar as of MultiChart.DateTime. This
-            // happens only when there are bars and that bar has a real date.
-            if (bars.Count > 0 && last != null && last.DateTime != DateTime.MinValue)
+            // happens only when there are bars, that bar has a real date and the chart is not
+            // scrolled back.
+            if (bars.Count > 0 && last != null && last.DateTime != DateTime.MinValue && MultiChart.HorizontalScroll <= 0)
             {
                 bars[0] = last;
             }
