@@ -193,9 +193,9 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
 					double posDi = wDx.PositiveDI;
 					double negDi = wDx.NegativeDI;
-					// When both directional values are zero the ratio would divide by zero, so the
+					// When both directional values are zero, or the average true range is zero, the
 					// bar is marked with double.MinValue instead.
-					if(posDi + negDi != 0) {
+					if(posDi != double.MinValue && negDi != double.MinValue && posDi + negDi != 0) {
 						wPlusArray[i] = posDi;
 						wMinusArray[i] = negDi;
 						// The ratio is a fraction in 0..1, smoothed first and scaled by 100
