@@ -131,6 +131,14 @@ namespace EvlaLia.Tests
                 ticker.Update(files, storage.TimeZoneConverter);
             var imported = new QuotesStorage(store)["EURUSD"].GetTicks().ToArray();
             Assert.Equal(Ticks.Select(x => x.Bid32), imported.Select(x => x.Bid32));
+
+            // A file the server lacks answers 500: the downloader reports an error, not a file.
+            var result = new TaskCompletionSource<string>();
+            var downloader = new EvlaLia.Windows.Data.IsolatedDownloader("http://" + Address.Replace("Simulator/", "") + "Files/Quotes/Test/EURUSD/Ticks.20240103.gz", Path.Combine(Folder, "missing.download"), null);
+            downloader.Downloaded += (sender, e) => result.TrySetResult(e.ErrorMessage);
+            downloader.DownloadAsync();
+            Assert.True(result.Task.Wait(TimeSpan.FromSeconds(60)));
+            Assert.Contains("HTTP request failed", result.Task.Result);
         }
 
         /// <summary>

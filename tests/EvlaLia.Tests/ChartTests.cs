@@ -119,6 +119,20 @@ namespace EvlaLia.Tests
                 Assert.NotEmpty(type.Bars);
                 Assert.Equal(closes.Last(x => x.DateTime <= multiChart.DateTime).DateTime, type.Bars.Last().DateTime);
             }
+
+            // Candlesticks scrolled back one bar end at the finished bar before the current one.
+            // The ticks fall at :00, :07:30, :15 and :22:30.
+            var candles = new ChartType_Bars_Candlestick();
+            multiChart.FirstChart.Type = candles;
+            multiChart.DateTime = TestQuotes.Day2.AddHours(14).AddMinutes(22).AddSeconds(40);
+            multiChart.HorizontalScroll = 1;
+            candles.PrepareDraw();
+            Assert.Equal(TestQuotes.Day2.AddHours(14).AddMinutes(15), candles.Bars.Last().DateTime);
+            // Unscrolled, before its first tick, the 14:22 bar isn't shown from the stored data.
+            multiChart.HorizontalScroll = 0;
+            multiChart.DateTime = TestQuotes.Day2.AddHours(14).AddMinutes(22).AddSeconds(10);
+            candles.PrepareDraw();
+            Assert.Equal(TestQuotes.Day2.AddHours(14).AddMinutes(15), candles.Bars.Last().DateTime);
         }
 
         [Fact]
@@ -154,6 +168,27 @@ namespace EvlaLia.Tests
             multiChart.Remove(multiChart.Indicators.Single());
             Assert.Empty(multiChart.Indicators);
             Assert.Single(multiChart.Charts);
+        }
+
+        [Fact]
+        public void SarAndStochastic_StayInTheirRange()
+        {
+            var multiChart = NewMultiChart();
+            using (var bitmap = new Bitmap(100, 100))
+            using (var graphics = Graphics.FromImage(bitmap))
+            using (var gdi = new GDI(graphics, multiChart.Settings))
+            {
+                // The second low is below the first, so the up trend turns at once, at the first high.
+                multiChart.Bars = new[] { new Bar(TestQuotes.Day1, 5, 1.15, 1.2, 1.1, 1.15), new Bar(TestQuotes.Day1.AddMinutes(1), 5, 1.1, 1.12, 1.05, 1.1) };
+                var sar = new Indicator_ParabolicSAR();
+                sar.Draw(multiChart.FirstChart, gdi);
+                Assert.Equal(1.2, sar.MinValue, 6);
+                // A flat range puts the close at the top: 100, not NaN.
+                multiChart.Bars = Enumerable.Range(0, 6).Select(x => new Bar(TestQuotes.Day1.AddMinutes(x), 5, 1.1, 1.1, 1.1, 1.1)).ToArray();
+                var stochastic = new Indicator_StochasticOscillator();
+                stochastic.Draw(multiChart.FirstChart, gdi);
+                Assert.Equal(100, stochastic.MaxValue, 6);
+            }
         }
 
         [Fact]
@@ -213,6 +248,26 @@ namespace EvlaLia.Tests
                 var ink = Enumerable.Range(0, 1600).Count(i => bitmap.GetPixel(i % 40, i / 40).R < 128);
                 Assert.True(ink > 100, "ink " + ink);
             }
+        }
+
+        [Fact]
+        public void Pitchfork_LevelColorThatIsNotHex_IsSkippedWhileDrawing()
+        {
+            var multiChart = NewMultiChart();
+            var fork = new DrawingTool_Pitchfork
+            {
+                ChartName = multiChart.FirstChart.Name,
+                DateTime1 = TestQuotes.Day1.AddMinutes(1), Price1 = 1.1,
+                DateTime2 = TestQuotes.Day1.AddMinutes(5), Price2 = 1.12,
+                DateTime3 = TestQuotes.Day1.AddMinutes(7), Price3 = 1.08,
+                LevelColors = "zz 000099",
+            };
+            using (var bitmap = new Bitmap(100, 100))
+            using (var graphics = Graphics.FromImage(bitmap))
+            using (var gdi = new GDI(graphics, multiChart.Settings))
+                fork.Draw(multiChart, gdi);
+            // "zz" is left out, so the first level takes the next colour.
+            Assert.Equal(Color.FromArgb(0, 0, 0x99).ToArgb(), fork.GetContext(multiChart).ForkLines[0].Pen.Color.ToArgb());
         }
 
         [Fact]

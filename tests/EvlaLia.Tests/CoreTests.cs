@@ -166,6 +166,8 @@ namespace EvlaLia.Tests
             Assert.Equal(new[] { 1, 1.5, 2.25, 3.125, 4.0625 }, new MovingAverage(3, MovingAverage.Methods.Exponential).Calculate(series).ToArray());
             // Weights 1, 2, 1 once the window is full.
             Assert.Equal(new[] { 1, 5 / 3.0, 2, 3, 4 }, new MovingAverage(3, MovingAverage.Methods.Symmetrical).Calculate(series).ToArray(), new Close());
+            // Weights 1, 2, 3 from the oldest input: the newest weighs most.
+            Assert.Equal(new[] { 1, 5 / 3.0, 14 / 6.0, 20 / 6.0, 26 / 6.0 }, new MovingAverage(3, MovingAverage.Methods.Weighted).Calculate(series).ToArray(), new Close());
             // Each input against the average when it came: (1-1)², (2-1.5)², (3-2)² over 3.
             Assert.Equal(Math.Sqrt(1.25 / 3), new StandardDeviation(3).Calculate(series).ElementAt(2), 10);
             Assert.Equal(2 / 3.0, new MeanDeviation(3).Calculate(series).ElementAt(2), 10);

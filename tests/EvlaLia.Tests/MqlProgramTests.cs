@@ -246,6 +246,12 @@ public class LastClose : Series
                 }
 
                 Assert.Equal(110193, simulation.Account.Orders.All.Single().MagicNumber);
+
+                // An expert whose file doesn't compile has no wrapper: the step skips it.
+                backtester.Experts = new Expert[] { new Expert_MQL { FilePath = Write(quotes, "Broken.cs", "class Broken { int }") } };
+                simulation.DateTime = start.AddMinutes(15);
+                backtester.Simulate(quotes.Ticker.GetTick(start.AddMinutes(15)));
+                Assert.Single(simulation.Account.Orders.All);
             }
         }
 

@@ -8,6 +8,7 @@ using EvlaLia.Data.Simulations;
 using EvlaLia.Data.Simulations.Accounts;
 using EvlaLia.Data.Wrappers.MQL;
 using EvlaLia.Data.Wrappers.MQL.Chart;
+using EvlaLia.Data.Wrappers.MQL.Functions;
 using EvlaLia.Incremental;
 using Xunit;
 
@@ -211,6 +212,14 @@ public class BuyAndClose : Series
                 for (var shift = 0; shift < 5; shift++)
                     Assert.Equal(chart.Bars.Skip(shift).Take(3).Average(x => x.Close), (double)buffer[shift], 9);
 
+                // iATR at shift 0 averages the true ranges of the three newest bars. It reads M15,
+                // since every H1 bar here has the same true range.
+                var m15 = new QuotesChart(quotes.Bars(Timeframe.M15));
+                wrapper.GetChartFunc = (symbol, timeframe) => m15;
+                var b = m15.Bars;
+                Func<int, double> trueRange = s => Math.Max(b[s].High - b[s].Low, Math.Max(Math.Abs(b[s + 1].Close - b[s].High), Math.Abs(b[s + 1].Close - b[s].Low)));
+                Assert.Equal(Enumerable.Range(0, 3).Average(trueRange), new MqlFunctions(wrapper).iATR(null, (int)ENUM_TIMEFRAMES.PERIOD_M15, 3, 0), 9);
+
                 // iMA is one of the built-in functions; CLContextCreate is declared but not
                 // implemented, which is what keeps the program from running such a script.
                 Assert.Equal(new[] { "CLContextCreate" }, wrapper.UnimplementedFunctions.ToArray());
@@ -291,6 +300,16 @@ public class BuyAndClose : Series
 
             Assert.Equal(MovingAverage.Methods.Weighted, ENUM_MA_METHOD.MODE_LWMA.FromMqlMethod());
             Assert.Equal(MovingAverage.Methods.Smoothed, ENUM_MA_METHOD.MODE_SMMA.FromMqlMethod());
+
+            // DoubleToString rounds and keeps its digits; TimeToStruct fills day_of_week as a number.
+            var functions = new MqlFunctions(new MqlWrapperIndicator("Bare.cs", new object()));
+            Assert.Equal("3", functions.DoubleToString(2.7, 0));
+            Assert.Equal("1.50", functions.DoubleToString(1.5, 2));
+            var date = new DateStruct();
+            functions.TimeToStruct(1578306615L, date);
+            Assert.Equal(1, date.day_of_week);   // 2020-01-06, a Monday
         }
+
+        public class DateStruct { public int year, mon, day, hour, min, sec, day_of_week, day_of_year; }
     }
 }

@@ -444,6 +444,22 @@ namespace EvlaLia.Tests
         }
 
         /// <summary>
+        /// A chart template that fails to load is reported, and its file is kept.
+        /// </summary>
+        [Fact]
+        public void Template_ThatFailsToLoad_IsKept()
+        {
+            var path = Path.Combine(App.Get(() => Program.Settings.TemplatesFolder), "Broken.template");
+            File.WriteAllText(path, "not a template");
+            try
+            {
+                Answering(null, () => App.Form.Windows.OfType<Window_BarChart>().First().LoadTemplate("Broken"));
+                Assert.True(File.Exists(path));
+            }
+            finally { File.Delete(path); }
+        }
+
+        /// <summary>
         /// A second copy of the program of the same user finds the first one running and ends.
         /// </summary>
         [Fact]

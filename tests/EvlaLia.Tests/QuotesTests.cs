@@ -202,6 +202,15 @@ namespace EvlaLia.Tests
                 try { Assert.Single(Importer.ReadAndCorrectTicks(new[] { file }, 5)); }
                 finally { Importer.SkipUnsortedTicks = false; }
 
+                // A tick with a zero bid is dropped, not divided by.
+                var zero = Path.Combine(root, "zero.bin");
+                using (var writer = zero.CreateFile())
+                {
+                    new TickCompiler("20200106;100000000;1.10003;1.10007").Compile().Write(writer);
+                    new Tick { DateTime = new DateTime(2020, 1, 6, 10, 0, 1), Precision = 5, Bid32 = 0, Ask32 = 110007 }.Write(writer);
+                }
+                Assert.Single(Importer.ReadAndCorrectTicks(new[] { zero }, 5));
+
                 // An empty storage has no tickers and no data.
                 var storage = new QuotesStorage(Path.Combine(root, "Empty"));
                 Assert.Equal(0, storage.Count);

@@ -154,6 +154,14 @@ namespace EvlaLia.Tests
             Assert.Equal(4000, closed.Size);
             Assert.Equal((1.10273 - 1.10207) * 4000, closed.Profit, 6);
             Assert.Equal(10000 + closed.Profit, Account.Balance, 6);
+
+            // With a commission, the closed part takes its share of it and the rest stays on the order.
+            Do(() => Account.CommissionPerMillion = 50);
+            var charged = Market(true);
+            var full = charged.Commission;
+            Close(charged, 4000);
+            Assert.Equal(full * 0.6, charged.Commission, 6);
+            Assert.Equal(full * 0.4, Account.Orders.Closed.Single(x => x.Commission != 0).Commission, 6);
         }
 
         [Fact]

@@ -180,6 +180,8 @@ namespace EvlaLia.Tests
             var form = new UpdateOrderForm(chart, order);
             Set(form, "stopLossPriceTextBox", "1.10000");
             Set(form, "takeProfitPriceTextBox", "1.10500");
+            // The level is counted from the typed price: 1.10500 is 293 points above the 1.10207 buy.
+            Assert.Equal("293", ((Control)typeof(UpdateOrderForm).GetField("takeProfitLevelTextBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Text);
             Assert.Equal(1.1, order.StopLossPrice, 5);
             Assert.Equal(1.105, order.TakeProfitPrice, 5);
 
