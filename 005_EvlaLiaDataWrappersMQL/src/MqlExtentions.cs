@@ -223,10 +223,10 @@ namespace EvlaLia.Data.Wrappers.MQL
             return new MqlChartBar
             {
                 Time = bar.DateTime,
-                Open = (double)bar.Open,
-                High = (double)bar.High,
-                Low = (double)bar.Low,
-                Close = (double)bar.Close,
+                Open = bar.Open,
+                High = bar.High,
+                Low = bar.Low,
+                Close = bar.Close,
                 TickVolume = bar.Volume,
                 Volume = bar.Volume,
                 Spread = 0,
@@ -240,8 +240,8 @@ namespace EvlaLia.Data.Wrappers.MQL
             return new MqlTick
             {
                 time = tick.DateTime.ToMqlDateTime(),
-                bid = (double)tick.Bid,
-                ask = (double)tick.Ask,
+                bid = tick.Bid,
+                ask = tick.Ask,
                 volume = 1,
                 volume_real = 1,
                 time_msc = tick.DateTime == DateTime.MinValue

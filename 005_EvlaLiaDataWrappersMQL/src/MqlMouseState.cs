@@ -20,13 +20,13 @@ namespace EvlaLia.Data.Wrappers.MQL
             {
                 uint result = 0x0;
 
-                if (LeftButton) result |= (uint)0x1;
-                if (RightButton) result |= (uint)0x2;
-                if (MiddleButton) result |= (uint)0x10;
-                if (MouseKey1) result |= (uint)0x20;
-                if (MouseKey2) result |= (uint)0x40;
-                if (ShiftKey) result |= (uint)0x4;
-                if (ControlKey) result |= (uint)0x8;
+                if (LeftButton) result |= 0x1;
+                if (RightButton) result |= 0x2;
+                if (MiddleButton) result |= 0x10;
+                if (MouseKey1) result |= 0x20;
+                if (MouseKey2) result |= 0x40;
+                if (ShiftKey) result |= 0x4;
+                if (ControlKey) result |= 0x8;
 
                 return result;
             }

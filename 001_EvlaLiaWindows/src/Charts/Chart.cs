@@ -229,7 +229,7 @@ namespace EvlaLia.Windows.Charts
 			if( GridStep == 0.0 )
 				return;
 
-			double Height = (double)Rect.Height / this.ValueAspectRatio;
+			double Height = Rect.Height / this.ValueAspectRatio;
 			// When MaxValue - MinValue equals the pane height in price units, the start moves up
 			// by exactly one step.
 			this.MinValue += GridStep * (this.MaxValue - this.MinValue) / Height;
@@ -334,7 +334,7 @@ namespace EvlaLia.Windows.Charts
 		{
 			// Field order is version, name, height, properties, then the indicators and experts as
 			// count and name/settings pairs. Load reads them in the same order.
-			writer.Write( (int)2 );		// version
+			writer.Write( 2 );		// version
 			writer.Write( _name );
 			// Only the height is stored. Load rebuilds Rect at the origin with width 100.
 			writer.Write( this.Rect.Height );

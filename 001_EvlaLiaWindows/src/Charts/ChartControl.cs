@@ -334,7 +334,7 @@ namespace EvlaLia.Windows.Charts
         /// </summary>
         public void ShowOrder(Order order)
         {
-            var t = order.WasOpen ? order.Opened : (DateTime?)order.Created;
+            var t = order.WasOpen ? order.Opened : order.Created;
             var center = DateTime.FromBinary((MultiChart.RightBarDateTime.ToBinary() + MultiChart.LeftVisibleBarDateTime.ToBinary()) / 2);
             if (t == center) return;
             // If t is null, every lifted comparison is false, so the else loop runs until Value

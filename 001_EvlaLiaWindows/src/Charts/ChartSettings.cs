@@ -88,7 +88,7 @@ namespace EvlaLia.Windows.Charts {
         /// The font size is read once, at construction, so later changes to ChartFontSize do not
         /// reach existing settings.
         /// </summary>
-        public Font ChartFont { get; set; } = new Font("Segoe UI", (float)Program.Settings.ChartFontSize);
+        public Font ChartFont { get; set; } = new Font("Segoe UI", Program.Settings.ChartFontSize);
         public int BarWidth {
             get {
                 // Never returns below 1, so callers can divide by it.

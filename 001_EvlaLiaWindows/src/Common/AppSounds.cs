@@ -111,7 +111,7 @@ namespace EvlaLia.Windows.Common
 
       if (!sound.HasValue()) return null;
 
-      var player = Players.GetValue(sound, (SoundPlayer)null);
+      var player = Players.GetValue(sound, null);
       if (player == null)
       {
         var file = Folder.CombinePath(sound);

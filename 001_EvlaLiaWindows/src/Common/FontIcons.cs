@@ -58,10 +58,10 @@ namespace EvlaLia.Windows.Common
     {
       if (!name.HasValue()) return null;
 
-      var collection = Icon2Collection.GetValue(name, (FontCollection)null);
+      var collection = Icon2Collection.GetValue(name, null);
       if (collection == null) return null;
 
-      var icon = collection.Icons.GetValue(name, (string)null);
+      var icon = collection.Icons.GetValue(name, null);
       if (icon == null) return null;
 
       return new KeyValuePair<Font, string>(collection.GetFont(size), icon);
@@ -96,7 +96,7 @@ namespace EvlaLia.Windows.Common
         // One Font per distinct size, kept until Dispose.
         lock (Fonts)
         {
-          var font = Fonts.GetValue(size, (Font)null);
+          var font = Fonts.GetValue(size, null);
           if (font == null) Fonts[size] = font = new Font(FontFamily, size);
           return font;
         }

@@ -79,7 +79,7 @@ namespace EvlaLia.Windows.Common
     /// </summary>
     public string this[string id]
     {
-      get { lock (Commands) return Keys.GetValue(id, (string)null).DefaultValue(null); }
+      get { lock (Commands) return Keys.GetValue(id, null).DefaultValue(null); }
       set { lock (Commands) Keys[id] = value; }
     }
 

@@ -202,7 +202,7 @@ namespace EvlaLia.Windows.Controls
                 // own items.
                 var item = new ToolStripMenuItem
                 {
-                    Font = new Font("Segoe UI", 9.75F, FontStyle.Regular, GraphicsUnit.Point, (byte)204), ImageTransparentColor = Color.Magenta, Size = new Size(23, 4), Text = "Move Up".Translate(), Image = Program.Icons["Up"],
+                    Font = new Font("Segoe UI", 9.75F, FontStyle.Regular, GraphicsUnit.Point, 204), ImageTransparentColor = Color.Magenta, Size = new Size(23, 4), Text = "Move Up".Translate(), Image = Program.Icons["Up"],
                 };
 
                 item.Click += OnMoveUp;
@@ -262,7 +262,7 @@ namespace EvlaLia.Windows.Controls
             {
                 var item = new ToolStripMenuItem
                 {
-                    Font = new Font("Segoe UI", 9.75F, FontStyle.Regular, GraphicsUnit.Point, (byte)204), ImageTransparentColor = Color.Magenta, Size = new Size(23, 4), Text = "Move Down".Translate(), Image = Program.Icons["Down"],
+                    Font = new Font("Segoe UI", 9.75F, FontStyle.Regular, GraphicsUnit.Point, 204), ImageTransparentColor = Color.Magenta, Size = new Size(23, 4), Text = "Move Down".Translate(), Image = Program.Icons["Down"],
                 };
 
                 item.Click += OnMoveDown;
@@ -303,7 +303,7 @@ namespace EvlaLia.Windows.Controls
             {
                 var item = new ToolStripMenuItem
                 {
-                    Font = new Font("Segoe UI", 9.75F, FontStyle.Regular, GraphicsUnit.Point, (byte)204), ImageTransparentColor = Color.Magenta, Size = new Size(23, 4), Text = "Delete".Translate(), Image = Program.Icons["Delete"],
+                    Font = new Font("Segoe UI", 9.75F, FontStyle.Regular, GraphicsUnit.Point, 204), ImageTransparentColor = Color.Magenta, Size = new Size(23, 4), Text = "Delete".Translate(), Image = Program.Icons["Delete"],
                 };
 
                 item.Click += OnDelete;

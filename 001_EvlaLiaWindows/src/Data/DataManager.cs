@@ -41,11 +41,11 @@ namespace EvlaLia.Windows.Data {
 			if (!name.HasValue())
 				return null;
 
-			return DataSets.GetValue(name, (DataSet) null) as T;
+			return DataSets.GetValue(name, null) as T;
 		}
 
 		public IEnumerator<DataSet> GetEnumerator() {
-			var demo = DataSets.GetValue("Quotes.Demo", (DataSet) null);
+			var demo = DataSets.GetValue("Quotes.Demo", null);
 			if (demo != null)
 				yield return demo;
 
@@ -77,12 +77,12 @@ namespace EvlaLia.Windows.Data {
 					return null;
 
 				var folder  = dataSet.Folder.CombinePath(".downloads");
-				var manager = DownloadManagers.GetValue(folder, (DownloadManager) null);
+				var manager = DownloadManagers.GetValue(folder, null);
 
 				if (manager == null) {
 					DownloadManagers[folder] = manager = new DownloadManager(folder, dataSet.Name, Api) {Timeout = TimeSpan.FromSeconds(Program.Settings.DownloadTimeout)};
 					manager.DownloadFinished += (sender, args) => {
-						var set = DataSets.GetValue(manager.DataSetName, (DataSet) null);
+						var set = DataSets.GetValue(manager.DataSetName, null);
 						if (set != null) {
 							try {
 								set.OnDownloaded(manager, args.Value1, args.Value2);
@@ -132,7 +132,7 @@ namespace EvlaLia.Windows.Data {
 					if (!IsInsideFolder(setPath))
 						continue;
 
-					var set = DataSets.GetValue(name, (DataSet) null);
+					var set = DataSets.GetValue(name, null);
 					if (set == null) {
 						set = DataSets[name] = DataSet.Factory.CreateInstance(folder, setPath);
 						set.Updated += OnDataSetUpdated;
@@ -140,7 +140,7 @@ namespace EvlaLia.Windows.Data {
 
 					// update
 
-					var d = set.AddedDownloads.GetValue(path, (Download) null);
+					var d = set.AddedDownloads.GetValue(path, null);
 					if (d != null)
 						d.Size = size;
 					else {

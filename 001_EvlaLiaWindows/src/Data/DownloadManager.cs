@@ -248,7 +248,7 @@ namespace EvlaLia.Windows.Data
 				TotalSize = Format.ToInt64(StateFolder.CombinePath("TotalSize").ReadAllText());
 				_downloadedSize = Format.ToInt64(StateFolder.CombinePath("DownloadedSize").ReadAllText());
 
-				LastDownloadedSize = (long)_downloadedSize;
+				LastDownloadedSize = _downloadedSize;
 				for (var i = 0; i < SpeedAverage.Period; i++)
 					SpeedAverage.Add(LastDownloadedSize);
 			}

@@ -349,12 +349,12 @@ public partial class MainForm
             // they are built on this thread.
             Action<Action, Action<Exception>> run = !Win.IsMono
                 ? Background.Run
-                : (Action<Action, Action<Exception>>)((action, done) =>
+                : (action, done) =>
                                                       {
                                                           Exception error = null;
                                                           try { action(); } catch (Exception exception) { error = exception; }
                                                           done(error);
-                                                      });
+                                                      };
             run(() =>
                            {
                                foreach (var set in Program.DataManager)

@@ -192,8 +192,8 @@ namespace EvlaLia.Windows.Forms
                 DocumentStyle = DocumentStyle.DockingWindow,
                 DocumentTabStripLocation = DocumentTabStripLocation.Bottom,
                 Theme = !Program.Settings.DayOrNightStyle ?
-                    (ThemeBase)new MyDarkTheme() :
-                    (ThemeBase)new MyLightTheme()
+                    new MyDarkTheme() :
+                    new MyLightTheme()
             };
             DockPanel.ActiveContentChanged += OnActiveTickerChanged;
             // Under Mono the dock panel follows neither the focus nor the tabs, so a chart tells

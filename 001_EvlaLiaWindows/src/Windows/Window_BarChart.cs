@@ -934,9 +934,9 @@ namespace EvlaLia.Windows.Windows
             // 50..100 covers 1..MaxVerticalZoom. With Min 0.2 and Max 5, position 25 gives 0.2 +
             // 0.8 * 0.5 = 0.6, position 75 gives 1 + 4 * 0.5 = 3, and position 50 gives 1.
             if (position < 50)
-                return Program.Settings.MinVerticalZoom + (1d - Program.Settings.MinVerticalZoom) * ((double)position / 50d);
+                return Program.Settings.MinVerticalZoom + (1d - Program.Settings.MinVerticalZoom) * (position / 50d);
             if (position > 50)
-                return 1 + (Program.Settings.MaxVerticalZoom - 1) * ((double)(position - 50) / 50d);
+                return 1 + (Program.Settings.MaxVerticalZoom - 1) * ((position - 50) / 50d);
             return 1;
         }
 

@@ -48,7 +48,7 @@ namespace EvlaLia.Incremental
             AddConverter<bool>(value => value ? "1" : null, str => str.HasValue());
             // ToBinary keeps DateTime.Kind, so local and UTC times round-trip unchanged.
             AddConverter<DateTime>(value => Format.ToInvariantString(value.ToBinary()), str => DateTime.FromBinary(Format.ToInt64(str, 0)));
-            AddConverter<DateTime?>(value => value == null ? null : Format.ToInvariantString(value.Value.ToBinary()), str => str.HasValue() ? (DateTime?)DateTime.FromBinary(Format.ToInt64(str, 0)) : null);
+            AddConverter<DateTime?>(value => value == null ? null : Format.ToInvariantString(value.Value.ToBinary()), str => str.HasValue() ? DateTime.FromBinary(Format.ToInt64(str, 0)) : null);
         }
 
         private static void AddConverter<T>(Func<T, string> valueToString, Func<string, T> stringToValue)

@@ -264,7 +264,7 @@ namespace EvlaLia.Misc {
                         ? ExternMethods.ZSTD_compressCCtx(this.cctx, dstPtr, (UIntPtr)maxCompressedSize, srcPtr, (UIntPtr)src.Count, this.Options.CompressionLevel)
                         : ExternMethods.ZSTD_compress_usingCDict(this.cctx, dstPtr, (UIntPtr)maxCompressedSize, srcPtr, (UIntPtr)src.Count, this.Options.Cdict);
                 }
-                return (int)((UIntPtr)resultCode.EnsureZstdSuccess()).ToUInt32();
+                return (int)resultCode.EnsureZstdSuccess().ToUInt32();
             }
         }
 
@@ -412,7 +412,7 @@ namespace EvlaLia.Misc {
                             ? ExternMethods.ZSTD_decompressDCtx(this.dctx, dstPtr, (UIntPtr)maxDecompressedSize, srcPtr, (UIntPtr)src.Count)
                             : ExternMethods.ZSTD_decompress_usingDDict(this.dctx, dstPtr, (UIntPtr)maxDecompressedSize, srcPtr, (UIntPtr)src.Count, this.Options.Ddict);
                     }
-                    return (int)((UIntPtr)resultCode.EnsureZstdSuccess()).ToUInt32();
+                    return (int)resultCode.EnsureZstdSuccess().ToUInt32();
                 }
             }
         }

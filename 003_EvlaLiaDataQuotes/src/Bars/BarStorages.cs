@@ -72,7 +72,7 @@ namespace EvlaLia.Data.Quotes.Bars
         {
             var fileName = converter.IsShifted ? timeframe.Name + "." + converter.ShiftHours : timeframe.Name;
             // Returns null when no generation has registered progress for this key.
-            return GeneratorsProgress.GetValue(fileName, null as ProgressEnumerator);
+            return GeneratorsProgress.GetValue(fileName, null);
         }
         /// <summary>
         /// The method generates bar values if the storage doesn't exist. The best style to call the method is to call a file storage after this to call it.

@@ -922,7 +922,7 @@ namespace EvlaLia.Data.Simulations.Accounts
         /// <summary>
         /// Returns null for a ticker with no swap line.
         /// </summary>
-        public Swap GetSwap(string ticker) { return SwapsCache.GetValue(ticker, (Swap)null); }
+        public Swap GetSwap(string ticker) { return SwapsCache.GetValue(ticker, null); }
 
         public class Swap
         {

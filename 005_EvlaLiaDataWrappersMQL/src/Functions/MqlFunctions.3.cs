@@ -497,7 +497,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             for (int i = 0; i < period; i++)
                resultValue += (double)array.Data[position - i];
 
-            resultValue /= (double)period;
+            resultValue /= period;
          }
 
          return resultValue;
@@ -531,7 +531,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             for (var i = begin; i < start; i++)
                resultValue += (double)source.Data[i];
 
-            resultValue /= (double)period;
+            resultValue /= period;
 
             resultDestination.Data[start - 1] = resultValue;
          }
@@ -543,7 +543,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
          // the window and drop the one leaving it. Example: period 3, begin 0, source 1,2,3,4
          // gives 2 at index 2, then 2 + (4 - 1) / 3 = 3 at index 3.
          for (var i = start; i < rates_total; i++)
-            resultDestination.Data[i] = (double)resultDestination.Data[i - 1] + ((double)source.Data[i] - (double)source.Data[i - period]) / (double)period;
+            resultDestination.Data[i] = (double)resultDestination.Data[i - 1] + ((double)source.Data[i] - (double)source.Data[i - period]) / period;
 
          // Returning rates_total lets the caller pass it back as prev_calculated, so the next call
          // only updates from the last bar on.
@@ -918,7 +918,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
          // Levels are addressed as an offset from OBJPROP_FIRSTLEVEL, so index 0 is the first
          // level. A level with no stored value yields an empty string.
-         var property_id = (ENUM_OBJECT_PROPERTY)(ENUM_OBJECT_PROPERTY.OBJPROP_FIRSTLEVEL + index);
+         var property_id = ENUM_OBJECT_PROPERTY.OBJPROP_FIRSTLEVEL + index;
          return (string)chartObject.GetProperty(property_id, "");
       }
 
@@ -1035,8 +1035,8 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
          // Times and prices are stepped by point_index * 2, so this assumes the ids of consecutive
          // anchor points are two apart. Point 0 sets TIME1/PRICE1 and point 1 sets the ids two
          // past them.
-         var time_property = (ENUM_OBJECT_PROPERTY)(ENUM_OBJECT_PROPERTY.OBJPROP_TIME1 + point_index * 2);
-         var price_property = (ENUM_OBJECT_PROPERTY)(ENUM_OBJECT_PROPERTY.OBJPROP_PRICE1 + point_index * 2);
+         var time_property = ENUM_OBJECT_PROPERTY.OBJPROP_TIME1 + point_index * 2;
+         var price_property = ENUM_OBJECT_PROPERTY.OBJPROP_PRICE1 + point_index * 2;
 
          chartObject.SetProperty(time_property, time);
          chartObject.SetProperty(price_property, price);

@@ -89,7 +89,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             var expiration = par.Next(0L);
             // The default arrow colour is in the script's colour encoding and is converted with
             // FromMqlColor before it reaches the account.
-            var arrow_color = par.Next((int) 0xFF0000);
+            var arrow_color = par.Next(0xFF0000);
 
             // Only orders whose direction the expert's order-type setting permits may pass:
             // LongOnly admits long operations, ShortOnly admits non-long ones, Disabled admits

@@ -649,7 +649,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
             // Uncomputed shifts also return Int32.MaxValue, so callers see the same value for a
             // flat range and for a missing bar.
-            return Values.GetValue(Shift, (double)Int32.MaxValue);
+            return Values.GetValue(Shift, Int32.MaxValue);
         }
 
         // Math.

@@ -32,7 +32,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 Signal.Add(AO);
                 double Value = AO - Signal.Output;
                 // 34 bars fill the slow average and 4 more the signal average.
-                return Index++ < 33 + 4 ? (double?)null : Value;
+                return Index++ < 33 + 4 ? null : Value;
             }).GetValue(Shift, 0.0);
         }
 
@@ -74,7 +74,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 Fast.Add((Bar.High + Bar.Low) / 2);
                 Slow.Add((Bar.High + Bar.Low) / 2);
                 double Value = Fast.Output - Slow.Output;
-                return Index++ < 33 ? (double?)null : Value;
+                return Index++ < 33 ? null : Value;
             }).GetValue(Shift, 0.0);
         }
 
@@ -153,7 +153,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 Previous = Bar;
                 double Sum = Max.Output + Min.Output;
                 double Value = Sum != 0 ? Max.Output / Sum : 0;
-                return ++Index < Period ? (double?)null : Value;
+                return ++Index < Period ? null : Value;
             }).GetValue(Shift, 0.0);
         }
 
@@ -256,7 +256,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 Negative.Add(Typical < PreviousPrice ? Flow : 0);
                 PreviousPrice = Typical;
                 double Value = Negative.Output != 0 ? 100 - 100 / (1 + Positive.Output / Negative.Output) : 100;
-                return ++Index < Period ? (double?)null : Value;
+                return ++Index < Period ? null : Value;
             }).GetValue(Shift, 0.0);
         }
 
@@ -321,7 +321,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 Calculator3.Add(Line);
                 double Result = Line - Calculator3.Output;
                 int Current = Index++;
-                return Current >= FastEMAPeriod && Current >= SlowEMAPeriod ? Result : (double?)null;
+                return Current >= FastEMAPeriod && Current >= SlowEMAPeriod ? Result : null;
             }).GetValue(Shift, 0.0);
         }
 
@@ -500,7 +500,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 double MeanDeviation = Deviation.Output;
                 // Same scaling as iCCI; a zero mean deviation gives 0.
                 double Cci = MeanDeviation != 0 ? (Value - Average.Output) / 0.015 / MeanDeviation : 0;
-                return Index++ < period ? (double?)null : Cci;
+                return Index++ < period ? null : Cci;
             }).GetValue(shift, 0.0);
         }
 
@@ -550,7 +550,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 if (History.Count <= period)
                     return null;
                 double Older = History[History.Count - 1 - period];
-                return Older != 0 ? 100 * Value / Older : (double?)null;
+                return Older != 0 ? 100 * Value / Older : null;
             }).GetValue(shift, 0.0);
         }
 
@@ -585,7 +585,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 Gains.Add(Change > 0 ? Change : 0);
                 Losses.Add(Change < 0 ? -Change : 0);
                 double Rsi = Losses.Output != 0 ? 100 - (100 / (1 + Gains.Output / Losses.Output)) : 100;
-                return ++Index < period ? (double?)null : Rsi;
+                return ++Index < period ? null : Rsi;
             }).GetValue(shift, 0.0);
         }
 

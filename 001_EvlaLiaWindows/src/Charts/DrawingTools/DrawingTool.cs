@@ -298,7 +298,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 			// A double-click on a locked tool at rest selects it, so it can still be edited.
 			if (context.Mode == Modes.Saved && Locked && HitTest(multiChart, context))
 			{
-				((Context)context).Mode = Modes.Selected;
+				context.Mode = Modes.Selected;
 				return null;
 			}
 

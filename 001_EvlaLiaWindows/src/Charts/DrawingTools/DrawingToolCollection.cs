@@ -43,11 +43,11 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                     {
                         if (DrawingTool.Factory.Contains(drawingToolDTO.TypeSignature))
                         {
-                            DrawingTool drawingTool = DrawingTool.Factory.CreateInstance(drawingToolDTO.TypeSignature, (object[])null);
+                            DrawingTool drawingTool = DrawingTool.Factory.CreateInstance(drawingToolDTO.TypeSignature, null);
                             drawingTool.ID = drawingToolDTO.ID;
                             // Values are copied by property name from the record, so renaming a
                             // tool property leaves saved values for that name unread.
-                            foreach (EvlaLia.Reflection.Properties.Property property in new ObjectProperties((object)drawingTool))
+                            foreach (EvlaLia.Reflection.Properties.Property property in new ObjectProperties(drawingTool))
                             {
                                 property.Value = drawingToolDTO[property.Name];
                                 property.Commit();
@@ -70,8 +70,8 @@ namespace EvlaLia.Windows.Charts.DrawingTools
             get
             {
                 if (index < 0)
-                    return (DrawingTool)null;
-                return index >= this.Count ? (DrawingTool)null : this.Items[index];
+                    return null;
+                return index >= this.Count ? null : this.Items[index];
             }
         }
 
@@ -92,7 +92,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return (IEnumerator)this.GetEnumerator();
+            return this.GetEnumerator();
         }
 
         /// <summary>
@@ -108,10 +108,10 @@ namespace EvlaLia.Windows.Charts.DrawingTools
             _ = this.Items;
             using (Simulation.Transaction transaction = this.Simulation.BeginTransaction())
             {
-                DrawingToolDTO drawingToolDTO = this.Simulation.Data.Create<DrawingToolDTO>((Type)null);
+                DrawingToolDTO drawingToolDTO = this.Simulation.Data.Create<DrawingToolDTO>(null);
                 drawingToolDTO.TypeSignature = DrawingTool.Factory.GetName(tool);
                 drawingToolDTO.Ticker = this.Ticker;
-                foreach (EvlaLia.Reflection.Properties.Property property in new ObjectProperties((object)tool))
+                foreach (EvlaLia.Reflection.Properties.Property property in new ObjectProperties(tool))
                     drawingToolDTO[property.Name] = property.Value;
                 transaction.Commit();
                 // Later Update and Delete calls find the record by this ID, so it must be set
@@ -134,7 +134,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                 DrawingToolDTO drawingToolDto = this.Simulation.Data.Get<DrawingToolDTO>(tool.ID);
                 if (drawingToolDto == null)
                     return;
-                foreach (EvlaLia.Reflection.Properties.Property property in new ObjectProperties((object)tool))
+                foreach (EvlaLia.Reflection.Properties.Property property in new ObjectProperties(tool))
                     drawingToolDto[property.Name] = property.Value;
                 transaction.Commit();
             }
@@ -154,7 +154,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                     DrawingToolDTO drawingToolDto = this.Simulation.Data.Get<DrawingToolDTO>(drawingTool.ID);
                     if (drawingToolDto == null)
                         return;
-                    foreach (EvlaLia.Reflection.Properties.Property property in new ObjectProperties((object)drawingTool))
+                    foreach (EvlaLia.Reflection.Properties.Property property in new ObjectProperties(drawingTool))
                         drawingToolDto[property.Name] = property.Value;
                 }
                 transaction.Commit();
@@ -224,7 +224,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
             {
                 using (Simulation.Transaction transaction = this.Simulation.BeginTransaction())
                 {
-                    foreach (DrawingTool tool in ((IEnumerable<DrawingTool>)tools).Where<DrawingTool>((Func<DrawingTool, bool>)(x => x != null)))
+                    foreach (DrawingTool tool in tools.Where<DrawingTool>(x => x != null))
                     {
                         DrawingToolDTO drawingToolDto = this.Simulation.Data.Get<DrawingToolDTO>(tool.ID);
                         if (drawingToolDto != null)
@@ -248,7 +248,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
             {
                 using (Simulation.Transaction transaction = this.Simulation.BeginTransaction())
                 {
-                    foreach (DrawingTool tool in ((IEnumerable<DrawingTool>)tools).Where<DrawingTool>((Func<DrawingTool, bool>)(x => x != null)))
+                    foreach (DrawingTool tool in tools.Where<DrawingTool>(x => x != null))
                     {
                         DrawingToolDTO drawingToolDto = this.Simulation.Data.Get<DrawingToolDTO>(tool.ID, true);
                         if (drawingToolDto != null)

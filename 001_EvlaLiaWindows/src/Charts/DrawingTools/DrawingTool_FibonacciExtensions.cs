@@ -89,7 +89,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 
             #region Primitives
             // Tool
-            var pen = gdi.Pen(Color, GDI.StyleToDash(Style), (float)Width);
+            var pen = gdi.Pen(Color, GDI.StyleToDash(Style), Width);
 
             yield return context.Line12 = DateTime1 == DateTime.MinValue || DateTime2 == DateTime.MinValue ? null :
                 new Primitive_Line(chart, pen, DateTime1, Price1, DateTime2, Price2) { AntiAlias = true, Clipped = true };

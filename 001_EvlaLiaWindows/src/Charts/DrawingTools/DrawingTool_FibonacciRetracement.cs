@@ -85,7 +85,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                 Chart chart = multiChart.GetChart(this.ChartName);
                 if (chart != null)
                 {
-                    Pen pen = gdi.Pen(this.Color, GDI.StyleToDash(this.Style), (float)this.Width);
+                    Pen pen = gdi.Pen(this.Color, GDI.StyleToDash(this.Style), this.Width);
                     // Dashed 1-pixel in None, Selected and Moving, and dotted 0.5-pixel in the
                     // other modes.
                     yield return context.BaseLine = new Primitive_Line(chart, context.Mode == Modes.None || context.Mode == Modes.Selected || context.Mode == Modes.Moving ? gdi.Pen(this.Color, DashStyle.Dash, 1f) : gdi.Pen(this.Color, DashStyle.Dot, 0.5f), this.DateTime1, this.Price1, this.DateTime2, this.Price2) { AntiAlias = true };
@@ -176,7 +176,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
         {
             Chart toool = multiChart.FirstOrDefault((Chart x) => x.HitTest(multiChart.MousePoint));
             if (toool == null)
-                return (Cursor)null;
+                return null;
 
             switch (context.Mode)
             {
@@ -184,7 +184,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 
                     DateTime? nullable = multiChart.XToDateTime(multiChart.ScreenToX(multiChart.MousePoint.X));
                     if (!nullable.HasValue)
-                        return (Cursor)null;
+                        return null;
 
                     // Until the first click, Price2 is still NA, so point 1 follows the mouse.
                     // After the first click, point 2 follows it as a rubber band.
@@ -215,7 +215,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                 case DrawingTool.Modes.Selected:
 
                     if (this.ChartName != toool.Name)
-                        return (Cursor)null;
+                        return null;
 
                     if (context.BaseLine != null)
                     {
@@ -232,12 +232,12 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                 case DrawingTool.Modes.Moving:
 
                     if (this.ChartName != toool.Name)
-                        return (Cursor)null;
+                        return null;
 
                     return context.Mover.Move(toool, multiChart.MousePoint);
             }
 
-            return (Cursor)null;
+            return null;
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
         {
             Chart tool = multiChart.FirstOrDefault((Chart x) => x.HitTest(multiChart.MousePoint));
             if (tool == null)
-                return (Cursor)null;
+                return null;
 
             switch (context.Mode)
             {
@@ -256,7 +256,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 
                     DateTime? nullable = multiChart.XToDateTime(multiChart.ScreenToX(multiChart.MousePoint.X));
                     if (!nullable.HasValue)
-                        return (Cursor)null;
+                        return null;
 
                     if (this.Price2 == NA)
                     {
@@ -313,7 +313,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                     break;
             }
 
-            return (Cursor)null;
+            return null;
         }
 
         /// <summary>
@@ -324,7 +324,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
             if (context.Mode == Modes.Moving)
                 context.Mode = Modes.Selected;
 
-            return (Cursor)null;
+            return null;
         }
 
         /// <summary>
@@ -388,7 +388,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 
                         DateTime? nullable1 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(point.X));
                         if (!nullable1.HasValue)
-                            return (Cursor)null;
+                            return null;
 
                         this.Channel.DateTime1 = nullable1.Value;
                         this.Channel.Price1 = chart.MagnetPrice(point);
@@ -398,7 +398,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 
                         DateTime? nullable2 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(point.X));
                         if (!nullable2.HasValue)
-                            return (Cursor)null;
+                            return null;
 
                         this.Channel.DateTime2 = nullable2.Value;
                         this.Channel.Price2 = chart.MagnetPrice(point);

@@ -34,7 +34,7 @@ namespace EvlaLia.Windows.Charts.Experts
     [EnumProperty("OrderTypes", "Order Types")]
     public ExpertOrderTypes OrderTypes;
 
-    public static readonly ClassFactory<Expert> Factory = ClassFactory.Build<Expert, ExpertAttribute>((Assembly)null);
+    public static readonly ClassFactory<Expert> Factory = ClassFactory.Build<Expert, ExpertAttribute>(null);
 
     protected Primitive[] CachedPrimitives = new Primitive[0];
     public double[] CurrentValues = new double[0];

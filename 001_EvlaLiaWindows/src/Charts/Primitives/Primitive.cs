@@ -25,7 +25,7 @@ namespace EvlaLia.Windows.Charts.Primitives
 		/// <summary>
 		/// Marks a gap in a series. Such values never change the range.
 		/// </summary>
-		public const Double EmptyValue = (double)int.MinValue;
+		public const Double EmptyValue = int.MinValue;
 
 		public bool Clipped;
 		public bool Highlighted;

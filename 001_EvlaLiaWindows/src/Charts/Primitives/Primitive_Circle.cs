@@ -28,7 +28,7 @@ namespace EvlaLia.Windows.Charts.Primitives
     }
 
     public Primitive_Circle(Chart chart, Color color, DateTime dateTime1, double price1, DateTime dateTime2, double price2)
-      : this(chart, color, new Point((int)chart.MultiChart.DateTimeToX(dateTime1), (int)chart.ValueToY(price1)), new Point((int)chart.MultiChart.DateTimeToX(dateTime2), (int)chart.ValueToY(price2)))
+      : this(chart, color, new Point(chart.MultiChart.DateTimeToX(dateTime1), chart.ValueToY(price1)), new Point(chart.MultiChart.DateTimeToX(dateTime2), chart.ValueToY(price2)))
     {
       MinMax(price1);
       MinMax(price2);

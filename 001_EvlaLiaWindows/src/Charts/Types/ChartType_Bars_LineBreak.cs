@@ -28,7 +28,7 @@ namespace EvlaLia.Windows.Charts.Types
         /// reused. Entries are keyed only by the base timeframe, so each keeps the LineCount it was
         /// created with.
         /// </summary>
-        public override Timeframe Timeframe => EvlaLia.Extentions.GetValue(TimeframeCache, base.Timeframe, (Timeframe)null) ?? (TimeframeCache[base.Timeframe] = Timeframe.Add(new Timeframe_LINEBREAK(Timeframe.NextID, LineCount, base.Timeframe)));
+        public override Timeframe Timeframe => EvlaLia.Extentions.GetValue(TimeframeCache, base.Timeframe, null) ?? (TimeframeCache[base.Timeframe] = Timeframe.Add(new Timeframe_LINEBREAK(Timeframe.NextID, LineCount, base.Timeframe)));
 
         /// <summary>
         /// Collects up to SourceBarCount bars for the dates up to RightBarDateTime from the bar

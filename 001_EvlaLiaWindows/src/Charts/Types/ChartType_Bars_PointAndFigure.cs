@@ -35,7 +35,7 @@ namespace EvlaLia.Windows.Charts.Types
         /// then reused. Entries are keyed only by the base timeframe, so each keeps the BoxSize,
         /// ReversalAmount and Source it was created with.
         /// </summary>
-        public override Timeframe Timeframe => EvlaLia.Extentions.GetValue(TimeframeCache, base.Timeframe, (Timeframe)null) ?? (TimeframeCache[base.Timeframe] = Timeframe.Add(new Timeframe_POINTFIGURE(Timeframe.NextID, BoxSize, base.Timeframe, ReversalAmount, Source)));
+        public override Timeframe Timeframe => EvlaLia.Extentions.GetValue(TimeframeCache, base.Timeframe, null) ?? (TimeframeCache[base.Timeframe] = Timeframe.Add(new Timeframe_POINTFIGURE(Timeframe.NextID, BoxSize, base.Timeframe, ReversalAmount, Source)));
 
         /// <summary>
         /// Collects up to SourceBarCount bars for the dates up to RightBarDateTime. Dates that

@@ -42,13 +42,13 @@ namespace EvlaLia.Windows.Converter.MQL.Objects
     public override double GetValueAt(Chart chart, System.DateTime dateTime)
     {
       Line line = new Line();
-      line.Point1 = new Drawing.PointF((float)chart.MultiChart.DateTimeToX(this.Obj.Time1), (float)chart.ValueToY(this.Obj.Price1));
-      line.Point2 = new Drawing.PointF((float)chart.MultiChart.DateTimeToX(this.Obj.Time2), (float)chart.ValueToY(this.Obj.Price2));
+      line.Point1 = new Drawing.PointF(chart.MultiChart.DateTimeToX(this.Obj.Time1), chart.ValueToY(this.Obj.Price1));
+      line.Point2 = new Drawing.PointF(chart.MultiChart.DateTimeToX(this.Obj.Time2), chart.ValueToY(this.Obj.Price2));
       // The y values 0 and 100 only fix the direction of the vertical.
       Line currLine = new Line()
       {
-        Point1 = new Drawing.PointF((float)chart.MultiChart.DateTimeToX(dateTime), 0),
-        Point2 = new Drawing.PointF((float)chart.MultiChart.DateTimeToX(dateTime), 100)
+        Point1 = new Drawing.PointF(chart.MultiChart.DateTimeToX(dateTime), 0),
+        Point2 = new Drawing.PointF(chart.MultiChart.DateTimeToX(dateTime), 100)
       };
       Drawing.PointF point = line.Intersect(currLine);
       // The y is cut to a whole pixel, so the price resolves only to one pixel's span.

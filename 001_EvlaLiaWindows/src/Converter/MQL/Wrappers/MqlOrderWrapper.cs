@@ -110,7 +110,7 @@ namespace EvlaLia.Windows.Converter.MQL.Wrappers
                 if (Order.IsPending)
                 {
                     Order.TargetPrice = price;
-                    Order.Expiration = expirationTime > 0 ? expirationTime.FromMqlDateTime() : (DateTime?)null;
+                    Order.Expiration = expirationTime > 0 ? expirationTime.FromMqlDateTime() : null;
                 }
                 Order.StopLossPrice = stoploss;
                 Order.TakeProfitPrice = takeprofit;
