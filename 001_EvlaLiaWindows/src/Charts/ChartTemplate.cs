@@ -114,8 +114,7 @@ namespace EvlaLia.Windows.Charts
 				}
 			}
 
-			var text1 = reader.ReadString();
-			new ObjectProperties(MultiChart.Settings).Text = text1;
+			new ObjectProperties(MultiChart.Settings).Text = reader.ReadString();
 		}
 	}
 }

@@ -181,8 +181,7 @@ namespace EvlaLia.Windows.Data {
 					client.Headers.Add("User-Agent", "Mozilla/5.0 (Windows NT 6.3; Win64; x64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/66.0.3359.181 Safari/537.36");
 					var data = client.DownloadData(Program.Settings.DataIndexUrl);
 					data = data.DecompressGZip();
-					var result = data.ToUTF8String();
-					Folder.CombinePath("Index").WriteAllText(result);
+					Folder.CombinePath("Index").WriteAllText(data.ToUTF8String());
 					LoadIndex();
 					loaded();
 				}

@@ -79,8 +79,7 @@ namespace EvlaLia.Data.Quotes.Ticks
 
     public override string ToString()
     {
-      var str = DateTime.ToString("yyyyMMdd;HHmmssfff") + ";" + Price.ToString(Bid32, Precision) + ";" + Price.ToString(Ask32, Precision);
-      return str;
+      return DateTime.ToString("yyyyMMdd;HHmmssfff") + ";" + Price.ToString(Bid32, Precision) + ";" + Price.ToString(Ask32, Precision);
     }
 
     public void Write(Writer writer)

@@ -44,8 +44,7 @@ namespace EvlaLia.Windows.Charts.Indicators
                 movingAverage.Add(GetPriceFromSource(bars[barNumber], Source));
                 // E.g. a low of 1.1020 against an average of 1.1050 gives -0.0030, negative while
                 // lows stay below the average.
-                var b = v - movingAverage.Output;
-                allValues[barNumber] = b;
+                allValues[barNumber] = v - movingAverage.Output;
             }
             yield return new Primitive_Bars(chart, gdi.Pen(Color, Thickness, LineStyles.Solid), ToPoints(allDates, allValues));
         }

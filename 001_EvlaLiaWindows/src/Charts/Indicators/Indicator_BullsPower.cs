@@ -45,8 +45,7 @@ namespace EvlaLia.Windows.Charts.Indicators
                 movingAverage.Add(GetPriceFromSource(bars[barNumber], Source));
                 // E.g. a high of 1.1080 against an average of 1.1050 gives 0.0030, positive while
                 // highs stay above the average.
-                double b = v - movingAverage.Output;
-                allValues[barNumber] = b;
+                allValues[barNumber] = v - movingAverage.Output;
             }
             yield return new Primitive_Bars(chart, gdi.Pen(Color, Thickness, LineStyles.Solid), ToPoints(allDates, allValues));
         }

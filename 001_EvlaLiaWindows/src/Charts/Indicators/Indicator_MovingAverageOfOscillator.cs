@@ -57,8 +57,7 @@ namespace EvlaLia.Windows.Charts.Indicators
                 // Adding before reading Output puts this bar's own difference into the signal.
                 signal.Add(delta);
                 // E.g. a difference of 0.0020 against a signal of 0.0015 draws a bar of 0.0005.
-                var v = delta - signal.Output;
-                macdHistogram[barNumber] = v;
+                macdHistogram[barNumber] = delta - signal.Output;
             }
             yield return new Primitive_Bars(chart, gdi.Pen(Color, Thickness, LineStyles.Solid), ToPoints(allDates, macdHistogram));
         }
