@@ -386,7 +386,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             if (index < 0 || index >= Indicator.Buffers.Count)
                 return 0;
             // When omitted, the empty value defaults to int.MaxValue as a double, 2147483647.0.
-            var value = par.Next((double) int.MaxValue);
+            var value = par.Next(MqlIndicatorBuffer.DefaultEmptyValue);
             var buffer = Indicator.Buffers[index];
             buffer.EmptyValue = value;
             return 0;

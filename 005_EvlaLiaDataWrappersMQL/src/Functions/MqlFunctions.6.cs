@@ -25,7 +25,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 throw new NotSupportedException("SymbolInfoDouble: Ref parameters not implemented yet");
             var symbol = Wrapper.Account.GetSymbol(name);
             if (symbol == null)
-                return 4051d;
+                return ERR_SYMBOL_NOT_FOUND;
             switch (propId)
             {
                 case ENUM_SYMBOL_INFO_DOUBLE.SYMBOL_BID:
@@ -57,7 +57,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             }
 
             // Properties not listed above end here with the same 4051 used for an unknown symbol.
-            return 4051d;
+            return ERR_SYMBOL_NOT_FOUND;
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 throw new NotImplementedException("SymbolInfoInteger: Ref parameters not implemented yet");
             var symbol = Wrapper.Account.GetSymbol(name);
             if (symbol == null)
-                return 4051L;
+                return ERR_SYMBOL_NOT_FOUND;
             switch (propId)
             {
                 case ENUM_SYMBOL_INFO_INTEGER.SYMBOL_SELECT:
@@ -109,7 +109,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                     return (int)symbol.SwapRollowerDay;
             }
             // Unhandled properties return 4051, the same as an unknown symbol.
-            return 4051L;
+            return ERR_SYMBOL_NOT_FOUND;
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 throw new NotImplementedException("SymbolInfoString: Ref parameters not implemented yet");
             var symbol = Wrapper.Account.GetSymbol(name);
             if (symbol == null)
-                return 4051.ToString();
+                return ERR_SYMBOL_NOT_FOUND.ToString();
             switch (propId)
             {
                 case ENUM_SYMBOL_INFO_STRING.SYMBOL_CURRENCY_BASE:
@@ -139,7 +139,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 case ENUM_SYMBOL_INFO_STRING.SYMBOL_PATH:
                     return symbol.Path;
             }
-            return 4051.ToString();
+            return ERR_SYMBOL_NOT_FOUND.ToString();
         }
 
         /// <summary>

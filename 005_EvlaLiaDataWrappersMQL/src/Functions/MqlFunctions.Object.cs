@@ -180,7 +180,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 return false;
             // The index is added to 210 to form the property id, so index 2 writes property 212.
             // The index is not range-checked.
-            var indexL = (ENUM_OBJECT_PROPERTY)(210 + idxL);
+            var indexL = ENUM_OBJECT_PROPERTY.OBJPROP_FIRSTLEVEL + idxL;
             chartObjectL.SetProperty(indexL, value);
             return true;
         }

@@ -183,7 +183,7 @@ namespace EvlaLia.Windows.Charts.Experts
                         break;
                     case ENUM_DRAW_TYPE.DRAW_SECTION:
                         yield return new Primitive_Lines(chart, pen,
-                            ConvertOutput(bars, buffer).Where(x => !x.Value.Equals(int.MinValue)));
+                            ConvertOutput(bars, buffer).Where(x => !x.Value.Equals(Primitive.EmptyValue)));
                         break;
                     case ENUM_DRAW_TYPE.DRAW_ARROW:
                         yield return new Primitive_Arrows(chart, ConvertOutput(bars, buffer),
@@ -333,7 +333,7 @@ namespace EvlaLia.Windows.Charts.Experts
                 // extremes are also emitted as int.MinValue gaps.
                 if (i > drawBegin && value != emptyValue && value > MinValueOutput && value < MaxValueOutput)
                     yield return new KeyValuePair<DateTime, double>(bars[offset + i].DateTime, value);
-                else yield return new KeyValuePair<DateTime, double>(bars[offset + i].DateTime, int.MinValue);
+                else yield return new KeyValuePair<DateTime, double>(bars[offset + i].DateTime, Primitive.EmptyValue);
             }
         }
 

@@ -170,7 +170,7 @@ namespace EvlaLia.Windows.Charts.Indicators
 								// Sections drop the int.MinValue gap markers from ConvertOutput,
 								// so points are joined across empty values; DRAW_LINE passes the
 								// markers on.
-								yield return new Primitive_Lines(chart, pen, ConvertOutput(bars, buffer).Where(x => x.Value != int.MinValue));
+								yield return new Primitive_Lines(chart, pen, ConvertOutput(bars, buffer).Where(x => x.Value != Primitive.EmptyValue));
 								break;
 							case ENUM_DRAW_TYPE.DRAW_ARROW:
 								// Arrow size is twice the line width when the width is above 1,
@@ -316,7 +316,7 @@ namespace EvlaLia.Windows.Charts.Indicators
 				if (i > drawBegin && value != emptyValue && value > double.MinValue && value < MaxValueOutput)
 					yield return new KeyValuePair<DateTime, double>(bars[offset + i].DateTime, value);
 				else
-					yield return new KeyValuePair<DateTime, double>(bars[offset + i].DateTime, int.MinValue);
+					yield return new KeyValuePair<DateTime, double>(bars[offset + i].DateTime, Primitive.EmptyValue);
 			}
 		}
 
