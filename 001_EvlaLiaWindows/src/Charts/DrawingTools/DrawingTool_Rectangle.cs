@@ -278,7 +278,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
 			private readonly double StartingPrice2;
 
 			/// <summary>
-			/// Tryb przesunięcia
+			/// Move mode
 			/// </summary>
 			private readonly Primitive_Rectangle.HitTestResults Mode;
 
