@@ -174,34 +174,34 @@ namespace EvlaLia.Windows.Charts.DrawingTools
         /// </summary>
         protected override Cursor OnMouseMove(MultiChart multiChart, CurrentContext context)
         {
-            Chart toool = multiChart.FirstOrDefault((Chart x) => x.HitTest(multiChart.MousePoint));
-            if (toool == null)
+            Chart chart = multiChart.FirstOrDefault(x => x.HitTest(multiChart.MousePoint));
+            if (chart == null)
                 return null;
 
             switch (context.Mode)
             {
                 case DrawingTool.Modes.Drawing:
 
-                    DateTime? nullable = multiChart.XToDateTime(multiChart.ScreenToX(multiChart.MousePoint.X));
-                    if (!nullable.HasValue)
+                    DateTime? dateTime = multiChart.XToDateTime(multiChart.ScreenToX(multiChart.MousePoint.X));
+                    if (!dateTime.HasValue)
                         return null;
 
                     // Until the first click, Price2 is still NA, so point 1 follows the mouse.
                     // After the first click, point 2 follows it as a rubber band.
                     if (this.Price2 == NA)
                     {
-                        this.ChartName = toool.Name;
-                        this.Price1 = toool.MagnetPrice(multiChart.MousePoint);
-                        this.DateTime1 = nullable.Value;
+                        this.ChartName = chart.Name;
+                        this.Price1 = chart.MagnetPrice(multiChart.MousePoint);
+                        this.DateTime1 = dateTime.Value;
                     }
                     else
                     {
                         // The second point must stay on the chart where the first was placed.
                         // Elsewhere the No cursor shows and the points are not changed.
-                        if (this.ChartName != toool.Name)
+                        if (this.ChartName != chart.Name)
                             return Cursors.No;
-                        this.Price2 = toool.MagnetPrice(multiChart.MousePoint);
-                        this.DateTime2 = nullable.Value;
+                        this.Price2 = chart.MagnetPrice(multiChart.MousePoint);
+                        this.DateTime2 = dateTime.Value;
                     }
 
                     return Cursors.Cross;
@@ -214,7 +214,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                     break;
                 case DrawingTool.Modes.Selected:
 
-                    if (this.ChartName != toool.Name)
+                    if (this.ChartName != chart.Name)
                         return null;
 
                     if (context.BaseLine != null)
@@ -231,10 +231,10 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                     break;
                 case DrawingTool.Modes.Moving:
 
-                    if (this.ChartName != toool.Name)
+                    if (this.ChartName != chart.Name)
                         return null;
 
-                    return context.Mover.Move(toool, multiChart.MousePoint);
+                    return context.Mover.Move(chart, multiChart.MousePoint);
             }
 
             return null;
@@ -246,23 +246,23 @@ namespace EvlaLia.Windows.Charts.DrawingTools
         /// </summary>
         protected override Cursor OnMouseDown(MultiChart multiChart, CurrentContext context)
         {
-            Chart tool = multiChart.FirstOrDefault((Chart x) => x.HitTest(multiChart.MousePoint));
-            if (tool == null)
+            Chart chart = multiChart.FirstOrDefault(x => x.HitTest(multiChart.MousePoint));
+            if (chart == null)
                 return null;
 
             switch (context.Mode)
             {
                 case DrawingTool.Modes.Drawing:
 
-                    DateTime? nullable = multiChart.XToDateTime(multiChart.ScreenToX(multiChart.MousePoint.X));
-                    if (!nullable.HasValue)
+                    DateTime? dateTime = multiChart.XToDateTime(multiChart.ScreenToX(multiChart.MousePoint.X));
+                    if (!dateTime.HasValue)
                         return null;
 
                     if (this.Price2 == NA)
                     {
-                        this.ChartName = tool.Name;
-                        this.Price1 = tool.MagnetPrice(multiChart.MousePoint);
-                        this.DateTime1 = nullable.Value;
+                        this.ChartName = chart.Name;
+                        this.Price1 = chart.MagnetPrice(multiChart.MousePoint);
+                        this.DateTime1 = dateTime.Value;
 
                         // Collapsing point 2 onto point 1 makes Price2 differ from NA, which
                         // switches mouse moves to point 2. Draw also needs DateTime2 to be set.
@@ -271,10 +271,10 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                     }
                     else
                     {
-                        if (this.ChartName != tool.Name)
+                        if (this.ChartName != chart.Name)
                             return Cursors.No;
-                        this.Price2 = tool.MagnetPrice(multiChart.MousePoint);
-                        this.DateTime2 = nullable.Value;
+                        this.Price2 = chart.MagnetPrice(multiChart.MousePoint);
+                        this.DateTime2 = dateTime.Value;
                         // The tool is added only on the second click, and Mode becomes Saved only
                         // after it is added.
                         multiChart.AddDrawingTool(this);
@@ -302,7 +302,7 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                                 // point. A click anywhere else deselects the tool.
                                 context.Mover = new ChannelMover(this, multiChart.MousePoint, context.BaseLine.DetailedHitTest(multiChart.MousePoint));
                                 context.Mode = Modes.Moving;
-                                return context.Mover.Move(tool, multiChart.MousePoint);
+                                return context.Mover.Move(chart, multiChart.MousePoint);
                         }
                         context.Mode = Modes.Saved;
                     }
