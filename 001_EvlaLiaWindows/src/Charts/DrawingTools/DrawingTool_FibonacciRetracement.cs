@@ -106,13 +106,13 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                             // number of bars, taken past DateTime2 or before DateTime1 depending
                             // on which anchor is earlier.
                             int diffBars = multiChart.BarCache.GlobalIndexOf(this.DateTime2) - multiChart.BarCache.GlobalIndexOf(this.DateTime1);
-                            DateTime? nullable1 = this.DateTime1 < this.DateTime2 ? new DateTime?(this.DateTime1) : multiChart.BarCache.Offset(this.DateTime1, diffBars);
-                            DateTime? nullable2 = this.DateTime1 < this.DateTime2 ? multiChart.BarCache.Offset(this.DateTime2, diffBars) : new DateTime?(this.DateTime1);
+                            DateTime? lineStart = this.DateTime1 < this.DateTime2 ? new DateTime?(this.DateTime1) : multiChart.BarCache.Offset(this.DateTime1, diffBars);
+                            DateTime? lineEnd = this.DateTime1 < this.DateTime2 ? multiChart.BarCache.Offset(this.DateTime2, diffBars) : new DateTime?(this.DateTime1);
                             // When the bar cache cannot resolve the shifted time, that level is
                             // left out and so cannot be hit.
-                            if (nullable1.HasValue && nullable2.HasValue)
+                            if (lineStart.HasValue && lineEnd.HasValue)
                             {
-                                Primitive_Line line = new Primitive_Line(chart, pen, nullable1.Value, this.Price2 - (diff * level / 100.0), nullable2.Value, this.Price2 - (diff * level / 100.0))
+                                Primitive_Line line = new Primitive_Line(chart, pen, lineStart.Value, this.Price2 - (diff * level / 100.0), lineEnd.Value, this.Price2 - (diff * level / 100.0))
                                 {
                                     RightComment = level.ToString("0.0"),
                                     RightCommentFont = multiChart.Settings.ChartFont,
