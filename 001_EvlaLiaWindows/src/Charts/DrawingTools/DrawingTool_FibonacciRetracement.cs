@@ -386,21 +386,21 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                 {
                     case Primitive_Line.HitTestResults.Point1:
 
-                        DateTime? nullable1 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(point.X));
-                        if (!nullable1.HasValue)
+                        DateTime? dateTime1 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(point.X));
+                        if (!dateTime1.HasValue)
                             return null;
 
-                        this.Channel.DateTime1 = nullable1.Value;
+                        this.Channel.DateTime1 = dateTime1.Value;
                         this.Channel.Price1 = chart.MagnetPrice(point);
                         return Cursors.Cross;
 
                     case Primitive_Line.HitTestResults.Point2:
 
-                        DateTime? nullable2 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(point.X));
-                        if (!nullable2.HasValue)
+                        DateTime? dateTime2 = chart.MultiChart.XToDateTime(chart.MultiChart.ScreenToX(point.X));
+                        if (!dateTime2.HasValue)
                             return null;
 
-                        this.Channel.DateTime2 = nullable2.Value;
+                        this.Channel.DateTime2 = dateTime2.Value;
                         this.Channel.Price2 = chart.MagnetPrice(point);
                         return Cursors.Cross;
 
@@ -410,9 +410,9 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                         // instead of the raw mouse Y. The pixel offset from the press is divided
                         // by ValueAspectRatio. Example: a 20-pixel drag with ValueAspectRatio
                         // 10000 shifts both prices by 0.0020.
-                        double num1 = ((chart.MagnetPrice(point) != chart.YToValue(chart.ScreenToY(point.Y)) ? chart.YToScreen(chart.ValueToY(chart.MagnetPrice(point))) : point.Y) - this.StartingPoint.Y) / chart.ValueAspectRatio;
-                        this.Channel.Price1 = this.StartingPrice1 - num1;
-                        this.Channel.Price2 = this.StartingPrice2 - num1;
+                        double deltaValue = ((chart.MagnetPrice(point) != chart.YToValue(chart.ScreenToY(point.Y)) ? chart.YToScreen(chart.ValueToY(chart.MagnetPrice(point))) : point.Y) - this.StartingPoint.Y) / chart.ValueAspectRatio;
+                        this.Channel.Price1 = this.StartingPrice1 - deltaValue;
+                        this.Channel.Price2 = this.StartingPrice2 - deltaValue;
 
                         // Only bar charts round the moved prices to the chart's precision.
                         if (chart.Type is ChartType_Bars)
@@ -424,16 +424,16 @@ namespace EvlaLia.Windows.Charts.DrawingTools
                         // Both anchors move by the same pixel offset, so the time span in pixels
                         // is kept. The prices above are already applied when either new time is
                         // unresolved and the No cursor is returned.
-                        int num2 = point.X - this.StartingPoint.X;
-                        int x1 = chart.MultiChart.DateTimeToX(this.StartingDateTime1) + num2;
-                        int x2 = chart.MultiChart.DateTimeToX(this.StartingDateTime2) + num2;
-                        DateTime? nullable3 = chart.MultiChart.XToDateTime(x1);
-                        DateTime? nullable4 = chart.MultiChart.XToDateTime(x2);
-                        if (!nullable3.HasValue || !nullable4.HasValue)
+                        int deltaX = point.X - this.StartingPoint.X;
+                        int x1 = chart.MultiChart.DateTimeToX(this.StartingDateTime1) + deltaX;
+                        int x2 = chart.MultiChart.DateTimeToX(this.StartingDateTime2) + deltaX;
+                        DateTime? newDateTime1 = chart.MultiChart.XToDateTime(x1);
+                        DateTime? newDateTime2 = chart.MultiChart.XToDateTime(x2);
+                        if (!newDateTime1.HasValue || !newDateTime2.HasValue)
                             return Cursors.No;
 
-                        this.Channel.DateTime1 = nullable3.Value;
-                        this.Channel.DateTime2 = nullable4.Value;
+                        this.Channel.DateTime1 = newDateTime1.Value;
+                        this.Channel.DateTime2 = newDateTime2.Value;
 
                         return Cursors.SizeAll;
                     default:
