@@ -40,8 +40,8 @@ namespace EvlaLia.Windows.Charts.Indicators
 			DateTime[] times = bars.Select(x => x.DateTime).ToArray();
 			double[] values = new double[times.Length];
 
-			var maSin = new MovingAverage(Period, MovingAverage.Methods.Simple);
-			var maMax = new MovingAverage(Period, MovingAverage.Methods.Simple);
+			var maDeMax = new MovingAverage(Period, MovingAverage.Methods.Simple);
+			var maDeMin = new MovingAverage(Period, MovingAverage.Methods.Simple);
 
 			// The first bar has no previous high or low, so it is NA and the loop starts at 1.
 			values[0] = NA;
@@ -49,15 +49,15 @@ namespace EvlaLia.Windows.Charts.Indicators
 			{
 				// Both moves are non-negative: a high that does not rise or a low that does not
 				// fall counts as 0.
-				double hi_hi = (bars[barIndex].High > bars[barIndex - 1].High ? bars[barIndex].High - bars[barIndex - 1].High : 0);
-				double lo_lo = (bars[barIndex].Low < bars[barIndex - 1].Low ? bars[barIndex - 1].Low - bars[barIndex].Low : 0);
+				double deMax = (bars[barIndex].High > bars[barIndex - 1].High ? bars[barIndex].High - bars[barIndex - 1].High : 0);
+				double deMin = (bars[barIndex].Low < bars[barIndex - 1].Low ? bars[barIndex - 1].Low - bars[barIndex].Low : 0);
 
-				maSin.Add(hi_hi);
-				maMax.Add(lo_lo);
+				maDeMax.Add(deMax);
+				maDeMin.Add(deMin);
 
 				// Example: averages 0.0003 and 0.0001 give 0.75. When neither highs rose nor lows
 				// fell over the window, the value is 1.
-				double deMarker = (maSin.Output + maMax.Output != 0 ? maSin.Output / (maSin.Output + maMax.Output) : 1);
+				double deMarker = (maDeMax.Output + maDeMin.Output != 0 ? maDeMax.Output / (maDeMax.Output + maDeMin.Output) : 1);
 				values[barIndex] = deMarker;
 			}
 
