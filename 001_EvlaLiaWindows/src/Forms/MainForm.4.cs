@@ -164,23 +164,23 @@ namespace EvlaLia.Windows.Forms
             menu_Settings_Colors.DropDown.Items.Clear();
             // DayOrNightStyle true means day style. Each style also picks its own colour scheme
             // and restarts the program.
-            var standardTheme = new ToolStripMenuItem(EvlaLia.Extentions.Translate("Night Style")) { Checked = !Program.Settings.DayOrNightStyle };
-            standardTheme.Click += (o, args) =>
+            var nightTheme = new ToolStripMenuItem(EvlaLia.Extentions.Translate("Night Style")) { Checked = !Program.Settings.DayOrNightStyle };
+            nightTheme.Click += (o, args) =>
             {
                 Program.Settings.DayOrNightStyle = false;
                 Program.Settings.ColorSchemeName = "Green on Black";
                 Program.Restart();
             };
-            menu_Settings_Colors.DropDown.Items.Add(standardTheme);
+            menu_Settings_Colors.DropDown.Items.Add(nightTheme);
 
-            var solarizedtTheme = new ToolStripMenuItem(EvlaLia.Extentions.Translate("Day Style")) { Checked = Program.Settings.DayOrNightStyle };
-            solarizedtTheme.Click += (o, args) =>
+            var dayTheme = new ToolStripMenuItem(EvlaLia.Extentions.Translate("Day Style")) { Checked = Program.Settings.DayOrNightStyle };
+            dayTheme.Click += (o, args) =>
             {
                 Program.Settings.DayOrNightStyle = true;
                 Program.Settings.ColorSchemeName = "Green and Red";
                 Program.Restart();
             };
-            menu_Settings_Colors.DropDown.Items.Add(solarizedtTheme);
+            menu_Settings_Colors.DropDown.Items.Add(dayTheme);
 
             menu_Settings_Colors.DropDown.Items.Add(new ToolStripSeparator());
 
