@@ -218,11 +218,11 @@ namespace EvlaLia.Data.Simulations
 
             // The transaction holds the transaction lock until it is disposed, so the date change
             // and the ServerTime update happen together.
-            using (var this_ = BeginTransaction())
+            using (var transaction = BeginTransaction())
             {
                 Mode.OnDateTimeChanging(cmp + step, step, null);
                 ServerTime = serverTime;
-                this_.Commit();
+                transaction.Commit();
             }
 
             RaiseUpdated();
@@ -439,7 +439,7 @@ namespace EvlaLia.Data.Simulations
             Sounds.Play("SimulationStepForward");
 
             using (var progress = new Misc.Progress())
-            using (var this_ = BeginTransaction())
+            using (var transaction = BeginTransaction())
             {
                 // Unlike StepBack, playback is not resumed after a forward step.
                 IsRunning = false;
@@ -502,7 +502,7 @@ namespace EvlaLia.Data.Simulations
                     Mode.OnDateTimeChanging(DateTime + step, advance, progress);
                 }
 
-                this_.Commit();
+                transaction.Commit();
             }
             RaiseUpdated();
         }
