@@ -634,23 +634,23 @@ namespace EvlaLia.Data.Simulations
             Monitor.Enter(TransactionLock);
             try
             {
-                CurrentTransation = new Transaction(this);
+                CurrentTransaction = new Transaction(this);
             }
             catch
             {
                 Monitor.Exit(TransactionLock);
                 throw;
             }
-            CurrentTransation.Disposed += OnTransactionDisposed;
-            return CurrentTransation;
+            CurrentTransaction.Disposed += OnTransactionDisposed;
+            return CurrentTransaction;
         }
 
-        private Transaction CurrentTransation;
+        private Transaction CurrentTransaction;
         private readonly object TransactionLock = new object();
 
         private void OnTransactionDisposed(object sender, EventArgs eventArgs)
         {
-            CurrentTransation.Disposed -= OnTransactionDisposed;
+            CurrentTransaction.Disposed -= OnTransactionDisposed;
             Monitor.Exit(TransactionLock);
             RaiseUpdated();
         }
