@@ -437,7 +437,7 @@ namespace EvlaLia.Windows.Windows
 			try
 			{
 				Extentions.ShowBarChart(Ticker, false, true, true);
-				using (var tranaction = Simulation.BeginTransaction())
+				using (var transaction = Simulation.BeginTransaction())
 				{
 					var tick = Ticker.GetTick(Simulation.DateTime);
 
@@ -450,7 +450,7 @@ namespace EvlaLia.Windows.Windows
 					if (TakeProfitPips != 0) takeProfit = price + Price.ToDouble(TakeProfitPips, tick.Precision);
 
 					Simulation.Account.CreateLimitOrder(Ticker.Name, (long)(Volume * Simulation.Account.GetLotSize(Ticker.Name)), true, true, price, stopLoss, takeProfit, false, 0);
-					tranaction.Commit();
+					transaction.Commit();
 				}
 			}
 			catch (OrderException_Demo oex)
@@ -474,7 +474,7 @@ namespace EvlaLia.Windows.Windows
 			try
 			{
 				Extentions.ShowBarChart(Ticker, false, true, true);
-				using (var tranaction = Simulation.BeginTransaction())
+				using (var transaction = Simulation.BeginTransaction())
 				{
 					var tick = Ticker.GetTick(Simulation.DateTime);
 
@@ -485,7 +485,7 @@ namespace EvlaLia.Windows.Windows
 					if (TakeProfitPips != 0) takeProfit = price + Price.ToDouble(TakeProfitPips, tick.Precision);
 
 					Simulation.Account.CreateLimitOrder(Ticker.Name, (long)(Volume * Simulation.Account.GetLotSize(Ticker.Name)), false, true, price, stopLoss, takeProfit, false, 0);
-					tranaction.Commit();
+					transaction.Commit();
 				}
 			}
 			catch (OrderException_Demo oex)
@@ -509,7 +509,7 @@ namespace EvlaLia.Windows.Windows
 			try
 			{
 				Extentions.ShowBarChart(Ticker, false, true, true);
-				using (var tranaction = Simulation.BeginTransaction())
+				using (var transaction = Simulation.BeginTransaction())
 				{
 					var tick = Ticker.GetTick(Simulation.DateTime);
 
@@ -520,7 +520,7 @@ namespace EvlaLia.Windows.Windows
 					if (TakeProfitPips != 0) takeProfit = price - Price.ToDouble(TakeProfitPips, tick.Precision);
 
 					Simulation.Account.CreateLimitOrder(Ticker.Name, (long)(Volume * Simulation.Account.GetLotSize(Ticker.Name)), true, false, price, stopLoss, takeProfit, false, 0);
-					tranaction.Commit();
+					transaction.Commit();
 				}
 			}
 			catch (OrderException_Demo oex)
@@ -544,7 +544,7 @@ namespace EvlaLia.Windows.Windows
 			try
 			{
 				Extentions.ShowBarChart(Ticker, false, true, true);
-				using (var tranaction = Simulation.BeginTransaction())
+				using (var transaction = Simulation.BeginTransaction())
 				{
 					var tick = Ticker.GetTick(Simulation.DateTime);
 
@@ -555,7 +555,7 @@ namespace EvlaLia.Windows.Windows
 					if (TakeProfitPips != 0) takeProfit = price - Price.ToDouble(TakeProfitPips, tick.Precision);
 
 					Simulation.Account.CreateLimitOrder(Ticker.Name, (long)(Volume * Simulation.Account.GetLotSize(Ticker.Name)), false, false, price, stopLoss, takeProfit, false, 0);
-					tranaction.Commit();
+					transaction.Commit();
 				}
 			}
 			catch (OrderException_Demo oex)
