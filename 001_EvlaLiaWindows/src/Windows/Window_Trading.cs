@@ -83,7 +83,7 @@ namespace EvlaLia.Windows.Windows
 		}
 
 
-		private void Window_QuickOrder_Load(object sender, EventArgs e)
+		private void Window_Trading_Load(object sender, EventArgs e)
 		{
 			if (!Program.IsRunning)
 				return;
@@ -787,7 +787,7 @@ namespace EvlaLia.Windows.Windows
 			this.Name = "Window_Trading";
 			this.Tag = "Window.QuickOrder";
 			this.Text = "Quick Order";
-			this.Load += new System.EventHandler(this.Window_QuickOrder_Load);
+			this.Load += new System.EventHandler(this.Window_Trading_Load);
 			this.SizeChanged += new System.EventHandler(this.Window_Trading_SizeChanged);
 			this.ResumeLayout(false);
 		}
