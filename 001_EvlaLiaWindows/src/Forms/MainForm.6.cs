@@ -31,7 +31,7 @@ namespace EvlaLia.Windows.Forms
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
             this.toolStripContainer = new System.Windows.Forms.ToolStripContainer();
             this.toolbarBottom = new System.Windows.Forms.ToolStrip();
-            this.replayTrackBar = new EvlaLia.Windows.Forms.MainForm.ToolStripTraceBarItem();
+            this.replayTrackBar = new EvlaLia.Windows.Forms.MainForm.ToolStripTrackBarItem();
             this.progressBar = new MetroFramework.Controls.MetroProgressBar();
             this.hourglass = new System.Windows.Forms.PictureBox();
             this.mainMenu = new EvlaLia.Windows.Controls.MyMenuStrip();

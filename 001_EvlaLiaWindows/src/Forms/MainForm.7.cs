@@ -64,9 +64,9 @@ public partial class MainForm : MetroForm, IFormClosing
   /// Lets the designer offer this item on tool strips and status strips.
   /// </summary>
   [ToolStripItemDesignerAvailability(ToolStripItemDesignerAvailability.ToolStrip | ToolStripItemDesignerAvailability.StatusStrip)]
-  public class ToolStripTraceBarItem : ToolStripControlHost
+  public class ToolStripTrackBarItem : ToolStripControlHost
   {
-    public ToolStripTraceBarItem()
+    public ToolStripTrackBarItem()
         : base(new MetroTrackBar())
     {
     }

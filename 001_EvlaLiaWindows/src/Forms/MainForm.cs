@@ -133,7 +133,7 @@ namespace EvlaLia.Windows.Forms
         private ToolStripDropDownButton toolbar_Simulation_Mode;
         private ToolStripSeparator toolStripMenuItem6;
         private ToolStrip toolbarBottom;
-        private ToolStripTraceBarItem replayTrackBar;
+        private ToolStripTrackBarItem replayTrackBar;
         private ToolStripMenuItem menu_Windows_Layouts_Default;
         private ToolStripMenuItem toolbar_Simulation_Mode_LearnMore;
         private ToolStripMenuItem menu_Settings_Sounds;
