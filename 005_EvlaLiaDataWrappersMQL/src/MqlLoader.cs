@@ -100,7 +100,7 @@ namespace EvlaLia.Data.Wrappers.MQL
         /// Each read creates a new instance, which needs a public parameterless constructor. Expert
         /// does the same.
         /// </summary>
-        public Object Inidicator { get { return CompiledType == null ? null : Activator.CreateInstance(CompiledType); } }
+        public Object Indicator { get { return CompiledType == null ? null : Activator.CreateInstance(CompiledType); } }
         public Object Expert { get { return CompiledType == null ? null : Activator.CreateInstance(CompiledType); } }
         public string Version { get; private set; }
         public string TempSourcePath

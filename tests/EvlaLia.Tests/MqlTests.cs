@@ -203,7 +203,7 @@ public class BuyAndClose : Series
                 Assert.Equal("1.2", loader.Version);
 
                 var chart = new QuotesChart(quotes.Bars(Timeframe.H1));
-                var wrapper = new MqlWrapperIndicator("MovingAverage3.cs", loader.Inidicator) { Chart = chart };
+                var wrapper = new MqlWrapperIndicator("MovingAverage3.cs", loader.Indicator) { Chart = chart };
                 wrapper.Initialize(() => { });
                 wrapper.Calculate();
 
@@ -270,7 +270,7 @@ public class BuyAndClose : Series
 
             var broken = MqlLoader.LoadCode("using System;\npublic class Broken { int x = ; }");
             Assert.True(broken.HasErrors);
-            Assert.Null(broken.Inidicator);
+            Assert.Null(broken.Indicator);
         }
 
         [Fact]

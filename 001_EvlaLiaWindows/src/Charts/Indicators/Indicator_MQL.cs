@@ -54,7 +54,7 @@ namespace EvlaLia.Windows.Charts.Indicators
 
 				try
 				{
-					var indicatorType = Loader.Inidicator;
+					var indicatorType = Loader.Indicator;
 					if (indicatorType == null)
 						return null;
 

@@ -123,7 +123,7 @@ namespace EvlaLia.Windows.Converter.MQL.Wrappers
             if (loader == null || loader.HasErrors) return null;
             if (loader.Version.NaturalCompareTo(Settings.Product.Version) > 0) return null;
 
-            var script = loader.Inidicator;
+            var script = loader.Indicator;
             if (script == null) return null;
 
             var wrapper = new MqlWrapperIndicator(name, script)
