@@ -124,32 +124,32 @@ namespace EvlaLia.Windows.Charts.Indicators
             // Each line uses a pair of calculators of the same length, one fed lows and one fed
             // highs. The line value is (highest high + lowest low) / 2 over that window. For
             // example, high 1.2000 and low 1.1900 over the last 9 bars give 1.1950.
-            var calculator1 = new MovingMinMax(TenkanSen);
-            var calculator2 = new MovingMinMax(TenkanSen);
-            var calculator3 = new MovingMinMax(KijunSen);
-            var calculator4 = new MovingMinMax(KijunSen);
-            var calculator5 = new MovingMinMax(SenkouSpanB);
-            var calculator6 = new MovingMinMax(SenkouSpanB);
+            var tenkanLow = new MovingMinMax(TenkanSen);
+            var tenkanHigh = new MovingMinMax(TenkanSen);
+            var kijunLow = new MovingMinMax(KijunSen);
+            var kijunHigh = new MovingMinMax(KijunSen);
+            var spanBLow = new MovingMinMax(SenkouSpanB);
+            var spanBHigh = new MovingMinMax(SenkouSpanB);
             for (var x = 0; x < bars.Length; x++)
             {
                 var bar = bars[x];
-                calculator1.Add(bar.Low);
-                calculator2.Add(bar.High);
-                var value1 = (calculator2.Max + calculator1.Min) / 2;
-                tenkanSenValues[x] = value1;
-                calculator3.Add(bar.Low);
-                calculator4.Add(bar.High);
-                var value2 = (calculator4.Max + calculator3.Min) / 2;
-                kijunSenValues[x] = value2;
+                tenkanLow.Add(bar.Low);
+                tenkanHigh.Add(bar.High);
+                var tenkanSen = (tenkanHigh.Max + tenkanLow.Min) / 2;
+                tenkanSenValues[x] = tenkanSen;
+                kijunLow.Add(bar.Low);
+                kijunHigh.Add(bar.High);
+                var kijunSen = (kijunHigh.Max + kijunLow.Min) / 2;
+                kijunSenValues[x] = kijunSen;
                 var value3 = bar.Close;
                 closeValues[x] = value3;
                 // Span A is the average of Tenkan-sen and Kijun-sen on the same bar. It is still
                 // unshifted here; the shift is applied when the points are built.
-                var value4 = (value1 + value2) / 2;
+                var value4 = (tenkanSen + kijunSen) / 2;
                 senkouSpanAValues[x] = value4;
-                calculator5.Add(bar.Low);
-                calculator6.Add(bar.High);
-                var value5 = (calculator6.Max + calculator5.Min) / 2;
+                spanBLow.Add(bar.Low);
+                spanBHigh.Add(bar.High);
+                var value5 = (spanBHigh.Max + spanBLow.Min) / 2;
                 senkouSpanBValues[x] = value5;
             }
             // The chikou span plots closes moved back by KijunSen bars (26 by default). Adding
