@@ -39,19 +39,19 @@ namespace EvlaLia.Windows.Charts.Indicators
         {
             var bars = chart.MultiChart.Bars;
             var dateTimes = bars.Select(x => x.DateTime).ToArray();
-            var calculator1 = new MovingAverage(Period, MovingAverage.Methods.Simple);
+            var average = new MovingAverage(Period, MovingAverage.Methods.Simple);
             var upperValues = new double[bars.Length];
             var middleValues = new double[bars.Length];
             var lowerValues = new double[bars.Length];
             // Both calculators receive the same price on every bar, so their windows stay aligned.
-            var calculator2 = new StandardDeviation(Period, MovingAverage.Methods.Simple);
+            var deviation = new StandardDeviation(Period, MovingAverage.Methods.Simple);
             for (int i = 0; i < bars.Length; i++)
             {
                 var bar = bars[i];
-                calculator1.Add(GetPriceFromSource(bar, Source));
-                calculator2.Add(GetPriceFromSource(bar, Source));
-                var middleB = calculator1.Output;
-                var valueD = calculator2.Output;
+                average.Add(GetPriceFromSource(bar, Source));
+                deviation.Add(GetPriceFromSource(bar, Source));
+                var middleB = average.Output;
+                var valueD = deviation.Output;
                 // Only bars with an index strictly above Period are plotted; earlier bars are NA.
                 // With Period 20, the first plotted bar is index 21. The calculators still receive
                 // those earlier bars, so their windows are full by then.
