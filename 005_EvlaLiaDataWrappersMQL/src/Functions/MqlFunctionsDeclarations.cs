@@ -38,17 +38,17 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 MqlChart Chart = Wrapper.GetChart(Symbol, Timeframe);
 
                 int Count = Chart.Bars.Length;
-                double[] Lines0 = new double[Count];
-                double[] Lines1 = new double[Count];
-                double[] Lines2 = new double[Count];
-                double[] Lines3 = new double[Count];
-                double[] Lines4 = new double[Count];
-                MovingMinMax Calculator1 = new MovingMinMax(TenkanSen);
-                MovingMinMax Calculator2 = new MovingMinMax(TenkanSen);
-                MovingMinMax Calculator3 = new MovingMinMax(KijunSen);
-                MovingMinMax Calculator4 = new MovingMinMax(KijunSen);
-                MovingMinMax Calculator5 = new MovingMinMax(SenkouSpanB);
-                MovingMinMax Calculator6 = new MovingMinMax(SenkouSpanB);
+                double[] TenkanSenLine = new double[Count];
+                double[] KijunSenLine = new double[Count];
+                double[] ChikouSpanLine = new double[Count];
+                double[] SenkouSpanALine = new double[Count];
+                double[] SenkouSpanBLine = new double[Count];
+                MovingMinMax TenkanLows = new MovingMinMax(TenkanSen);
+                MovingMinMax TenkanHighs = new MovingMinMax(TenkanSen);
+                MovingMinMax KijunLows = new MovingMinMax(KijunSen);
+                MovingMinMax KijunHighs = new MovingMinMax(KijunSen);
+                MovingMinMax SpanBLows = new MovingMinMax(SenkouSpanB);
+                MovingMinMax SpanBHighs = new MovingMinMax(SenkouSpanB);
                 for (int Index = 0; Index < Count; Index++)
                 {
                     // Bars are indexed newest first, so this walks from the oldest bar to the
@@ -58,56 +58,56 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
                     MqlChartBar Bar = Chart.Bars[ChartIndex];
 
-                    Calculator1.Add(Bar.Low);
-                    Calculator2.Add(Bar.High);
+                    TenkanLows.Add(Bar.Low);
+                    TenkanHighs.Add(Bar.High);
 
                     // This is the midpoint of the highest high and lowest low over TenkanSen bars.
                     // For example, a high of 1.20 and a low of 1.00 give 1.10.
-                    double Value = (Calculator2.Max + Calculator1.Min) / 2;
-                    Lines0[Index] = Value;
+                    double Value = (TenkanHighs.Max + TenkanLows.Min) / 2;
+                    TenkanSenLine[Index] = Value;
 
-                    Calculator3.Add(Bar.Low);
-                    Calculator4.Add(Bar.High);
-                    Value = (Calculator4.Max + Calculator3.Min) / 2;
-                    Lines1[Index] = Value;
+                    KijunLows.Add(Bar.Low);
+                    KijunHighs.Add(Bar.High);
+                    Value = (KijunHighs.Max + KijunLows.Min) / 2;
+                    KijunSenLine[Index] = Value;
 
                     // Value is reused by the Chikou case in the switch below, so it must hold the
                     // close when the switch runs.
                     Value = Bar.Close;
-                    Lines2[Index] = Value;
+                    ChikouSpanLine[Index] = Value;
 
                     // The average of the two midpoint lines, computed on the current bar before
                     // any forward shift.
-                    double LastValue = (Lines0[Index] + Lines1[Index]) / 2;
-                    Lines3[Index] = LastValue;
+                    double SpanA = (TenkanSenLine[Index] + KijunSenLine[Index]) / 2;
+                    SenkouSpanALine[Index] = SpanA;
 
-                    Calculator5.Add(Bar.Low);
-                    Calculator6.Add(Bar.High);
+                    SpanBLows.Add(Bar.Low);
+                    SpanBHighs.Add(Bar.High);
 
-                    double LastValue2 = (Calculator6.Max + Calculator5.Min) / 2;
-                    Lines4[Index] = LastValue2;
+                    double SpanB = (SpanBHighs.Max + SpanBLows.Min) / 2;
+                    SenkouSpanBLine[Index] = SpanB;
 
                     // Only the selected line is cached. The key includes Mode, so each line gets
                     // its own cache.
                     switch (Mode)
                     {
                         case ENUM_INDICATOR_LINES.MODE_SIGNAL:
-                            Values[ChartIndex] = Lines0[Index];
+                            Values[ChartIndex] = TenkanSenLine[Index];
                             break;
 
                         case ENUM_INDICATOR_LINES.MODE_MINUSDI:
-                            Values[ChartIndex] = Lines1[Index];
+                            Values[ChartIndex] = KijunSenLine[Index];
                             break;
 
                         case ENUM_INDICATOR_LINES.MODE_GATORLIPS:
                             // Senkou Span A is stored KijunSen bars toward newer indices, so
                             // recent bars land on negative keys. For example, KijunSen 26 at
                             // ChartIndex 10 is stored under key -16.
-                            Values[ChartIndex - KijunSen] = LastValue;
+                            Values[ChartIndex - KijunSen] = SpanA;
                             break;
 
                         case ENUM_INDICATOR_LINES.MODE_SENKOUSPANB:
-                            Values[ChartIndex - KijunSen] = LastValue2;
+                            Values[ChartIndex - KijunSen] = SpanB;
                             break;
 
                         case ENUM_INDICATOR_LINES.MODE_CHIKOUSPAN:
@@ -234,9 +234,9 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             {
                 MqlChart Chart = Wrapper.GetChart(Symbol, Timeframe);
 
-                MovingAverage Calculator1 = new MovingAverage(FastEMAPeriod, MovingAverage.Methods.Exponential);
-                MovingAverage Calculator2 = new MovingAverage(SlowEMAPeriod, MovingAverage.Methods.Exponential);
-                MovingAverage Calculator3 = new MovingAverage(SignalSMAPeriod, MovingAverage.Methods.Simple);
+                MovingAverage FastEma = new MovingAverage(FastEMAPeriod, MovingAverage.Methods.Exponential);
+                MovingAverage SlowEma = new MovingAverage(SlowEMAPeriod, MovingAverage.Methods.Exponential);
+                MovingAverage SignalSma = new MovingAverage(SignalSMAPeriod, MovingAverage.Methods.Simple);
 
                 int Count = Chart.Bars.Length;
                 for (int Index = 0; Index < Count; Index++)
@@ -244,11 +244,11 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                     int ChartIndex = Count - Index - 1;
 
                     double Value = Chart.Bars[ChartIndex].GetValue(Price);
-                    Calculator1.Add(Value);
-                    Calculator2.Add(Value);
+                    FastEma.Add(Value);
+                    SlowEma.Add(Value);
 
-                    double Line = Calculator1.Output - Calculator2.Output;
-                    Calculator3.Add(Line);
+                    double Line = FastEma.Output - SlowEma.Output;
+                    SignalSma.Add(Line);
 
                     // Values are stored only after both EMAs have seen at least their own period
                     // of bars. Until then the shift returns the 0.0 default.
@@ -256,19 +256,19 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                     {
                         // Any Mode other than MODE_MAIN and MODE_SIGNAL falls through with the
                         // main line.
-                        double Value3 = Line;
+                        double Result = Line;
                         switch (Mode)
                         {
                             case ENUM_INDICATOR_LINES.MODE_MAIN:
-                                Value3 = Line;
+                                Result = Line;
                                 break;
 
                             case ENUM_INDICATOR_LINES.MODE_SIGNAL:
-                                Value3 = Calculator3.Output;
+                                Result = SignalSma.Output;
                                 break;
                         }
 
-                        Values[ChartIndex] = Value3;
+                        Values[ChartIndex] = Result;
                     }
                 }
             }
@@ -385,8 +385,8 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             {
                 MqlChart Chart = Wrapper.GetChart(Symbol, Timeframe);
 
-                MovingAverage Calculator1 = new MovingAverage(Period, MovingAverage.Methods.Simple);
-                MovingAverage Calculator2 = new MovingAverage(Period, MovingAverage.Methods.Simple);
+                MovingAverage Gains = new MovingAverage(Period, MovingAverage.Methods.Simple);
+                MovingAverage Losses = new MovingAverage(Period, MovingAverage.Methods.Simple);
 
                 int Count = Chart.Bars.Length;
                 // Starts at 1 because each step compares against the next older bar at ChartIndex
@@ -397,14 +397,14 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
                     double Value = Chart.Bars[ChartIndex].GetValue(Price);
                     double Value2 = Chart.Bars[ChartIndex + 1].GetValue(Price);
-                    double Value3 = Value - Value2;
+                    double Change = Value - Value2;
 
-                    Calculator1.Add(Value3 > 0 ? Value3 : 0);
-                    Calculator2.Add(Value3 < 0 ? -Value3 : 0);
+                    Gains.Add(Change > 0 ? Change : 0);
+                    Losses.Add(Change < 0 ? -Change : 0);
 
                     // When the average loss is zero the result is 100. For example, an average
                     // gain of 0.3 and an average loss of 0.1 give RS 3, so 100 - 100/4 = 75.
-                    double Value4 = Calculator2.Output != 0 ? 100 - (100 / (1 + Calculator1.Output / Calculator2.Output)) : 100;
+                    double Value4 = Losses.Output != 0 ? 100 - (100 / (1 + Gains.Output / Losses.Output)) : 100;
 
                     // The averages still accumulate during the first Period steps, but their
                     // results are not stored.
@@ -522,10 +522,10 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 MqlChart Chart = Wrapper.GetChart(Symbol, Timeframe);
 
                 int Count = Chart.Bars.Length;
-                MovingMinMax Calculator1 = new MovingMinMax(KPeriod);
-                MovingMinMax Calculator2 = new MovingMinMax(KPeriod);
-                MovingAverage Calculator3 = new MovingAverage(Slowing, MAMethod.FromMqlMethod());
-                MovingAverage Calculator4 = new MovingAverage(DPeriod, MAMethod.FromMqlMethod());
+                MovingMinMax Lows = new MovingMinMax(KPeriod);
+                MovingMinMax Highs = new MovingMinMax(KPeriod);
+                MovingAverage Slow = new MovingAverage(Slowing, MAMethod.FromMqlMethod());
+                MovingAverage Signal = new MovingAverage(DPeriod, MAMethod.FromMqlMethod());
 
                 for (int Index = 0; Index < Count; Index++)
                 {
@@ -544,19 +544,19 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                         High = Bar.Close;
                     }
 
-                    Calculator1.Add(Low);
-                    Calculator2.Add(High);
+                    Lows.Add(Low);
+                    Highs.Add(High);
 
                     // The close's position within the KPeriod range, as a percentage. For example,
                     // with a low of 1.00, a high of 1.20 and a close of 1.15, the result is 75.
                     // A flat range gives 100, since the close then sits at the high.
-                    double Value = Calculator2.Max - Calculator1.Min != 0 ? (Bar.Close - Calculator1.Min) / (Calculator2.Max - Calculator1.Min) * 100 : 100;
-                    Calculator3.Add(Value);
+                    double Value = Highs.Max - Lows.Min != 0 ? (Bar.Close - Lows.Min) / (Highs.Max - Lows.Min) * 100 : 100;
+                    Slow.Add(Value);
                     // The main line is %K after smoothing over Slowing bars. The signal line
                     // averages that smoothed value over DPeriod bars.
-                    Value = Calculator3.Output;
+                    Value = Slow.Output;
 
-                    Calculator4.Add(Value);
+                    Signal.Add(Value);
 
                     switch (Mode)
                     {
@@ -565,7 +565,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                             break;
 
                         case ENUM_INDICATOR_LINES.MODE_SIGNAL:
-                            Values[ChartIndex] = Calculator4.Output;
+                            Values[ChartIndex] = Signal.Output;
                             break;
                     }
                 }
@@ -623,8 +623,8 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             {
                 MqlChart Chart = Wrapper.GetChart(Symbol, Timeframe);
 
-                MovingMinMax Calculator1 = new MovingMinMax(Period);
-                MovingMinMax Calculator2 = new MovingMinMax(Period);
+                MovingMinMax Lows = new MovingMinMax(Period);
+                MovingMinMax Highs = new MovingMinMax(Period);
 
                 int Count = Chart.Bars.Length;
                 for (int Index = 0; Index < Count; Index++)
@@ -633,12 +633,12 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
                     MqlChartBar Bar = Chart.Bars[ChartIndex];
 
-                    Calculator1.Add(Bar.Low);
-                    Calculator2.Add(Bar.High);
+                    Lows.Add(Bar.Low);
+                    Highs.Add(Bar.High);
 
                     // A flat range yields Int32.MaxValue instead of a division. For example, with
                     // a high of 1.20, a low of 1.00 and a close of 1.15, the result is -25.
-                    double Value = Calculator2.Max - Calculator1.Min != 0 ? -100 * (Calculator2.Max - Bar.Close) / (Calculator2.Max - Calculator1.Min) : Int32.MaxValue;
+                    double Value = Highs.Max - Lows.Min != 0 ? -100 * (Highs.Max - Bar.Close) / (Highs.Max - Lows.Min) : Int32.MaxValue;
 
                     if (Index < Period)
                         continue;
