@@ -30,14 +30,14 @@ namespace EvlaLia.Windows.Charts.Indicators
             var allDates = bars.Select(x => x.DateTime).ToArray();
             var allValues = new double[allDates.Length];
             var value = 0d;
-            var sim = chart.MultiChart.Ticker.GetVolumeCalculator(chart.Timeframe);
+            var volumeCalculator = chart.MultiChart.Ticker.GetVolumeCalculator(chart.Timeframe);
             // Starts at bar 1, so bar 0 contributes nothing and plots 0.
             for (var barNumber = 1; barNumber < bars.Length; barNumber++)
             {
                 var bar = bars[barNumber];
                 // A bar with no volume gets the simulated figure written onto the bar object
                 // itself.
-                if (bar.Volume == 0) bar.Volume = sim[bar.DateTime];
+                if (bar.Volume == 0) bar.Volume = volumeCalculator[bar.DateTime];
                 var chartRange = bar.High - bar.Low;
                 // Where the close sits in the range, from -1 to 1 for a close within it, times
                 // volume. E.g. high 1.1050, low 1.1000, close 1.1040 and volume 1000 add 0.6 ×

@@ -40,11 +40,11 @@ namespace EvlaLia.Windows.Charts.Indicators
             var prevPrice = 0d;
             var positive = new MovingAverage(Period, MovingAverage.Methods.Simple);
             var negative = new MovingAverage(Period, MovingAverage.Methods.Simple);
-            var sim = chart.MultiChart.Ticker.GetVolumeCalculator(chart.Timeframe);
+            var volumeCalculator = chart.MultiChart.Ticker.GetVolumeCalculator(chart.Timeframe);
             for (var barNumber = 1; barNumber < bars.Length; barNumber++)
             {
                 var bar = bars[barNumber];
-                if (bar.Volume == 0) bar.Volume = sim[bar.DateTime];
+                if (bar.Volume == 0) bar.Volume = volumeCalculator[bar.DateTime];
                 // Always the typical price; this indicator has no Source setting.
                 var price = GetPriceFromSource(bar, Sources.TypicalPrice);
                 // E.g. a typical price of 1.1000 and a volume of 500 give a raw money flow of 550.

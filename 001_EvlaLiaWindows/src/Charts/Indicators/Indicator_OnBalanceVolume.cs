@@ -34,7 +34,7 @@ namespace EvlaLia.Windows.Charts.Indicators
             var allValues = new double[allDates.Length];
             var value = 0d;
             var prevPrice = 0d;
-            var sim = chart.MultiChart.Ticker.GetVolumeCalculator(chart.Timeframe);
+            var volumeCalculator = chart.MultiChart.Ticker.GetVolumeCalculator(chart.Timeframe);
             // Starts at bar 1, so bar 0 keeps the array default of 0. prevPrice starts at 0, so
             // for any positive price bar 1 adds its full volume.
             for (var barNumber = 1; barNumber < bars.Length; barNumber++)
@@ -42,7 +42,7 @@ namespace EvlaLia.Windows.Charts.Indicators
                 var bar = bars[barNumber];
                 // A bar with no volume gets the simulated figure written onto the bar object
                 // itself, so later readers of that bar see it too.
-                if (bar.Volume == 0) bar.Volume = sim[bar.DateTime];
+                if (bar.Volume == 0) bar.Volume = volumeCalculator[bar.DateTime];
                 var price = GetPriceFromSource(bar, Source);
                 // A rise adds the volume, a fall subtracts it and an unchanged price leaves the
                 // total alone; e.g. volumes 100 then 80, up then down, give 100 then 20.
