@@ -273,14 +273,14 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             string nameL = parameters.Next("");
             string txtL = parameters.Next("");
             int fontsizeL = parameters.Next(0);
-            string bynameL = parameters.Next("");
+            string fontNameL = parameters.Next("");
             int clrL = parameters.Next(-1);
             MqlChartObject chartObject = Indicator.Chart.GetObject(nameL);
             if (chartObject == null)
                 return false;
             chartObject.Description = txtL;
             chartObject.DescriptionFontSize = fontsizeL;
-            chartObject.DescriptionFontName = bynameL;
+            chartObject.DescriptionFontName = fontNameL;
             chartObject.DescriptionTextColor = clrL.FromMqlColor();
             return true;
         }
