@@ -107,13 +107,13 @@ namespace EvlaLia.Windows.Windows
                                  // 100000 shows 0.1. Sorting compares the raw Size, so orders on
                                  // tickers with different lot sizes can sort differently from the
                                  // lot figures shown.
-                                 double num = order.Size / order.Account.GetLotSize(order.Ticker.Name);
+                                 double lots = order.Size / order.Account.GetLotSize(order.Ticker.Name);
                                  var minLotSize = Simulation.Account.MinLotSize;
                                  // The number of decimals comes from the simulation account's
                                  // minimum lot size, not from the order's account.
                                  byte precision = Price.GetPrecision(minLotSize);
 
-                                 return Price.ToString(num, precision);
+                                 return Price.ToString(lots, precision);
                              },
                     Compare = ( x, y ) => x.Size.CompareTo( y.Size )
                 },
