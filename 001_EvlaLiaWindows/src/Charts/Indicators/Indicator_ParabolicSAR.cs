@@ -80,9 +80,9 @@ namespace EvlaLia.Windows.Charts.Indicators
 
                 // The SAR moves that fraction of the distance toward this bar's high or low. For
                 // example, a previous SAR of 1.1000, a high of 1.1100 and step 0.04 give 1.1004.
-                var num = trendUp ? previousPoint + step * (bars[i].High - previousPoint) : previousPoint - step*(previousPoint - bars[i].Low);
-                sarPoints[i] = num;
-                previousPoint = num;
+                var sar = trendUp ? previousPoint + step * (bars[i].High - previousPoint) : previousPoint - step*(previousPoint - bars[i].Low);
+                sarPoints[i] = sar;
+                previousPoint = sar;
             }
             yield
                 return
