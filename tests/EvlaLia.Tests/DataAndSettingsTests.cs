@@ -19,8 +19,8 @@ using Xunit;
 namespace EvlaLia.Tests
 {
     /// <summary>
-    /// The DATA menu's data sets (jobs F), and the SETTINGS and HELP menus' languages, colours,
-    /// shortcuts, sounds and updates (jobs H, I), through the program's own classes. The stand-in
+    /// The DATA menu's data sets, and the SETTINGS and HELP menus' languages, colours,
+    /// shortcuts, sounds and updates, through the program's own classes. The stand-in
     /// server runs over a copy of its data folder holding one set of one ticker.
     /// </summary>
     public class DataAndSettingsTests : IDisposable

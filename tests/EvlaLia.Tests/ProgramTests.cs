@@ -182,7 +182,7 @@ namespace EvlaLia.Tests
     }
 
     /// <summary>
-    /// Start, the default workspace and the menus of the main window (jobs A, C and D), driven
+    /// Start, the default workspace and the menus of the main window, driven
     /// through the program's own menu items.
     /// </summary>
     public class ProgramTests : IClassFixture<ProgramFixture>
