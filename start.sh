@@ -42,7 +42,7 @@ set_setting ChangelogUrl "http://127.0.0.1:$API_PORT/changelog.txt"
 set_setting UploadFtpServer "127.0.0.1:$FTP_PORT"
 set_setting DownloadFtpServer "127.0.0.1:$FTP_PORT"
 
-mono 001_EvlaLiaWindows/bin/Debug/net48/EvlaLia.Windows.exe
+mono EvlaLia.Windows/bin/Debug/net48/EvlaLia.Windows.exe
 # A restart (Program.Restart) starts a new copy before the old one ends: the stand-ins stay until no
 # copy of the program of this user (the same HOME) is left.
 running() { for p in $(pgrep -f EvlaLia.Windows.exe); do grep -qzx "HOME=$HOME" /proc/$p/environ 2>/dev/null && return; done; false; }

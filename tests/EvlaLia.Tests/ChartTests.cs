@@ -44,7 +44,7 @@ namespace EvlaLia.Tests
         public void Dispose() => Quotes.Dispose();
 
         static string StaticPath(string path, [CallerFilePath] string source = "") =>
-            Path.Combine(Path.GetDirectoryName(source), "..", "..", "001_EvlaLiaWindows", "Static", path);
+            Path.Combine(Path.GetDirectoryName(source), "..", "..", "EvlaLia.Windows", "Static", path);
 
         MultiChart NewMultiChart()
         {

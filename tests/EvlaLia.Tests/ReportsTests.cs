@@ -26,7 +26,7 @@ namespace EvlaLia.Tests
         public void Dispose() => Quotes.Dispose();
 
         static string TemplatePath([CallerFilePath] string source = "") =>
-            Path.Combine(Path.GetDirectoryName(source), "..", "..", "001_EvlaLiaWindows", "Static", "Reports", "Trading Report.html");
+            Path.Combine(Path.GetDirectoryName(source), "..", "..", "EvlaLia.Windows", "Static", "Reports", "Trading Report.html");
 
         [Fact]
         public void TradingReport_ListsTheClosedTradeAndTheFigures()
