@@ -52,14 +52,14 @@ namespace EvlaLia.Windows.Charts.Cache
                         Ticker subscribedTicker;
                         if (!Subscribed.TryGetValue(key, out subscribedTicker) || !ReferenceEquals(subscribedTicker, ticker))
                         {
-                        Subscribed[key] = ticker;
-                        ticker.Updated += delegate
-                        {
-                            // Dropping the entry on a quote update makes the next access build a
-                            // fresh BarCache from the changed quotes. The handler captures this
-                            // key, so it removes only this combination.
-                            Cache.Remove(key);
-                        };
+                            Subscribed[key] = ticker;
+                            ticker.Updated += delegate
+                            {
+                                // Dropping the entry on a quote update makes the next access build a
+                                // fresh BarCache from the changed quotes. The handler captures this
+                                // key, so it removes only this combination.
+                                Cache.Remove(key);
+                            };
                         }
                     }
                 }
