@@ -168,10 +168,7 @@ namespace EvlaLia.Data.Wrappers.MQL
             }
 
             foreach (var indicator in CustomIndicators.Values)
-            {
-                var disposable = (object)indicator as IDisposable;
-                if (disposable != null) disposable.Dispose();
-            }
+                indicator?.Dispose();
             CustomIndicators.Clear();
         }
 

@@ -73,7 +73,7 @@ namespace EvlaLia.Windows.Forms.Experts
                         var expert = new Expert_MQL()
                         {
                             FilePath = f.ConvertedFilePath,
-                            Settings = ExpertSettingsByPath.ContainsKey(f.ConvertedFilePath) ? ExpertSettingsByPath[f.ConvertedFilePath] : "",
+                            Settings = ExpertSettingsByPath.GetValue(f.ConvertedFilePath, ""),
                         };
 
                         var chart = expert.GetWrapper(Backtester.Chart);

@@ -821,11 +821,13 @@ namespace EvlaLia.Windows.Forms.Orders
 
 		private void OnTakeProfitPriceChanged(object sender, EventArgs e)
 		{
-			if (this.takeProfitPriceTextBox.Text.ToDouble(0) > 0)
+			var takeProfitPrice = this.takeProfitPriceTextBox.Text.ToDouble(0);
+
+			if (takeProfitPrice > 0)
 			{
 				if (this.Order.IsOpen)
 				{
-					var takeProfitSpread = this.Order.IsLong ? this.takeProfitPriceTextBox.Text.ToDouble(0) - this.Order.OpenPrice : this.Order.OpenPrice - this.takeProfitPriceTextBox.Text.ToDouble(0);
+					var takeProfitSpread = this.Order.IsLong ? takeProfitPrice - this.Order.OpenPrice : this.Order.OpenPrice - takeProfitPrice;
 
 					try
 					{
@@ -842,7 +844,7 @@ namespace EvlaLia.Windows.Forms.Orders
 				}
 				else
 				{
-					var takeProfitSpread = this.Order.IsLong ? this.takeProfitPriceTextBox.Text.ToDouble(0) - this.Order.TargetPrice : this.Order.TargetPrice - this.takeProfitPriceTextBox.Text.ToDouble(0);
+					var takeProfitSpread = this.Order.IsLong ? takeProfitPrice - this.Order.TargetPrice : this.Order.TargetPrice - takeProfitPrice;
 
 					try
 					{
