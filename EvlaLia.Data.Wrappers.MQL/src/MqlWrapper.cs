@@ -137,6 +137,7 @@ namespace EvlaLia.Data.Wrappers.MQL
                 if (value.TotalMilliseconds > 0)
                 {
                     if (Timer != null) Timer.Dispose();
+                    TimerContext = SynchronizationContext.Current;
                     Timer = new Timer(EventTimerCallback, null, (int)value.TotalMilliseconds, (int)value.TotalMilliseconds);
                 }
                 else
@@ -151,12 +152,16 @@ namespace EvlaLia.Data.Wrappers.MQL
         }
 
         private Timer Timer;
+        private SynchronizationContext TimerContext;
 
         private void EventTimerCallback(object state)
         {
-            // Timer callbacks run on thread-pool threads, concurrently with other calls into the
-            // script.
-            Reflector.Invoke("OnTimer", null);
+            // OnTimer is posted to the thread that set the timer, where the script's other calls
+            // run, so it never runs alongside them. Without a context it runs on the pool thread.
+            if (TimerContext != null)
+                TimerContext.Post(x => Reflector.Invoke("OnTimer", null), null);
+            else
+                Reflector.Invoke("OnTimer", null);
         }
 
         public virtual void Dispose()

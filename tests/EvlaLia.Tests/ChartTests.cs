@@ -12,9 +12,12 @@ using EvlaLia.Streams.Readers;
 using EvlaLia.Streams.Writers;
 using EvlaLia.Windows;
 using EvlaLia.Windows.Charts;
+using EvlaLia.Windows.Charts.Data;
 using EvlaLia.Windows.Charts.DrawingTools;
+using EvlaLia.Windows.Charts.Helpers;
 using EvlaLia.Windows.Charts.Indicators;
 using EvlaLia.Windows.Charts.Indicators.Custom;
+using EvlaLia.Windows.Charts.Primitives;
 using EvlaLia.Windows.Charts.Types;
 using Xunit;
 
@@ -103,6 +106,18 @@ namespace EvlaLia.Tests
 
             Assert.Equal(bars.Skip(200).Take(50).Reverse().Select(x => x.DateTime), cache.GetDateTimesTo(bars[249].DateTime, 50));
             Assert.Equal(bars.Skip(100).Take(50).Select(x => x.DateTime), cache.GetDateTimesFrom(bars[100].DateTime, 50));
+
+            // The previous bar of a time not asked about before.
+            Assert.Equal(bars[299].DateTime, cache.GetPrevBarDateTime(bars[300].DateTime));
+        }
+
+        [Fact]
+        public void SelectionBox_AcrossAVerticalOrAHorizontalLine_HitsIt()
+        {
+            var box = new Rectangle(40, 40, 20, 20);
+            Assert.True(new Line { Point1 = new PointF(50, 0), Point2 = new PointF(50, 100) }.IntersectsWith(box));
+            Assert.True(new Line { Point1 = new PointF(0, 50), Point2 = new PointF(100, 50) }.IntersectsWith(box));
+            Assert.False(new Line { Point1 = new PointF(70, 0), Point2 = new PointF(70, 100) }.IntersectsWith(box));
         }
 
         [Fact]
@@ -168,6 +183,34 @@ namespace EvlaLia.Tests
             multiChart.Remove(multiChart.Indicators.Single());
             Assert.Empty(multiChart.Indicators);
             Assert.Single(multiChart.Charts);
+        }
+
+        /// <summary>
+        /// The legend adds the prices of the bar under the pointer, here just above its low on a
+        /// pane that starts below the top.
+        /// </summary>
+        [Fact]
+        public void Legend_PointerOnABar_ShowsItsPrices()
+        {
+            var multiChart = NewMultiChart();
+            multiChart.Rect = new Rectangle(0, 0, 300, 300);
+            multiChart.Timeframe = Timeframe.H1;
+            multiChart.Simulation = new Simulation(Quotes.Quotes) { DateTime = TestQuotes.Day2.AddHours(14) };
+            var chart = multiChart.FirstChart;
+            chart.Rect = new Rectangle(0, 30, 250, 200);
+            var candles = new ChartType_Bars_Candlestick();
+            chart.Type = candles;
+            using (var bitmap = new Bitmap(300, 300))
+            using (var graphics = Graphics.FromImage(bitmap))
+            using (var gdi = new GDI(graphics, multiChart.Settings))
+            {
+                multiChart.PrepareDraw(gdi);
+                multiChart.Draw(gdi);
+                var bar = candles.Bars.Last(x => chart.ValueToY(x.Low) - chart.ValueToY(x.High) > 4);
+                multiChart.MousePoint = new Point(multiChart.XToScreen(multiChart.DateTimeToX(bar.DateTime)), chart.YToScreen(chart.ValueToY(bar.Low)) - 1);
+                var legend = new Helper_Legend().Primitives(multiChart, gdi).OfType<Primitive_Legend>().Single();
+                Assert.EndsWith(" " + multiChart.Ticker.FormatPrice(bar.Close), legend.Text);
+            }
         }
 
         [Fact]

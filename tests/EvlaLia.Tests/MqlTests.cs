@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Concurrent;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using EvlaLia.Analysis.Calculators;
 using EvlaLia.Data.Quotes.Bars;
 using EvlaLia.Data.Quotes.Timeframes;
@@ -116,6 +118,23 @@ public class BuyAndClose : Series
 }
 ";
 
+        /// <summary>
+        /// Counts its timer events; the timer starts at init.
+        /// </summary>
+        const string TimerExpert = Runtime + @"
+public delegate bool EventSetMillisecondTimerDelegate(params object[] p);
+
+[MqlIndicator]
+public class CountTimer : Series
+{
+    public EventSetMillisecondTimerDelegate EventSetMillisecondTimer;
+    public int Timers;
+
+    public int OnInit() { EventSetMillisecondTimer(10); return 0; }
+    public void OnTimer() { Timers++; }
+}
+";
+
         static MqlTests()
         {
             // As the program does at start.
@@ -223,7 +242,63 @@ public class BuyAndClose : Series
                 // iMA is one of the built-in functions; CLContextCreate is declared but not
                 // implemented, which is what keeps the program from running such a script.
                 Assert.Equal(new[] { "CLContextCreate" }, wrapper.UnimplementedFunctions.ToArray());
+
+                // A descending search gives the first element not above the value.
+                var descending = wrapper.GetMqlArray(typeof(double), "descending", new[] { 3 }, new object[] { 5.0, 3.0, 1.0 });
+                Assert.Equal(1, new MqlFunctions(wrapper).ArrayBsearch(descending, 4.0, 0, 0, (int)ENUM_SORT_DIRECTION.MODE_DESCEND));
             }
+        }
+
+        [Fact]
+        public void Expert_TimerEvents_RunOnTheThreadThatStartedTheTimer()
+        {
+            var loader = MqlLoader.LoadCode(TimerExpert);
+            Assert.False(loader.HasErrors, string.Join("\n", loader.Errors.Select(x => x.ToString())));
+            var script = loader.Expert;
+            var posted = new BlockingCollection<Action>();
+            var saved = SynchronizationContext.Current;
+            using (var expert = new MqlWrapperExpert("CountTimer.cs", script))
+            {
+                SynchronizationContext.SetSynchronizationContext(new QueueContext(posted));
+                try { expert.Initialize(() => { }); }
+                finally { SynchronizationContext.SetSynchronizationContext(saved); }
+
+                // The event waits for this thread instead of running beside its other calls.
+                Assert.True(posted.TryTake(out var timer, 5000));
+                var timers = script.GetType().GetField("Timers");
+                Assert.Equal(0, timers.GetValue(script));
+                timer();
+                Assert.Equal(1, timers.GetValue(script));
+            }
+        }
+
+        class QueueContext : SynchronizationContext
+        {
+            readonly BlockingCollection<Action> Queue;
+
+            public QueueContext(BlockingCollection<Action> queue) => Queue = queue;
+
+            public override void Post(SendOrPostCallback d, object state) => Queue.Add(() => d(state));
+        }
+
+        [Fact]
+        public void Functions_AnExpertsObjects_RoundingAndEnumNames()
+        {
+            // An expert has no indicator; its objects are on its own chart.
+            var functions = new MqlFunctions(new MqlWrapperExpert("Bare.cs", new object()));
+            Assert.True(functions.ObjectCreate("level", (int)ENUM_OBJECT.OBJ_HLINE, 0, 0L, 1.1));
+            Assert.Equal(0, functions.ObjectFind("level"));
+            // Integer and double properties are read by their own ids; one never set reads 0.
+            Assert.True(functions.ObjectSetInteger(0L, "level", (int)ENUM_OBJECT_PROPERTY_INTEGER.OBJPROP_FONTSIZE, 12L));
+            Assert.Equal(12L, functions.ObjectGetInteger(0L, "level", (int)ENUM_OBJECT_PROPERTY_INTEGER.OBJPROP_FONTSIZE));
+            Assert.Equal(0L, functions.ObjectGetInteger(0L, "level", (int)ENUM_OBJECT_PROPERTY_INTEGER.OBJPROP_ZORDER));
+            Assert.True(functions.ObjectSetDouble(0L, "level", (int)ENUM_OBJECT_PROPERTY_DOUBLE.OBJPROP_ANGLE, 45.0));
+            Assert.Equal(45.0, functions.ObjectGetDouble(0L, "level", (int)ENUM_OBJECT_PROPERTY_DOUBLE.OBJPROP_ANGLE));
+
+            // Halves round away from zero; an enum member gives its name.
+            Assert.Equal(3.0, functions.MathRound(2.5));
+            Assert.Equal(-3.0, functions.MathRound(-2.5));
+            Assert.Equal("PERIOD_H1", functions.EnumToString(ENUM_TIMEFRAMES.PERIOD_H1));
         }
 
         [Fact]

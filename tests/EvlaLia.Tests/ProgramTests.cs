@@ -284,18 +284,26 @@ namespace EvlaLia.Tests
 
         /// <summary>
         /// A click on the arrow part of a left-toolbar button below the top one opens its
-        /// drop-down.
+        /// drop-down; a command picked from a drop-down becomes the button's face.
         /// </summary>
         [Fact]
         public void DrawingToolsButton_ArrowClick_OpensTheDropDown()
         {
             App.Run(() =>
             {
-                var button = App.Form.Windows.OfType<Window_BarChart>().First(x => x.Visible).DrawingToolsToolbar.Items.OfType<DrawingToolsButton>().Last();
+                var window = App.Form.Windows.OfType<Window_BarChart>().First(x => x.Visible);
+                var button = window.DrawingToolsToolbar.Items.OfType<DrawingToolsButton>().Last();
                 var click = new MouseEventArgs(MouseButtons.Left, 1, button.Bounds.Right - 2, button.Bounds.Top + button.Bounds.Height / 2, 0);
                 typeof(ToolStripItem).GetMethod("OnMouseDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(button, new object[] { click });
                 Assert.True(button.DropDown.Visible);
                 button.HideDropDown();
+
+                var lines = window.DrawingToolsToolbar.Items.OfType<DrawingToolsButton>().Single(x => x.ID == "TrendLines");
+                lines.ShowDropDown();
+                lines.Commands.Single(x => x.Icon == "vertical_line").Item.PerformClick();
+                Assert.Same(Program.Icons.GetDrawingToolIcon("vertical_line_" + (lines.IsLightTheme ? "black" : "white")), lines.Image);
+                lines.HideDropDown();
+                window.DrawingTool = null;
             });
         }
 

@@ -28,9 +28,8 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
       {
          var parameters = Parameters(p);
          double value = parameters.Next<double>();
-         // Math.Round(double) rounds halves to the nearest even number, so 2.5 gives 2 and 3.5
-         // gives 4.
-         return Math.Round(value);
+         // Halves round away from zero, as in the script language: 2.5 gives 3 and -2.5 gives -3.
+         return Math.Round(value, MidpointRounding.AwayFromZero);
       }
 
       public override double MathSin(params object[] p)
@@ -698,7 +697,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             long time3 = parameters.Next(0L);
             double price3 = parameters.Next(0.0);
 
-            MqlChart chart = this.Indicator.GetChart(chart_id);
+            MqlChart chart = this.Wrapper.GetChart(chart_id);
             if (chart == null)
                return false;
 
@@ -743,8 +742,8 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
          long time31 = parameters.Next(0L);
          double price31 = parameters.Next(0.0);
 
-         // The short form always targets the indicator's own chart.
-         MqlChart chart1 = this.Indicator.Chart;
+         // The short form always targets the script's own chart.
+         MqlChart chart1 = this.Wrapper.Chart;
          MqlChartWindow window1 = chart1.Windows.GetAtOrDefault(subwindow1);
 
          if (window1 == null)
@@ -781,7 +780,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             long chart_id = parameters.Next(0L);
             string object_name = parameters.Next("");
 
-            MqlChart chart = this.Indicator.GetChart(chart_id);
+            MqlChart chart = this.Wrapper.GetChart(chart_id);
             if (chart == null)
                return false;
 
@@ -796,7 +795,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
          // second overload, 1 parameter
          string object_name1 = parameters.Next("");
-         MqlChart chart1 = this.Indicator.Chart;
+         MqlChart chart1 = this.Wrapper.Chart;
          MqlChartObject chartObject1 = chart1.Objects.FirstOrDefault(x => x.Name == object_name1);
 
          if (chartObject1 == null)
@@ -811,7 +810,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
       {
          var parameters = this.Parameters(p);
          string name = parameters.Next<string>();
-         MqlChartObject chartObject = this.Indicator.Chart.GetObject(name);
+         MqlChartObject chartObject = this.Wrapper.Chart.GetObject(name);
 
          // An unknown object name yields null.
          if (chartObject == null)
@@ -830,7 +829,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             long chart_id = parameters.Next(0L);
             string object_name = parameters.Next("");
 
-            MqlChart chart = this.Indicator.GetChart(chart_id);
+            MqlChart chart = this.Wrapper.GetChart(chart_id);
             if (chart == null)
                return -1;
 
@@ -848,7 +847,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
          // second overload, 1 parameters
          string object_name1 = parameters.Next("");
-         MqlChart chart1 = this.Indicator.Chart;
+         MqlChart chart1 = this.Wrapper.Chart;
          var objects1 = chart1.Objects.ToList();
          MqlChartObject chartObject1 = objects1.FirstOrDefault(x => x.Name == object_name1);
 
@@ -864,7 +863,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
          string name = parameters.Next("");
          ENUM_OBJECT_PROPERTY property_id = parameters.Next(ENUM_OBJECT_PROPERTY.OBJPROP_TIME1);
-         MqlChartObject chartObject = this.Indicator.Chart.GetObject(name);
+         MqlChartObject chartObject = this.Wrapper.Chart.GetObject(name);
 
          // An unknown object name yields 0, not an error.
          if (chartObject == null)
@@ -885,10 +884,10 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
          long chart_id = parameters.Next<long>();
          string object_name = parameters.Next("");
-         ENUM_OBJECT_PROPERTY_STRING property_id = parameters.Next(ENUM_OBJECT_PROPERTY_STRING.OBJPROP_TEXT);
+         ENUM_OBJECT_PROPERTY_DOUBLE property_id = parameters.Next(ENUM_OBJECT_PROPERTY_DOUBLE.OBJPROP_PRICE);
          int modifier = parameters.Next<int>();
 
-         MqlChart chart = this.Indicator.GetChart(chart_id);
+         MqlChart chart = this.Wrapper.GetChart(chart_id);
          if (chart == null)
             return 0;
 
@@ -911,7 +910,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
          string name = parameters.Next("");
 
          int index = parameters.Next<int>();
-         MqlChartObject chartObject = this.Indicator.Chart.GetObject(name);
+         MqlChartObject chartObject = this.Wrapper.Chart.GetObject(name);
 
          if (chartObject == null)
             return null;
@@ -932,10 +931,10 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
          long chart_id = parameters.Next<long>();
          string objectName = parameters.Next("");
-         ENUM_OBJECT_PROPERTY_STRING propertyId = parameters.Next(ENUM_OBJECT_PROPERTY_STRING.OBJPROP_TEXT);
+         ENUM_OBJECT_PROPERTY_INTEGER propertyId = parameters.Next(ENUM_OBJECT_PROPERTY_INTEGER.OBJPROP_COLOR);
          int modifier = parameters.Next<int>();
 
-         MqlChart chart = this.Indicator.GetChart(chart_id);
+         MqlChart chart = this.Wrapper.GetChart(chart_id);
          if (chart == null)
             return 0;
 
@@ -946,9 +945,9 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
          // A modifier of 0 reads the plain property, and any other value reads the indexed
          // variant. A missing chart or object yields 0.
          if (modifier == 0)
-            return (long)chartObject.GetProperty(propertyId, 0);
+            return chartObject.GetProperty(propertyId, 0).CastValue<long>();
 
-         return (long)chartObject.GetProperty(propertyId, modifier, 0);
+         return chartObject.GetProperty(propertyId, modifier, 0).CastValue<long>();
       }
 
       [NotImplementedAttribute]
@@ -970,7 +969,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
          ENUM_OBJECT_PROPERTY_STRING property_id = parameters.Next(ENUM_OBJECT_PROPERTY_STRING.OBJPROP_TEXT);
          int modifier = parameters.Next<int>();
 
-         MqlChart chart = this.Indicator.GetChart(chart_id);
+         MqlChart chart = this.Wrapper.GetChart(chart_id);
          if (chart == null)
             return null;
 
@@ -996,8 +995,6 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
          var parameters = this.Parameters(p);
          string object_name = parameters.Next("");
          int shift = parameters.Next<int>();
-         // This lookup uses the wrapper's chart, not the indicator's chart as most object
-         // functions do.
          MqlChartObject chartObject = this.Wrapper.Chart.GetObject(object_name);
 
          if (chartObject == null)
@@ -1048,8 +1045,8 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
       {
          var parameters = this.Parameters(p);
          int index = parameters.Next<int>();
-         var objects = this.Indicator.Chart.Objects.ToList();
-         // The index is taken over a snapshot of the indicator chart's objects. An index out of
+         var objects = this.Wrapper.Chart.Objects.ToList();
+         // The index is taken over a snapshot of the script chart's objects. An index out of
          // range gives null.
          MqlChartObject chartObject = objects.GetAtOrDefault(index);
 

@@ -108,8 +108,9 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
         public override string EnumToString(params object[] p)
         {
             FunctionParameters parameters = Parameters(p);
-            // This gives the enum's numeric value as text, for example "3", not its name.
-            return parameters.Next(0).ToString();
+            // An enum member gives its name, for example "PERIOD_H1". A plain number, the form
+            // scripts use for the built-in constants, gives its digits.
+            return parameters.Next<object>(0).ToString();
         }
 
         public override string IntegerToString(params object[] p)

@@ -9,7 +9,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
     public partial class MqlFunctions
     {
         /// <summary>
-        /// Dispatches on argument count. Two arguments are window and type on the indicator's own
+        /// Dispatches on argument count. Two arguments are window and type on the script's own
         /// chart. Three add a leading chart id, and four also add a name prefix after the chart id.
         /// Any other count deletes nothing and returns 0. A value of -1 for window or type means no
         /// filter.
@@ -22,7 +22,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 case 2:
                     int windowL = parameters.Next(-1);
                     int typeL = parameters.Next(-1);
-                    MqlChart chartL = Indicator.Chart;
+                    MqlChart chartL = Wrapper.Chart;
                     if (chartL == null)
                         return 0;
                     IEnumerable<MqlChartObject> objects1 = chartL.Objects;
@@ -57,7 +57,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                     long chartL3 = parameters.Next(0L);
                     int window3 = parameters.Next(-1);
                     int type3 = parameters.Next(-1);
-                    MqlChart chart = Indicator.GetChart(chartL3);
+                    MqlChart chart = Wrapper.GetChart(chartL3);
                     if (chart == null)
                         return 0;
                     IEnumerable<MqlChartObject> objects3 = chart.Objects;
@@ -85,7 +85,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                     string prefix = parameters.Next("PREFIX");
                     int window4 = parameters.Next(-1);
                     int type4 = parameters.Next(-1);
-                    MqlChart chartNow = Indicator.GetChart(chartL4);
+                    MqlChart chartNow = Wrapper.GetChart(chartL4);
                     if (chartNow == null)
                         return 0;
                     IEnumerable<MqlChartObject> objects4 = chartNow.Objects;
@@ -115,7 +115,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             return 0;
         }
         /// <summary>
-        /// Sets a property on an object of the indicator's own chart. The value is converted from
+        /// Sets a property on an object of the script's own chart. The value is converted from
         /// its script form with FromMqlType before being stored. An unknown name returns false.
         /// </summary>
         public override bool ObjectSet(params object[] p)
@@ -124,7 +124,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             string nameL = parameters.Next("");
             var indexL = parameters.Next(ENUM_OBJECT_PROPERTY.OBJPROP_TIME1);
             object valueL = parameters.Next<object>(null);
-            MqlChartObject chartObjectL = Indicator.Chart.GetObject(nameL);
+            MqlChartObject chartObjectL = Wrapper.Chart.GetObject(nameL);
             if (chartObjectL == null)
                 return false;
             chartObjectL.SetProperty(indexL, valueL.FromMqlType());
@@ -143,7 +143,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 string objName = parameters.Next("");
                 var propId = parameters.Next(ENUM_OBJECT_PROPERTY_DOUBLE.OBJPROP_PRICE);
                 double value = parameters.Next<double>(0);
-                MqlChart chart = Indicator.GetChart(chartId);
+                MqlChart chart = Wrapper.GetChart(chartId);
                 if (chart == null)
                     return false;
                 MqlChartObject chartObject = chart.GetObject(objName);
@@ -159,7 +159,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 var propId = parameters.Next(ENUM_OBJECT_PROPERTY_DOUBLE.OBJPROP_PRICE);
                 int modifier = parameters.Next(0);
                 double value = parameters.Next<double>(0);
-                MqlChart chart = Indicator.GetChart(chartId);
+                MqlChart chart = Wrapper.GetChart(chartId);
                 if (chart == null)
                     return false;
                 MqlChartObject chartObject = chart.GetObject(objName);
@@ -175,7 +175,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             string nameL = parameters.Next("");
             int idxL = parameters.Next(0);
             string value = parameters.Next("");
-            MqlChartObject chartObjectL = Indicator.Chart.GetObject(nameL);
+            MqlChartObject chartObjectL = Wrapper.Chart.GetObject(nameL);
             if (chartObjectL == null)
                 return false;
             // The index is added to 210 to form the property id, so index 2 writes property 212.
@@ -197,7 +197,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 string objName = parameters.Next("");
                 var propId = parameters.Next(ENUM_OBJECT_PROPERTY_INTEGER.OBJPROP_COLOR);
                 long value = parameters.Next(0L);
-                MqlChart chart = Indicator.GetChart(chartId);
+                MqlChart chart = Wrapper.GetChart(chartId);
                 if (chart == null)
                     return false;
                 MqlChartObject chartObject = chart.GetObject(objName);
@@ -213,7 +213,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 var propId = parameters.Next(ENUM_OBJECT_PROPERTY_INTEGER.OBJPROP_COLOR);
                 int modifier = parameters.Next(0);
                 long value = parameters.Next(0L);
-                MqlChart chart = Indicator.GetChart(chartId);
+                MqlChart chart = Wrapper.GetChart(chartId);
                 if (chart == null)
                     return false;
                 MqlChartObject chartObject = chart.GetObject(objName);
@@ -235,7 +235,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 string objName = parameters.Next("");
                 var propId = parameters.Next(ENUM_OBJECT_PROPERTY_STRING.OBJPROP_TEXT);
                 string value = parameters.Next("");
-                MqlChart chart = Indicator.GetChart(chartId);
+                MqlChart chart = Wrapper.GetChart(chartId);
                 if (chart == null)
                     return false;
                 MqlChartObject chartObject = chart.GetObject(objName);
@@ -251,7 +251,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                 var propId = parameters.Next(ENUM_OBJECT_PROPERTY_STRING.OBJPROP_TEXT);
                 int modifier = parameters.Next(0);
                 string value = parameters.Next("");
-                MqlChart chart = Indicator.GetChart(chartId);
+                MqlChart chart = Wrapper.GetChart(chartId);
                 if (chart == null)
                     return false;
                 MqlChartObject chartObject = chart.GetObject(objName);
@@ -275,7 +275,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             int fontsizeL = parameters.Next(0);
             string fontNameL = parameters.Next("");
             int clrL = parameters.Next(-1);
-            MqlChartObject chartObject = Indicator.Chart.GetObject(nameL);
+            MqlChartObject chartObject = Wrapper.Chart.GetObject(nameL);
             if (chartObject == null)
                 return false;
             chartObject.Description = txtL;
@@ -286,7 +286,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
         }
         /// <summary>
         /// A first argument held as a long selects the chart-id form: chart, window, type. Any
-        /// other first argument is read as the type for the indicator's own chart. A value of -1
+        /// other first argument is read as the type for the script's own chart. A value of -1
         /// means no filter, and an unknown chart or window gives 0.
         /// </summary>
         public override int ObjectsTotal(params object[] p)
@@ -296,7 +296,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             if (parameters[0].Is<long>())
             {
                 long chartId = parameters.Next(0L);
-                MqlChart chart = Indicator.GetChart(chartId);
+                MqlChart chart = Wrapper.GetChart(chartId);
                 if (chart == null)
                     return 0;
                 objectsL = chart.Objects;
@@ -318,7 +318,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             }
             else
             {
-                objectsL = Indicator.Chart.Objects;
+                objectsL = Wrapper.Chart.Objects;
                 int type = parameters.Next(-1);
                 if (type != -1)
                 {
@@ -336,7 +336,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
         {
             FunctionParameters parameters = Parameters(p);
             string nameL = parameters.Next<string>(null);
-            MqlChartObject obj = Indicator.Chart.GetObject(nameL);
+            MqlChartObject obj = Wrapper.Chart.GetObject(nameL);
             if (obj == null)
                 return -1;
             return Indicator.GetEnumIndex(obj.Type);

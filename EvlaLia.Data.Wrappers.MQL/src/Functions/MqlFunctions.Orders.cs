@@ -324,7 +324,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
         }
 
         /// <summary>
-        /// Writes the selected order's text form to the expert log of the indicator's chart.
+        /// Writes the selected order's text form to the expert log of the script's chart.
         /// Returns 0 whether or not an order is selected.
         /// </summary>
         public override int OrderPrint(params object[] p)
@@ -332,7 +332,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
             if (Wrapper.Account.SelectedOrder == null)
                 return 0;
 
-            Indicator.Chart.ExpertAdvisorLog.Add(Wrapper.Account.SelectedOrder.ToString());
+            Wrapper.Chart.ExpertAdvisorLog.Add(Wrapper.Account.SelectedOrder.ToString());
             return 0;
         }
 

@@ -887,14 +887,14 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
                     return Wrapper.Chart.Bars.Length;
                 case 2: // smybol & period
                 {
-                    // The chart comes from the indicator for the given symbol and period, not from
-                    // the wrapper's current chart.
-                    var chart = Indicator.GetChart(symbol, period);
+                    // The chart comes from GetChart for the given symbol and period, not from the
+                    // wrapper's current chart.
+                    var chart = Wrapper.GetChart(symbol, period);
                     return chart.Bars.Length;
                 }
                 case 4: // symbol, period, start_time & stop_time
                 {
-                    var chart = Indicator.GetChart(symbol, period);
+                    var chart = Wrapper.GetChart(symbol, period);
                     return chart.Bars.Count(x => x.Time.ToMqlDateTime() >= start_time && x.Time.ToMqlDateTime() <= stop_time);
                 }
             }

@@ -119,7 +119,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
         public override int WindowBarsPerChart(params object[] p)
         {
-            return Indicator.Chart.BarsPerChart;
+            return Wrapper.Chart.BarsPerChart;
         }
 
         public override string WindowExpertName(params object[] p)
@@ -134,7 +134,7 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
 
         public override int WindowFirstVisibleBar(params object[] p)
         {
-            return Indicator.Chart.FirstVisibleBarIndex;
+            return Wrapper.Chart.FirstVisibleBarIndex;
         }
 
         [NotImplementedAttribute]

@@ -346,12 +346,12 @@ namespace EvlaLia.Data.Wrappers.MQL.Functions
         }
       else
         {
-        // The descending scan walks from the end of the range backwards. It returns the first
-        // index met whose element is not greater than value, and returns start if none qualifies.
-        for (int i = count - 1; i >= 0; i--)
+        // The descending scan mirrors it: the first index whose element is not greater than
+        // value, else the last index. For example [5, 3, 1] with value 4 gives 1.
+        for (int i = 0; i < count; i++)
           if (((IComparable)arr[start + i]).CompareTo(value) <= 0)
             return start + i;
-        return start;
+        return (start + count - 1);
         }
       }
 

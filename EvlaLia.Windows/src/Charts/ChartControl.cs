@@ -338,11 +338,11 @@ namespace EvlaLia.Windows.Charts
             var center = DateTime.FromBinary((MultiChart.RightBarDateTime.ToBinary() + MultiChart.LeftVisibleBarDateTime.ToBinary()) / 2);
             if (t == center) return;
             // If t is null, every lifted comparison is false, so the else loop runs until Value
-            // reaches Maximum.
+            // reaches Maximum. A time before the first bar stops at Minimum.
             if (t < center)
                 while (true) {
                     center = DateTime.FromBinary((MultiChart.RightBarDateTime.ToBinary() + MultiChart.LeftVisibleBarDateTime.ToBinary()) / 2);
-                    if (t > center) break;
+                    if (t > center || HorizontalScrollBar.Value <= HorizontalScrollBar.Minimum) break;
                     HorizontalScrollBar.Value--;
                     // Layout is updated on every step so that RightBarDateTime reflects the new
                     // offset before the next check.

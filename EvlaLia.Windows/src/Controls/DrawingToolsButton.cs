@@ -98,8 +98,8 @@ namespace EvlaLia.Windows.Controls
                 // face icon. Other commands just run.
                 if (command.CanBeActive)
                 {
-                    Image = GetIcon(ActiveIcon, IsLightTheme);
                     Program.Settings.SetRecentDrawingCommand(ID, command.ID);
+                    Image = GetIcon(ActiveIcon, IsLightTheme);
                 }
             };
             item.Checked = command.Checked != null && command.Checked();

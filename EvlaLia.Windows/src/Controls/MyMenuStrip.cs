@@ -29,14 +29,14 @@ namespace EvlaLia.Windows.Controls
         /// <param name="m">Message</param>
         protected override void WndProc(ref Message m)
         {
+            base.WndProc(ref m);
+
             // When a click would activate the window and be discarded, it is turned into plain
             // activation, so the same first click also reaches the menu item.
             if (m.Msg == WM_MOUSEACTIVATE && m.Result == (IntPtr)MA_ACTIVATEANDEAT)
             {
                 m.Result = (IntPtr)MA_ACTIVATE;
             }
-
-            base.WndProc(ref m);
         }
     }
 }

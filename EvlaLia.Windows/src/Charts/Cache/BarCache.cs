@@ -188,10 +188,11 @@ namespace EvlaLia.Windows.Charts.Cache
         {
             if (!PrevBarDateTimes.TryGetValue(dateTime, out var result))
             {
+                var visited = dateTime;
                 foreach (var pair in ChartType.GetDateTimesTo(Ticker, Timeframe, dateTime).Take(100))
                 {
-                    PrevBarDateTimes[dateTime] = pair.DateTime;
-                    dateTime = pair.DateTime;
+                    PrevBarDateTimes[visited] = pair.DateTime;
+                    visited = pair.DateTime;
                 }
                 if (!PrevBarDateTimes.TryGetValue(dateTime, out result))
                     return DateTime.MinValue;

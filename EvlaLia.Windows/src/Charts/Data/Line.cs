@@ -34,6 +34,10 @@ namespace EvlaLia.Windows.Charts.Data
         return new PointF(intersect.Y, intersect.X);
       }
 
+      // The other line's K is infinite when it is vertical; the crossing lies at its X.
+      if (line.IsVertical)
+        return new PointF(line.Point1.X, K * line.Point1.X + B);
+
       // Parallel lines make K - line.K zero, giving an infinite or NaN point that IntersectsWith
       // rejects.
       var x = (line.B - B) / (K - line.K);

@@ -102,14 +102,13 @@ namespace EvlaLia.Windows.Charts.Experts
 
       // Ticks go to the UI thread in batches of 100, and IsActive is checked only between batches,
       // so stopping takes effect after the current batch.
+      DateTime lastFlush = DateTime.Now;
       foreach (var ticks in Ticker.GetTicks(StartDate, EndDate).Batch(100))
       {
         if (!IsActive)
         {
           break;
         }
-
-        DateTime lastFlush = DateTime.Now;
 
         MainForm.Current.SafeInvoke(form =>
         {

@@ -33,7 +33,7 @@ namespace EvlaLia.Windows.Charts.Helpers
                 if (barDateTime.HasValue)
                 {
                     EvlaLia.Data.Quotes.Bars.Bar bar = multiChart.GetBarAt(barDateTime.Value);
-                    double price = multiChart.FirstChart.YToValue(multiChart.MousePoint.Y);
+                    double price = multiChart.FirstChart.YToValue(multiChart.FirstChart.ScreenToY(multiChart.MousePoint.Y));
                     // OHLC is appended only when the cursor's price lies between the bar's low and
                     // high, that is, when pointing at the bar itself.
                     if (multiChart.Settings.ShowBarLegend && bar != null && price >= bar.Low && price <= bar.High)

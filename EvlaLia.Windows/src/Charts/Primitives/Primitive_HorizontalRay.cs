@@ -10,7 +10,7 @@ namespace EvlaLia.Windows.Charts.Primitives
 		public readonly Pen Pen;
 		public readonly Point Point;
 		/// <summary>
-		/// Only the date-and-price constructor sets Price, which the right-hand label shows.
+		/// The right-hand label shows it. A ray built from a point takes the price at the point's Y.
 		/// </summary>
 		public readonly double Price;
 		public bool LeftRay;
@@ -26,6 +26,7 @@ namespace EvlaLia.Windows.Charts.Primitives
 			Clipped = true;
 			Point = point;
 			Pen = pen;
+			Price = chart.YToValue(point.Y);
 		}
 
 		/// <summary>Creates a new horizontal ray primitive</summary>
