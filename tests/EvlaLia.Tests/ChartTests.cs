@@ -214,6 +214,15 @@ namespace EvlaLia.Tests
         }
 
         [Fact]
+        public void MarketHours_AreActiveThroughTheirSessions()
+        {
+            var hours = new MarketHours("EU 7-15 Green\nAU 21-5 Blue");
+            Assert.Equal(new[] { "EU" }, hours.GetActiveMarkets(TestQuotes.Day1.AddHours(10)).Select(x => x.Name));
+            Assert.Equal(new[] { "AU" }, hours.GetActiveMarkets(TestQuotes.Day1.AddHours(2)).Select(x => x.Name));
+            Assert.Empty(hours.GetActiveMarkets(TestQuotes.Day1.AddHours(18)));
+        }
+
+        [Fact]
         public void SarAndStochastic_StayInTheirRange()
         {
             var multiChart = NewMultiChart();

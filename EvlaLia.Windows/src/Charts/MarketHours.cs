@@ -37,14 +37,14 @@ namespace EvlaLia.Windows.Charts
 		}
 
 		/// <summary>
-		/// A market is yielded only when its start or end hour equals the hour of dateTime. Hours
-		/// inside the span do not match.
+		/// A market is yielded when the hour of dateTime lies in its span, both ends included. A
+		/// span such as 21-5 runs past midnight.
 		/// </summary>
 		public IEnumerable<Market> GetActiveMarkets( System.DateTime dateTime )
 		{
 			int Hour = dateTime.Hour;
 			foreach( Market Market in Markets )
-				if( Market.StartHour == Hour || Market.EndHour == Hour )
+				if( Market.StartHour <= Market.EndHour ? Market.StartHour <= Hour && Hour <= Market.EndHour : Market.StartHour <= Hour || Hour <= Market.EndHour )
 					yield return Market;
 		}
 	}
